@@ -1,0 +1,20 @@
+using Lorrelix.Model.Entity;
+using Lorrelix.Model.UiData;
+using Lorrelix.ViewModel.SubT1.LearningViewVm;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Lorrelix.View.SubT1.LearningView {
+    /// <summary>
+    /// LearningViewHeader.xaml の相互作用ロジック
+    /// </summary>
+    public partial class LearningViewHeader : UserControl {
+        /// <summary>
+        /// Only calls InitializeComponent; the four header labels and their column widths come
+        /// entirely from the XAML.
+        /// </summary>
+        public LearningViewHeader() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using SQLite;
+
+
+namespace SQliteDatabase
+{
+    /// <summary>
+    /// Five-stage conversion setting narrowed to one grade and subject.
+    /// </summary>
+    class FiveStageConversionSetting : FiveStageConversion
+    {
+        /// <summary>
+        /// 学年
+        /// </summary>
+        [DBColumn]
+        public int? Grade { get; set; }
+
+        /// <summary>
+        /// 教科
+        /// </summary>
+        [DBColumn]
+        public int? Subject { get; set; }
+    }
+}
