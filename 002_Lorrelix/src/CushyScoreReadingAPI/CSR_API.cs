@@ -459,6 +459,9 @@ namespace CushyScoreReadingAPI
             // 初期化済
             IsInitialized = true;
 
+            // Shift-JISの変換（ShiftJisStrToUShort）に必要なコードページを登録する
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
             // The native DLL folder is resolved relative to the assembly location. SetDllDirectory
             // must run before the first call into either native DLL, because DllImport binds
             // lazily on that first call.

@@ -83,7 +83,7 @@ namespace SQliteDatabase
             if (path == null) path = "";
             if (path != "")
             {
-                if (!path.EndsWith(@"\") || !path.EndsWith("/")) path += @"\";
+                if (!path.EndsWith(@"\") && !path.EndsWith("/")) path += @"\";
                 if (!Directory.Exists(path))
                 {
                     throw new DirectoryNotFoundException();

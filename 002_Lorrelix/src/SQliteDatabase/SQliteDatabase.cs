@@ -399,7 +399,7 @@ namespace SQliteDatabase
         /// <param name="sql">実行するSQL文</param>
         /// <param name="parameter">パラメータ</param>
         /// <returns>影響を受けた行数、エラー時は-1</returns>
-        public int ExecuteQuery(string sql, SQLiteParameter[] parameter)
+        public int ExecuteQuery(string sql, params SQLiteParameter[] parameter)
         {
             FenteRix.Log.Trace("ExecuteQuery() sql={0}", sql);
             // While a transaction is open, statements go through its connection so they commit or
@@ -456,7 +456,7 @@ namespace SQliteDatabase
         /// <param name="sql">実行するSQL文</param>
         /// <param name="parameter">パラメータ</param>
         /// <returns>実行した結果のデータのリスト</returns>
-        public List<IDictionary<String, Object>> ExecuteReader(string sql, SQLiteParameter[] parameter)
+        public List<IDictionary<String, Object>> ExecuteReader(string sql, params SQLiteParameter[] parameter)
         {
             FenteRix.Log.Trace("ExecuteReader() sql={0}", sql);
             var result = new List<IDictionary<string, object>>();
@@ -517,7 +517,7 @@ namespace SQliteDatabase
         /// <returns>レコードのリスト</returns> 
         public List<T> GetList<T>()
         {
-            return GetList<T>(null, null, null);
+            return GetList<T>(null, (SQLiteParameter[])null, null);
         }
 
         /// <summary>
@@ -582,7 +582,7 @@ namespace SQliteDatabase
         /// <param name="where">WHERE条件でレコードを絞り込む</param>
         /// <param name="parameters">パラメータ</param>
         /// <returns>レコードのリスト</returns>        
-        public List<T> GetList<T>(string where, SQLiteParameter[] parameters)
+        public List<T> GetList<T>(string where, params SQLiteParameter[] parameters)
         {
             return GetList<T>(where, parameters, null);
         }

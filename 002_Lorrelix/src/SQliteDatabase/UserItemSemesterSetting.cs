@@ -9,6 +9,16 @@ namespace SQliteDatabase
     class UserItemSemesterSetting
     {
         /// <summary>
+        /// 観点（View列の値、ConstViewのIdと同じ）
+        /// </summary>
+        public enum SettingType
+        {
+            KNOWLEDGE = 1,
+            THINKING = 2,
+            SUBJECTIVE = 3,
+        }
+
+        /// <summary>
         /// 学年
         /// </summary>
         [DBColumn(IsNotNull = true)]
