@@ -286,7 +286,7 @@ namespace Lorrelix
 			}
 			var info = new StartUpScreenInformation();
 			var screen = info.Get();
-			if (screen == DisplayControlInfo.Screen.None)
+			if (screen == DisplayControlInfo.Screen.Undefined)
 			{
 				//データが無い場合、全面で保存
 				return 2;

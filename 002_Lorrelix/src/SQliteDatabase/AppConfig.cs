@@ -44,6 +44,11 @@ namespace SQliteDatabase
         /// </summary>
         public string DataPath { get; set; } = "";
 
+        /// <summary>
+        /// 集計データの送信先（ScoreStatistics）
+        /// </summary>
+        public string StatisticsUrl { get; set; } = "https://statistics.example/API/upload.php";
+
         public static readonly string FILENAME = "AppConfig.dat";
 
         /// <summary>
@@ -95,6 +100,7 @@ namespace SQliteDatabase
                 LastDataSent = buf.LastDataSent;
                 AutoReadFixedNumber = buf.AutoReadFixedNumber;
                 AutoReadFixedNumberBothFace = buf.AutoReadFixedNumberBothFace;
+                StatisticsUrl = buf.StatisticsUrl;
 
                 return true;
             }

@@ -24,8 +24,8 @@ namespace Lorrelix.Model
         //----------
         // 開発者用端末uniquekey
         private readonly string DEBUG_ID = "00000000-0000-0000-0000-000000000000";
-        // サーバーURL
-        private readonly string URL_STRING = "https://statistics.example/API/upload.php";
+        // サーバーURL（AppConfig.datのStatisticsUrl）
+        private string URL_STRING => AppConfig.GetInstance().StatisticsUrl;
         private readonly string URL_STRING_DEBUG = "https://statistics.example/API/upload_test.php";
         // デバッグ用ダミーファイル
         private readonly string DUMMY_JSON_FILE = "statistics.json";

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static Lorrelix.View.MainWindow;
+using static Lorrelix.MainWindow;
 
 namespace Lorrelix.View
 {
@@ -155,7 +155,7 @@ namespace Lorrelix.View
             {
                 // Process.Start opens the URL with the shell's default handler, and it throws when
                 // the URL is empty or cannot be opened, which lands in the catch below.
-                System.Diagnostics.Process.Start(Lorrelix.Model.DisplayControlInfo.GetInstance().SupportURL);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Lorrelix.DisplayControlInfo.GetInstance().SupportURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
