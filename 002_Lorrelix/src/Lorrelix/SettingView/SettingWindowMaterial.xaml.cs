@@ -35,7 +35,7 @@ namespace Lorrelix.SettingView
             //提出ユーザへの確認の有無
             Model.WithKakunin = chkKakunin.IsChecked.Value;
             //配の種類
-            Model.SocType = radPai.IsChecked == true ? SOC_TYPE.PAI : SOC_TYPE.ZABUTON;
+            Model.SocType = radPai.IsChecked == true ? SOC_TYPE.PAI : SOC_TYPE.ZAB;
 
             _parent.TransitNext(this.GetType().Name);
         }
@@ -115,7 +115,7 @@ namespace Lorrelix.SettingView
             RadioButton rdo = (RadioButton)sender;
             if (rdo != null)
             {
-                Model.SocType = rdo.IsChecked == true ? SOC_TYPE.PAI : SOC_TYPE.ZABUTON;
+                Model.SocType = rdo.IsChecked == true ? SOC_TYPE.PAI : SOC_TYPE.ZAB;
             }
         }
 

@@ -19,8 +19,8 @@ namespace Lorrelix.SettingView
         /// </summary>
         readonly string[] _schoolAffairsNames = new string[]{ "設定しない", "スズキ教育ソフト／スズキ校務シリーズ", "EDUCOM／マネージャーC4th", "その他1" };
         /// <summary>
-        /// Codes are not in index order ("3" before "2"), so the stored SelectedIndex and the
-        /// item's Number differ for the last two entries.
+        /// Codes are not in index order ("3" before "2"); the item's Number is what gets stored,
+        /// as the settings screen and the overall-judgement output read it.
         /// </summary>
         readonly string[] _schoolAffairsNumbers = new string[]{ "0", "1", "3", "2" };
         List<SchoolAffairsItem> _listSchoolAffairsItem;
@@ -33,18 +33,18 @@ namespace Lorrelix.SettingView
 
         private void btnForward_Click(object sender, RoutedEventArgs e)
         {
-            // Stores the combo index, not the item's Number: the last entry saves 3 although its
-            // code is "2". Loaded and IsVisibleChanged restore by this index.
-            Model.SupportSoftNumber = cmbSchoolaffairs.SelectedIndex;
-            // Throws if nothing is selected; Loaded always sets an index, but a stored value
-            // outside 0..3 leaves SelectedItem null.
+            // Stores the item's Number (code), not the combo index. Loaded and IsVisibleChanged
+            // restore by this code.
+            Model.SupportSoftNumber = int.Parse((string)cmbSchoolaffairs.SelectedValue);
+            // Throws if nothing is selected; Loaded always sets a code, but a stored value
+            // outside the codes leaves SelectedItem null.
             Model.SupportSoftName = ((SchoolAffairsItem)cmbSchoolaffairs.SelectedItem).Name;
             _parent.TransitPrev(this.GetType().Name);
         }
 
         private void btnNext_Click(object sender, RoutedEventArgs e)
         {
-            Model.SupportSoftNumber = cmbSchoolaffairs.SelectedIndex;
+            Model.SupportSoftNumber = int.Parse((string)cmbSchoolaffairs.SelectedValue);
             Model.SupportSoftName = ((SchoolAffairsItem)cmbSchoolaffairs.SelectedItem).Name;
             _parent.TransitNext(this.GetType().Name);
         }
@@ -73,7 +73,7 @@ namespace Lorrelix.SettingView
             this.cmbSchoolaffairs.DisplayMemberPath = "Name";
 
             // A null SupportSoftNumber falls back to 0, the first entry.
-            this.cmbSchoolaffairs.SelectedIndex = Model.SupportSoftNumber.GetValueOrDefault();
+            this.cmbSchoolaffairs.SelectedValue = Model.SupportSoftNumber.GetValueOrDefault().ToString();
         }
 
         public class SchoolAffairsItem
@@ -90,7 +90,7 @@ namespace Lorrelix.SettingView
         {
             if ((bool)e.NewValue && this.IsLoaded)
             {
-                this.cmbSchoolaffairs.SelectedIndex = Model.SupportSoftNumber.GetValueOrDefault();
+                this.cmbSchoolaffairs.SelectedValue = Model.SupportSoftNumber.GetValueOrDefault().ToString();
             }
         }
     }

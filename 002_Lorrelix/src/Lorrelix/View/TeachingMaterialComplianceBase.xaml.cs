@@ -200,7 +200,7 @@ namespace Lorrelix.View
             int TargetSubject = CurrentTargetModel.Instance.Subject;  //クエリ文字列のGet
             // TargetSubjects packs subject and grade as subject * 10 + grade. For example, subject
             // 3 and grade 5 give 35. This stays unambiguous only while the grade is 0 to 9.
-            InitialSettingWindow initialSettingWindow = new InitialSettingWindow(isLearningMode: true)
+            InitialSettingWindow initialSettingWindow = new InitialSettingWindow(true)
             {
                 TargetSubjects = TargetSubject * 10 + gradeNum
             };
