@@ -79,6 +79,34 @@ namespace SQliteDatabase
         [DBColumn]
         public int? Surface { get; set; }
 
+        /// <summary>
+        /// PrintType の値（1:学習の達成、2:Wプリント評価、3:Wプリント確認）
+        /// </summary>
+        public enum Type
+        {
+            GakusyuunoTassei = 1
+        }
+
+        /// <summary>
+        /// ViewType の値
+        /// </summary>
+        public enum ViewPointType
+        {
+            Knowledge = 1,
+            Thinking = 2
+        }
+
+        /// <summary>
+        /// Surface の値（3・4 は満点で切り詰めた表・裏の写し）
+        /// </summary>
+        public enum SurfaceType
+        {
+            Obverse = 1,
+            Backside = 2,
+            Simple = 3,
+            Sencond = 4
+        }
+
 
     }
 }

@@ -1,0 +1,9 @@
+namespace Lorrelix.DBIO.BPrint {
+    //*********************
+    //
+    //   パラプリント設定の1行
+    //
+    //*********************
+    public class BPrintSetting {
+    }
+}
