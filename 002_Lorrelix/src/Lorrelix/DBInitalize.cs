@@ -2,7 +2,6 @@ using SQliteDatabase;
 using Lorrelix.Common;
 using System;
 using System.Linq;
-using static Lorrelix.Common.DataDefine;
 using System.Data.SQLite;
 
 namespace Lorrelix

@@ -1107,6 +1107,16 @@ namespace Lorrelix
         }
 
         /// <summary>
+        /// 学習達成・Wプリントの観点のヘッダー情報を取得する（GetViewPointHeaderInfoForSolranex と同じ内容）
+        /// </summary>
+        public static List<ViewPointHeaderInfoForSingakusya> GetViewPointHeaderInfoForSingakusya(
+            int headerKind, BasicMaterial materialNo, int subjectNo, int semesterKind, int grade, int year)
+        {
+            return GetViewPointHeaderInfoForSolranex(headerKind, materialNo, subjectNo, semesterKind, grade, year)
+                .Cast<ViewPointHeaderInfoForSingakusya>().ToList();
+        }
+
+        /// <summary>
         /// オリジナル観点のヘッダー情報を取得する
         /// </summary>
         /// <param name="headerKind">出力順（０：単元順、１：表示順）</param>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Diagnostics;
 
-using Lorrelix.SQliteDatabase;
+using SQliteDatabase;
 
 namespace Lorrelix  //  2020.02.03 MOD 2.1.0bからを踏襲
 {

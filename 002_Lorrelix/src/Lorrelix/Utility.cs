@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell;
 using Lorrelix.Dialog;
 using Lorrelix.DBIO;
 using SQliteDatabase;

@@ -5,7 +5,6 @@ using System.Text;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Lorrelix.Common;
-using Lorrelix.Common.Const;
 
 
 namespace Lorrelix.Model
