@@ -1,4 +1,3 @@
-using LiveCharts.Defaults;
 
 namespace Lorrelix.View.SubT2.MaterialList
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using ClosedXML.Excel;
 
-using Lorrelix.Controller;
 using FenteRix;
 
 
