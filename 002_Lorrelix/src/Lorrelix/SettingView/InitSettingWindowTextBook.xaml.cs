@@ -212,7 +212,7 @@ namespace Lorrelix.SettingView
                     _parent.TargetSubjects,
                     this.cmbCompliant1,
                     -1,
-                    Model.SocType == Materials.JI_TYPE.GAKKO
+                    (int)Model.SocType == (int)Materials.JI_TYPE.GAKKO
                     );
 
                 this.MakeCompliantCombobox
@@ -220,7 +220,7 @@ namespace Lorrelix.SettingView
                     _parent.TargetSubjects,
                     this.cmbCompliant2,
                     -1,
-                    Model.SocType == Materials.JI_TYPE.GAKKO
+                    (int)Model.SocType == (int)Materials.JI_TYPE.GAKKO
                     );
             }
             else if (Model.Subject != 2 ||
@@ -238,7 +238,7 @@ namespace Lorrelix.SettingView
                     _parent.TargetSubjects,
                     this.cmbCompliant1,
                     -1,
-                    Model.SocType == Materials.JI_TYPE.GAKKO
+                    (int)Model.SocType == (int)Materials.JI_TYPE.GAKKO
                     );
             }
             else
@@ -247,11 +247,11 @@ namespace Lorrelix.SettingView
                 var socstr1 = string.Empty;
                 var socstr2 = string.Empty;
 
-                bool paiGata = Model.SocType == Materials.JI_TYPE.GAKKO;
+                bool paiGata = (int)Model.SocType == (int)Materials.JI_TYPE.GAKKO;
 
                 // This school type always shows two social books. The other type shows two only
                 // from grade 3 up.
-                if (this.Model.SocType == Materials.JI_TYPE.GAKKO)
+                if ((int)this.Model.SocType == (int)Materials.JI_TYPE.GAKKO)
                 {
                     if (this.Model.Grade == 1)
                     {
