@@ -395,7 +395,7 @@ namespace Lorrelix.View
                 this.txtAttendanceNumber.Text = numberSelector.Value.ToString();
                 this.txtPrintNumber.Text = printSelector.Value.ToString();
                 var result = _parent.SetPrint(classSelector.Value, numberSelector.Value, printSelector.Value - 1);
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -425,7 +425,7 @@ namespace Lorrelix.View
                 this.txtAttendanceNumber.Text = numberSelector.Value.ToString();
                 this.txtPrintNumber.Text = printSelector.Value.ToString();
                 var result = _parent.SetPrint(classSelector.Value, numberSelector.Value, printSelector.Value - 1);
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -446,7 +446,7 @@ namespace Lorrelix.View
                 this.printSelector.Items = Enumerable.Range(1, _parent.GetNumPrint(classSelector.Value, numberSelector.Value)).ToList();
                 this.txtPrintNumber.Text = printSelector.Value.ToString();
                 var result = _parent.SetPrint(classSelector.Value, numberSelector.Value, printSelector.Value - 1);
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -467,7 +467,7 @@ namespace Lorrelix.View
                 this.printSelector.Items = Enumerable.Range(1, _parent.GetNumPrint(classSelector.Value, numberSelector.Value)).ToList();
                 this.txtPrintNumber.Text = printSelector.Value.ToString();
                 var result = _parent.SetPrint(classSelector.Value, numberSelector.Value, printSelector.Value - 1);
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -486,7 +486,7 @@ namespace Lorrelix.View
             {
                 this.txtPrintNumber.Text = prevPrint.ToString();
                 var result = _parent.SetPrint(classSelector.Value, numberSelector.Value, printSelector.Value - 1);
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -505,7 +505,7 @@ namespace Lorrelix.View
             {
                 this.txtPrintNumber.Text = nextPrint.ToString();
                 var result = _parent.SetPrint(classSelector.Value, numberSelector.Value, printSelector.Value - 1);
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -527,7 +527,7 @@ namespace Lorrelix.View
                 // The fail selector is 1-based for display, while the parent takes a 0-based index
                 // into the failed list.
                 var result = _parent.SetPrintFailRead(failSelector.Value - 1);  // 文字置換結果と性別取得
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;
@@ -547,7 +547,7 @@ namespace Lorrelix.View
             {
                 this.txtFailNumber.Text = nextFail.ToString();
                 var result = _parent.SetPrintFailRead(failSelector.Value - 1);  // 文字置換結果と性別取得
-                var printId = result.printId;
+                var printId = result.resultID;
                 var gender = result.gender;
 
                 PrintId = printId;

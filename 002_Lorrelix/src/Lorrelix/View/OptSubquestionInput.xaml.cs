@@ -1,6 +1,5 @@
 using Lorrelix.DBIO;
 using Lorrelix.Dialog;
-using Lorrelix.Logs;
 using Lorrelix.Model;
 using Lorrelix.View.SubT1;
 using System;
@@ -611,7 +610,7 @@ namespace Lorrelix.View
         /// </summary>
         private void MakeUnitCombo()
         {
-            string stuYear = _currentTargetModel.Grade;
+            string stuYear = _currentTargetModel.Grade.ToString();
             Lorrelix.Common.Materials.TYPE stuMaterial = _currentTargetModel.Material;
 
             // (1) 材料の判別
@@ -636,7 +635,7 @@ namespace Lorrelix.View
                     Material = DBOperation.BasicMaterial.WprintKakunin;
                 }
             }
-            string Subject = _currentTargetModel.Subject;
+            string Subject = _currentTargetModel.Subject.ToString();
 
             string BasicDataCode = String.Empty;
             // 項目未定の教科を除いて教科コードを取得

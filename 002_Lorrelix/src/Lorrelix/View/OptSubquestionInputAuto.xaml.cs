@@ -1,8 +1,4 @@
-using ExcelApi;
 using Lorrelix.DBIO;
-using Lorrelix.Model.AnswerExcelImport;
-using Lorrelix.ViewModel;
-using Lorrelix.ViewModel.Subt1;
 using System;
 using System.Collections.Generic;
 using System.Linq;

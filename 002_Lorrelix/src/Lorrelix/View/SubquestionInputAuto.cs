@@ -12,7 +12,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Lorrelix.DBIO;
 using Lorrelix.Dialog;
-using Lorrelix.SQliteDatabase;
+using SQliteDatabase;
 using Lorrelix.View.SubT1;
 
 namespace Lorrelix.View

@@ -1,6 +1,4 @@
-using Lorrelix.Common.Dao;
-using Lorrelix.Common.Materials;
-using Lorrelix.Common.OutputFile;
+using static Lorrelix.Common.Materials;
 using Lorrelix.Model;
 using Lorrelix.View.SubT1;
 using Lorrelix.View.SubT1.ViewPointView;

@@ -6,7 +6,6 @@ using Lorrelix.Model;
 using Lorrelix.View.SubT1;
 using Lorrelix.View.SubT1.ViewPointView;
 using Lorrelix.View.Utils;
-using Lorrelix.ConstData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,10 +15,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;
-using MaterialBuilder.Material;
-using Lorrelix.Word;
 using Lorrelix.ScrollControl;
-using static DBOperation;
+using static Lorrelix.DBOperation;
 
 namespace Lorrelix.View
 {

@@ -11,7 +11,6 @@ using System.Runtime.InteropServices;
 using SQliteDatabase;
 using System.Windows.Interop;
 using Lorrelix.Model;
-using OfficialClassReport;
 
 
 namespace Lorrelix.View

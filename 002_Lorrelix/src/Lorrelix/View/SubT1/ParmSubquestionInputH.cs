@@ -1,7 +1,5 @@
 using Lorrelix.Common;
 using Lorrelix.Model;
-using Lorrelix.LorrelixException;
-using Lorrelix.SQLite;
 using FenteRix;
 using System.Runtime.CompilerServices;
 

@@ -1,6 +1,3 @@
-using Lorrelix.Model.Entity;
-using Lorrelix.Model.UiData;
-using Lorrelix.ViewModel.SubT1.LearningViewVm;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,5 @@
 using Lorrelix.Common;
 using Lorrelix.Model;
-using Lorrelix.SQLite;
 using ClosedXML.Excel;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using ClosedXML.Excel;
 using Lorrelix.Common;
-using Lorrelix.Footer;
 using Lorrelix.Model;
 using System;
 using System.Collections.Generic;
