@@ -3,7 +3,6 @@ using Lorrelix.Model;
 using ClosedXML.Excel;
 using System;
 using System.Linq;
-using NetOffice.ExcelApi.Tools;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
