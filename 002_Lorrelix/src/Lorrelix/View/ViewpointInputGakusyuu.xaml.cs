@@ -496,7 +496,7 @@ namespace Lorrelix.View
                 Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
                 // このユーザコントロール配下の処理では種別と科目のみ対象とする
-                if (CurrentTargetModel.Instance.Material != MaterialType.Grade)
+                if (CurrentTargetModel.Instance.Material != Lorrelix.Common.Materials.TYPE.G)
                 {
                     return;
                 }

@@ -160,7 +160,7 @@ namespace Lorrelix.View.SubT1.LearningView
             Classes = classes;
             this.IsBatch = false;
 
-            if (Model.CurrentTargetModel.Instance.Material == Model.CurrentTargetModel.MaterialType.TeachersManual) this.txtMaterial.Text = "学習の達成\n(ポートフォリオ)";
+            if (Model.CurrentTargetModel.Instance.Material == Lorrelix.Common.Materials.TYPE.TASSEI) this.txtMaterial.Text = "学習の達成\n(ポートフォリオ)";
             else this.txtMaterial.Text = "Wプリント\n(ポートフォリオ)";
 
             int startcol = CST_DATA_START_COLUMN_NO;
@@ -189,7 +189,7 @@ namespace Lorrelix.View.SubT1.LearningView
                 if (units.Count() >= 1)
                 {
                     var stkPanel = new StackPanel();
-                    if (Model.CurrentTargetModel.Instance.Material == Model.CurrentTargetModel.MaterialType.TeachersManual)
+                    if (Model.CurrentTargetModel.Instance.Material == Lorrelix.Common.Materials.TYPE.TASSEI)
                     {
                         //教師用
                         if (units.First().HasPortfolio == 1) { }
@@ -250,7 +250,7 @@ namespace Lorrelix.View.SubT1.LearningView
                 if (units.Count() >= 1)
                 {
                     bool isTeachersManual = false;
-                    if (Model.CurrentTargetModel.Instance.Material == Model.CurrentTargetModel.MaterialType.TeachersManual)
+                    if (Model.CurrentTargetModel.Instance.Material == Lorrelix.Common.Materials.TYPE.TASSEI)
                     {
                         //教師用
                         if (units.First().HasPortfolio == 1) { }
@@ -466,7 +466,7 @@ namespace Lorrelix.View.SubT1.LearningView
         {
             this.IsBatch = true;
 
-            if (Model.CurrentTargetModel.Instance.Material == Model.CurrentTargetModel.MaterialType.TeachersManual) this.txtMaterial.Text = "学習の達成\n(ポートフォリオ)";
+            if (Model.CurrentTargetModel.Instance.Material == Lorrelix.Common.Materials.TYPE.TASSEI) this.txtMaterial.Text = "学習の達成\n(ポートフォリオ)";
             else this.txtMaterial.Text = "Wプリント\n(ポートフォリオ)";
 
             AppMainManeger appMain = AppMainManeger.GetInstance();
@@ -749,7 +749,7 @@ namespace Lorrelix.View.SubT1.LearningView
                             {
                                 if (info.isEdit == true)
                                 {
-                                    if (Model.CurrentTargetModel.Instance.Material == Model.CurrentTargetModel.MaterialType.TeachersManual)
+                                    if (Model.CurrentTargetModel.Instance.Material == Lorrelix.Common.Materials.TYPE.TASSEI)
                                     {
                                         //教師用
                                         if (ss1.Where(s => s.UnitOrder == unit.UnitOrderDefault).First().HasPortfolio != 1) continue;
