@@ -9,18 +9,22 @@ namespace Lorrelix.View {
     /// </summary>
     public partial class ViewpointSpreadsheetWprint : UserControl {
         #region 定数
+#if false // ViewpointSpreadsheetWprint.xaml.cs に同じ宣言がある
         private const double CST_CHK_WIDTH2 = 18;
         private const string CST_FONT_MS = "ＭＳ ゴシック";
         private const double CST_FONT_SIZE1 = 12;
         private const double CST_GRD_WIDTH1 = 35;
         private const string CST_HEADER_HYOUKAP = "評価P";
         private const string CST_HEADER_KAKUNINP = "確認P";
+#endif
         #endregion
 
     #region メンバ変数
+#if false // ViewpointSpreadsheetWprint.xaml.cs に同じ宣言がある
         private List<ColumnOnOffInfo> _lstColumnOnOffInfo;                              // 列の表示非表示情報格納用
         private int chWidth;                                                            // スプレッドウィンドウのサイズ
         private ExcelData ed;
+#endif
         #endregion
 
         #region SpreadSheet列出力部
