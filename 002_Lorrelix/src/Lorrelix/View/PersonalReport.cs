@@ -13,7 +13,6 @@ using Lorrelix.View.MainT.PersonalReport;
 using Lorrelix.Dialog;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Lorrelix.Constant;
 
 namespace Lorrelix.View
 {

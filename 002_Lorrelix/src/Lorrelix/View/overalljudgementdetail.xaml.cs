@@ -17,7 +17,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using Lorrelix.Common;
-using Lorrelix.Components;
+using Lorrelix.DBIO.OverallEval;
 using Lorrelix.Dialog;
 using Lorrelix.Model;
 using Lorrelix.View.MainT.Evaluation;
@@ -1098,7 +1098,7 @@ namespace Lorrelix.View
                         column = 2;
                         // The grade is stored as a string with the "@" text number format, so
                         // Excel keeps it as text and does not convert it.
-                        ws.Cell(row, column++).SetValue<string>(r.Grade + "年").Style.DateFormat.SetFormat("@");
+                        ws.Cell(row, column++).SetValue(r.Grade + "年").Style.DateFormat.SetFormat("@");
                         ws.Cell(row, column++).Value = r.Class + "組";
                         ws.Cell(row, column++).Value = r.No;
                         ws.Cell(row, column++).Value = r.Name;
