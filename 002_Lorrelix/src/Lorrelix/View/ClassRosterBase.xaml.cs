@@ -48,7 +48,7 @@ namespace Lorrelix.View
         public static readonly string MSG_INPUT_INIT_NAME = "(未定)";
 
         private MainWindow _mw;
-        private const int MAX_NUM_CLASS = 12;
+        internal const int MAX_NUM_CLASS = 12;
         private ClassSettingInfo ClassSettingInfo = null;
         private UserControl[] _uc;
         private UserControl[] _ucOption;

@@ -6,14 +6,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using Lorrelix.Dialog;
-using static Lorrelix.View.MainWindow;
+using static Lorrelix.MainWindow;
 using Lorrelix.DBIO.OverallEval;
 using System.Windows;
-using Lorrelix.Excel.Common;
-using Lorrelix.Excel.Sheet;
-using Lorrelix.Excel.Helper;
-using Lorrelix.Dialog.ViewModel;
-using Lorrelix.Excel.Item;
 using Lorrelix.DBIO;
 using System.Data;
 

@@ -34,7 +34,7 @@ namespace Lorrelix.View
             _parent = parent;
 
             // Only the headings change for Social. The cells and their data layout stay the same.
-            if(CurrentTargetModel.Instance.Material == Material.Social)
+            if(CurrentTargetModel.Instance.Subject == SQliteDatabase.ConstSubject.Social.Id)
             {
                 this.UpperTitleA.Text = "学習の計画と記録の結果A";
                 this.UpperTitleB.Text = "学習の計画と記録の結果B";

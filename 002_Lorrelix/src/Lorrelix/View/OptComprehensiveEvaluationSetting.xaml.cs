@@ -1,6 +1,4 @@
 using Lorrelix.Model;
-using Lorrelix.SelectPDFFile;
-using Lorrelix.Sync;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Lorrelix.View.Subt3;
 using System;
 using System.Windows;
 using System.Windows.Controls;

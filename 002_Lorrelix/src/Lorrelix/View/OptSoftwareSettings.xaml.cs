@@ -1,8 +1,5 @@
 using Lorrelix.Dialog;
-using Lorrelix.Lib;
 using Lorrelix.Model;
-using Lorrelix.Model.Entity;
-using Lorrelix.Model.ResultType;
 using System;
 using System.Collections.Concurrent;
 using System.Windows;

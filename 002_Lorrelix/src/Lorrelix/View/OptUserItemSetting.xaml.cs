@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Lorrelix.Dialog;
-using Lorrelix.View.Subt3;
 using SQliteDatabase;
-using static SQL.SQLite.SQLiteUtil;
 
 namespace Lorrelix.View
 {

@@ -1,5 +1,5 @@
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Lorrelix.Common.Materials;
+using static Lorrelix.Common.Materials;
 using Lorrelix.DBIO.BPrint;
 using System.Windows;
 using System.Windows.Controls;

@@ -1015,7 +1015,7 @@ namespace Lorrelix.View
 				catch
 				{
 				}
-				var view = new View.StartUpScreenInformation();
+				var view = new StartUpScreenInformation();
 				try
 				{
 					System.IO.File.Delete(view.GetFileName());
@@ -1023,7 +1023,7 @@ namespace Lorrelix.View
 				catch
 				{
 				}
-				var sub = new View.SelectedSubjectInformation();
+				var sub = new SelectedSubjectInformation();
 				try
 				{
 					System.IO.File.Delete(sub.GetFileName());
@@ -1322,7 +1322,7 @@ namespace Lorrelix.View
 			// Throws if the folder does not exist or its ACL cannot be read; callers in the click
 			// handlers do not catch this.
 			System.Security.AccessControl.DirectorySecurity ds =
-				Directory.GetAccessControl(Utility.AddDirectorySeparatorChar(dirPath));
+				System.IO.FileSystemAclExtensions.GetAccessControl(new System.IO.DirectoryInfo(Utility.AddDirectorySeparatorChar(dirPath)));
 			if (ds == null)
 			{
 				throw new Exception();
