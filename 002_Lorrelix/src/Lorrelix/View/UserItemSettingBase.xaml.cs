@@ -2,7 +2,6 @@ using Lorrelix.Common;
 using Lorrelix.DBIO.UserDefine;
 using Lorrelix.Dialog;
 using Lorrelix.Model;
-using Lorrelix.Service;
 using SQliteDatabase;
 using System;
 using System.Collections.Generic;

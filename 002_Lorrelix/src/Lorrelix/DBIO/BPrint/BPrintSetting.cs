@@ -1,3 +1,6 @@
+using System.Collections.ObjectModel;
+using Lorrelix.DBIO.UserDefine;
+
 namespace Lorrelix.DBIO.BPrint {
     //*********************
     //
@@ -5,5 +8,12 @@ namespace Lorrelix.DBIO.BPrint {
     //
     //*********************
     public class BPrintSetting {
+        public int Id { get; set; }
+        public string BasicDataCode { get; set; }
+        public int UnitOrderDefault { get; set; }
+        public int Semester { get; set; }
+        public string UnitNumber { get; set; }
+        public string Title { get; set; }
+        public ObservableCollection<ScoreParams> Params { get; set; }
     }
 }

@@ -1,0 +1,70 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using Lorrelix.DBIO.BPrint;
+using Lorrelix.View;
+using SQliteDatabase;
+using Xunit;
+
+namespace Lorrelix.Tests
+{
+    public class SettingsTests
+    {
+        private static AppMainManeger NewMain(TestDirectory dir)
+        {
+            return AppMainManeger.CreateInstance(dir.Path + "/");
+        }
+
+        private static void InsertParaprintRows(AppMainManeger db)
+        {
+            db.Insert(new PrintSetting { BasicDataCode = "1A", PrintCodeFront = "P1", PrintCodeBack = "", Grade = 3, Subject = 2, UnitNumber = "1", UnitOrder = 1, UnitOrderDefault = 1, UnitName = "u1", Semester = 1, ScoreOfKnowledge = 50, ScoreOfThinking = 0, AbBoundaryOfKnowledge = 37, BcBoundaryOfKnowledge = 25, AbBoundaryOfThinking = 0, BcBoundaryOfThinking = 0 });
+            foreach (int semester in new[] { 0, 1 })
+            {
+                db.Insert(new PrintSemesterSetting { Grade = 3, Subject = 2, Semester = semester, View = ConstView.Knowlage.Id, Score = 100, AbBoundary = 80, BcBoundary = 50 });
+                db.Insert(new PrintSemesterSetting { Grade = 3, Subject = 2, Semester = semester, View = ConstView.Thinking.Id, Score = 100, AbBoundary = 80, BcBoundary = 50 });
+            }
+            db.Insert(new PrintSemesterSetting { Grade = 3, Subject = 2, Semester = 1, View = ConstView.Subjective.Id, Subjective = "s" });
+        }
+
+        [Fact]
+        public void ParaprintBoundariesSaveToPrintSettingAndPrintSemesterSetting()
+        {
+            using var dir = new TestDirectory();
+            var db = NewMain(dir);
+            InsertParaprintRows(db);
+            var units = new ObservableCollection<BPrintSetting>();
+            var semesters = new ObservableCollection<BPrintSetting>();
+
+            ParaprintSettingStore.Load(3, 2, units, semesters);
+            // Terms come first and the year (0) last.
+            Assert.Equal(new[] { 1, 0 }, semesters.Select(s => s.Semester));
+            // 60% of 50 is 30; the thinking viewpoint with no points keeps its boundaries.
+            ParaprintSettingStore.SetCuttingPoint(units, true, 60);
+            units[0].Semester = 2;
+            ParaprintSettingStore.SetCuttingPoint(semesters, false, 45);
+            Assert.True(ParaprintSettingStore.Save(3, 2, units, semesters));
+
+            var ps = db.GetList(new PrintSetting()).Single();
+            Assert.Equal((2, 30, 25, 0), (ps.Semester.Value, ps.AbBoundaryOfKnowledge.Value, ps.BcBoundaryOfKnowledge.Value, ps.AbBoundaryOfThinking.Value));
+            var rows = db.GetList(new PrintSemesterSetting { Grade = 3, Subject = 2 });
+            Assert.Equal(5, rows.Count);
+            Assert.All(rows.Where(r => r.View != ConstView.Subjective.Id), r => Assert.Equal((80, 45), (r.AbBoundary.Value, r.BcBoundary.Value)));
+            Assert.Equal("s", rows.Single(r => r.View == ConstView.Subjective.Id).Subjective);
+        }
+
+        [Fact]
+        public void ParaprintSaveRollsBackWhenAUnitRowIsGone()
+        {
+            using var dir = new TestDirectory();
+            var db = NewMain(dir);
+            InsertParaprintRows(db);
+            var units = new ObservableCollection<BPrintSetting>();
+            var semesters = new ObservableCollection<BPrintSetting>();
+            ParaprintSettingStore.Load(3, 2, units, semesters);
+            db.ExecuteQuery("delete from PrintSetting");
+            ParaprintSettingStore.SetCuttingPoint(semesters, true, 90);
+
+            Assert.False(ParaprintSettingStore.Save(3, 2, units, semesters));
+            Assert.All(db.GetList(new PrintSemesterSetting { Grade = 3, Subject = 2, View = ConstView.Knowlage.Id }), r => Assert.Equal(80, r.AbBoundary));
+        }
+    }
+}
