@@ -66,5 +66,22 @@ namespace Lorrelix.Tests
             Assert.False(ParaprintSettingStore.Save(3, 2, units, semesters));
             Assert.All(db.GetList(new PrintSemesterSetting { Grade = 3, Subject = 2, View = ConstView.Knowlage.Id }), r => Assert.Equal(80, r.AbBoundary));
         }
+
+        [Fact]
+        public void MaterialWeightSplitsEachTermBetweenTheTestAndTheUserItems()
+        {
+            using var dir = new TestDirectory();
+            var db = NewMain(dir);
+            db.Insert(new MaterialWeightSetting { Grade = 3, Subject = 2, Semester = 1, Unit = 0, Weight = 100 });
+            db.Insert(new UserItemSetting { Grade = 3, Subject = 2, Semester = 1, Unit = 1, Name = "a" });
+            db.Insert(new UserItemSetting { Grade = 3, Subject = 2, Semester = 1, Unit = 2, Name = "b" });
+
+            Assert.True(DBInitalize.InitMaterialWeightSetting(3, 2));
+
+            var rows = db.GetList(new MaterialWeightSetting { Grade = 3, Subject = 2 }, "Semester, Unit");
+            // Term 1: 100 / 3 = 33 each, the rest (1) goes to the test row (unit 0); terms 2 and 3 give all to the test.
+            Assert.Equal(new[] { (1, 0, 34), (1, 1, 33), (1, 2, 33), (2, 0, 100), (3, 0, 100) },
+                rows.Select(r => (r.Semester.Value, r.Unit.Value, r.Weight.Value)));
+        }
     }
 }
