@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Reactive.Bindings;
 using Lorrelix.Common;
-using Lorrelix.Common.Const;
+using static Lorrelix.Common.Const;
 using Lorrelix.Dialog;
 using Lorrelix.Model;
 using Lorrelix.View;
@@ -115,7 +115,7 @@ namespace Lorrelix
     {
       InitializeComponent();
       this.DataContext = this;
-      Version ver = Assembly.GetExecutingAssembly().GetName().Version;
+      System.Version ver = Assembly.GetExecutingAssembly().GetName().Version;
       string strVer = ver.Major + "." + ver.Minor + "." + ver.Build;
       TitleString.Value = "Lorrelix (Ver. " + strVer + ")";
       SQliteDatabase.Log.Info(TAG, "version {0}", strVer);
@@ -353,7 +353,7 @@ namespace Lorrelix
 
       // The personal report button is available only once a material is defined;
       // CurrentTarget_PropertyChanged keeps this in step later.
-      if(CurrentTargetModel.Instance.Material == Material.Undefined)
+      if(CurrentTargetModel.Instance.Material == Materials.TYPE.NONE)
       {
         btnPersonalReport.IsEnabled = false;
       }
@@ -438,7 +438,7 @@ namespace Lorrelix
     private void CurrentTarget_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
       SetTopButtonContent();
-      if(CurrentTargetModel.Instance.Material == Material.Undefined)
+      if(CurrentTargetModel.Instance.Material == Materials.TYPE.NONE)
       {
         btnPersonalReport.IsEnabled = false;
       }
