@@ -301,7 +301,7 @@ namespace Lorrelix
             {
                 // Process.Start with a URL opens it in the default browser. Any failure is logged
                 // and shown instead of thrown.
-                System.Diagnostics.Process.Start(DisplayControlInfo.GetInstance().SupportURL);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(DisplayControlInfo.GetInstance().SupportURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

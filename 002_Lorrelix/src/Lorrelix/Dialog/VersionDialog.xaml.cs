@@ -87,7 +87,7 @@ namespace Lorrelix.Dialog {
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e) {
             // The URI comes from txtSupportUrl through binding. Handled stops the Hyperlink from
             // navigating as well.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
     }

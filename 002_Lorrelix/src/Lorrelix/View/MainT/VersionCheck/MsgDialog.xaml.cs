@@ -39,7 +39,7 @@ namespace Lorrelix.View.MainT.VersionCheck {
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e) {
             // Opens the link in the default browser; marking the event handled stops WPF
             // navigating itself.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
     }
