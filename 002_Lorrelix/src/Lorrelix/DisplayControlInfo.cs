@@ -328,6 +328,12 @@ namespace Lorrelix  //  2020.02.03 MOD 2.1.0bからを踏襲
             }
             if (checkDir)
             {
+                CheckDir();
+            }
+            // The checks call the settings screen (a WPF control), so they sit in a local function of
+            // their own and GetInfo(false) runs without WPF.
+            void CheckDir()
+            {
                 // The path is trimmed before the check. A failed check only shows a message, and
                 // execution continues.
                 if ((!Lorrelix.View.SoftwareSettings1.CheckWritePermit(_instance.SaveDestinationFolder.Trim())))
