@@ -548,7 +548,7 @@ namespace Lorrelix
             // 問題データの削除
             if ((oldBasicDataCode != null) && (oldBasicDataCode.Length > 0))
             {
-                foreach (var printCode in AppDataManeger.GetInstance().GetList<BasicDataUnitInfo>(new BasicDataUnitInfo { BackPrintCode = oldBasicDataCode }))
+                foreach (var printCode in AppDataManeger.GetInstance().GetList<BasicDataUnitInfo>(new BasicDataUnitInfo { BasicDataCode = oldBasicDataCode }))
                 {
                     if ((printCode.FrontPrintCode != null) && (printCode.FrontPrintCode.Length > 0))
                     {
@@ -562,7 +562,7 @@ namespace Lorrelix
             }
             if ((oldBasicDataCode2 != null) && (oldBasicDataCode2.Length > 0))
             {
-                foreach (var printCode in AppDataManeger.GetInstance().GetList<BasicDataUnitInfo>(new BasicDataUnitInfo { BackPrintCode = oldBasicDataCode2 }))
+                foreach (var printCode in AppDataManeger.GetInstance().GetList<BasicDataUnitInfo>(new BasicDataUnitInfo { BasicDataCode = oldBasicDataCode2 }))
                 {
                     if ((printCode.FrontPrintCode != null) && (printCode.FrontPrintCode.Length > 0))
                     {

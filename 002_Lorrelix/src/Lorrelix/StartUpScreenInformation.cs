@@ -79,7 +79,7 @@ namespace Lorrelix
         public string GetFileName()
         {
             string filePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            if(!filePath.EndsWith("\\") || !filePath.EndsWith("/"))
+            if(!filePath.EndsWith("\\") && !filePath.EndsWith("/"))
             {
                 filePath += "\\";
             }
