@@ -38,7 +38,7 @@ namespace Lorrelix.Dialog
         {
             // Close is queued on the application dispatcher, so Stop may be called from a worker
             // thread; the window closes later, not on return.
-            App.Current.Dispatcher.BeginInvoke(new Action(() => { this.Close(); }));
+            Application.Current.Dispatcher.BeginInvoke(new Action(() => { this.Close(); }));
         }
     }
 }
