@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using ClosedXML.Excel;
+using Lorrelix.Common;
+using Lorrelix.View;
+using Lorrelix.View.AutoRead;
+using Lorrelix.View.SubT1;
+using Lorrelix.View.SubT1.ViewPointView;
+using SQliteDatabase;
+using Xunit;
+
+namespace Lorrelix.Tests
+{
+    public class InputTests
+    {
+        private static ReadingRectangleInfo Rect(string type, string result, int attr = 0) =>
+            new ReadingRectangleInfo { ReadingType = type, Result = result, AttributeNumber = attr };
+
+        [Fact]
+        public void ReadSheetTakesClassAndNumberFromTheirFrames()
+        {
+            var data = new ResultReadingData { ListRect = new List<ReadingRectangleInfo> { Rect("c", "2", 1), Rect("n", "1", 2), Rect("n2", "7", 3), Rect("x", "〇", 4) } };
+
+            AutomaticReading.Judge(data);
+
+            Assert.Equal("2", data.ClassName);
+            Assert.Equal(17, data.AttendanceNumber);
+            Assert.Equal(0, data.Result);
+            Assert.Equal(new[] { "2", "1", "7", "〇" }, data.ListJudge.Select(s => s.Result));
+        }
+
+        [Fact]
+        public void ReadSheetWithoutClassIsUnreadableAndAOnesDigitAloneIsTheNumber()
+        {
+            var data = new ResultReadingData { ListRect = new List<ReadingRectangleInfo> { Rect("c", ""), Rect("n", ""), Rect("n2", "7") } };
+
+            AutomaticReading.Judge(data);
+
+            Assert.Equal(-11, data.Result);
+            Assert.Equal(7, data.AttendanceNumber);
+        }
+
+        [Fact]
+        public void ListSelectorSortsAndStopsAtBothEnds()
+        {
+            var selector = new ListSelector<int> { Items = new List<int> { 3, 1, 2 } };
+
+            Assert.Equal(1, selector.Value);
+            Assert.Equal(new[] { 2, 3, 3 }, new[] { selector.Next, selector.Next, selector.Next });
+            Assert.Equal(new[] { 2, 1, 1 }, new[] { selector.Prev, selector.Prev, selector.Prev });
+        }
+
+        [Fact]
+        public void SavingResultsAgainUpdatesTheRowsInPlace()
+        {
+            using var dir = new TestDirectory();
+            var db = AppMainManeger.CreateInstance(dir.Path + "/");
+            var question = new PrintQuestionData { PrintCode = "P1", StudentId = 5, AttributeNo = 3, LargeQuestion = "1", MiddleQuestion = "(1)", SmallQuestion = "ア", Judgment = "〇", PartScore = 0 };
+            var print = new PrintData { Grade = 1, Subject = 3, Semester = 1, Unit = 2, PrintType = 1, StudentId = 5, ViewType = 1, Surface = 1, Score = 8, ScoreABC = "B", Subjective = "" };
+
+            Assert.True(DBOperation.UpdateOrInsertQuestionData(question) > 0);
+            Assert.True(DBOperation.UpdateOrInsertPrintData(print) > 0);
+            question.Judgment = "×";
+            print.Score = 10;
+            print.ScoreABC = "A";
+            DBOperation.UpdateOrInsertQuestionData(question);
+            DBOperation.UpdateOrInsertPrintData(print);
+
+            Assert.Equal("×", db.GetList<PrintQuestionData>().Single().Judgment);
+            var saved = db.GetList<PrintData>().Single();
+            Assert.Equal((10, "A"), (saved.Score, saved.ScoreABC));
+        }
+
+        [Fact]
+        public void ViewpointScoreAboveTheMaximumIsRefused()
+        {
+            var score = new ItemScoreSB { KnowledgeMaxScoreS = 10 };
+
+            score.KnowledgeScoreS = "10";
+            Assert.Throws<FormatException>(() => score.KnowledgeScoreS = "11");
+            Assert.Equal("10", score.KnowledgeScoreS);
+            score.KnowledgeScoreS = " ";
+            Assert.Equal("", score.KnowledgeScoreS);
+        }
+
+        [Fact]
+        public void ViewpointInputExcelCopyFillsTheShippedTemplate()
+        {
+            string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");
+            using var input = new XLWorkbook(Path.Combine(templates, "Excel入力(観点別入力表-学習の達成).xlsx"));
+            using var output = new XLWorkbook(Path.Combine(templates, "Excel出力.xlsx"));
+            var header = new ViewPointInputHeaderG { Semester = 1, UnitNumber = "3", UnitName = "式の計算", FullScoreSurfaceKnowledge = 20, FullScoreSurfaceThinking = 10, FullScoreBacksideKnowledge = 15, FullScoreBacksideThinking = 5 };
+            var student = new ViewPointItemGakusyuuModel { Class = "1", Gender = "男", No = 4, Name = "山田", Scores = new List<ItemScoreSB> { new ItemScoreSB { KnowledgeMaxScoreS = 20 } } };
+            student.Scores[0].KnowledgeScoreS = "18";
+            var writer = new ViewPointViewExcelGakusyuu();
+            Set(writer, "Headers", new List<ViewPointInputHeaderG> { header });
+            Set(writer, "ItemList", new ObservableCollection<ViewPointItemGakusyuuModel> { student });
+            Set(writer, "Config", new ParmViewpointInput { SelectedSemester = SemesterPeriod.SemesterType.All });
+            var args = new object[] { input.Worksheets.First(), output.Worksheets.First() };
+
+            Call(writer, "MakeHeader", args);
+            Call(writer, "MakeData", args);
+
+            var sheet = output.Worksheets.First();
+            Assert.Equal("3回", sheet.Cell(4, 6).GetString());
+            Assert.Equal("式の計算", sheet.Cell(5, 6).GetString());
+            Assert.Equal(15, sheet.Cell(8, 8).GetValue<int>());
+            Assert.Equal("山田", sheet.Cell(9, 4).GetString());
+            Assert.Equal("18", sheet.Cell(9, 6).GetString());
+            Assert.Equal(XLBorderStyleValues.Medium, sheet.Cell(9, 9).Style.Border.RightBorder);
+        }
+
+        private static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+
+        private static void Call(object target, string method, object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+    }
+}
