@@ -221,6 +221,15 @@ namespace Lorrelix.View
             return csvClassName.Split(',').Select(s => s.Trim()).Where(s => s != string.Empty);
         }
 
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // 初回表示（オプションの初期化で選択された単元の全組）
+            if (_table == null)
+            {
+                ReDisplayQuestionData(_parent.ParameterSubquestionInputH.TargetClass);
+            }
+        }
+
         private void dgvQuestion_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
         {
             var column = _table.Columns[e.PropertyName];
