@@ -88,6 +88,19 @@ namespace Lorrelix.Tests
         }
 
         [Fact]
+        public void PortfolioScoreTakesLettersAndDigitsAsAToC()
+        {
+            var score = new Lorrelix.View.SubT1.LearningView.ItemScore();
+
+            score.Score = "b";
+            Assert.Equal("B", score.Score);
+            score.Score = "3";
+            Assert.Equal("A", score.Score);
+            Assert.Throws<FormatException>(() => score.Score = "4");
+            Assert.Equal("A", score.Score);
+        }
+
+        [Fact]
         public void ViewpointInputExcelCopyFillsTheShippedTemplate()
         {
             string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");
