@@ -45,6 +45,20 @@ namespace Lorrelix.Tests
         }
 
         [Fact]
+        public void ReadingFramesOfAShippedPrintFollowItsAttributes()
+        {
+            using var dir = new TestDirectory(withAppData: true);
+            var attributes = DBOperation.GetQuestionAttrInfo("21120232011");
+
+            var frames = AutomaticReading.MakeRectangles("21120232011", 0.5, 0.5);
+
+            Assert.NotEmpty(attributes);
+            Assert.Equal(attributes.Select(s => (s.AttributeNo, s.Type, s.View)), frames.Select(s => (s.AttributeNumber, s.ReadingType, s.Kind)));
+            Assert.Equal(attributes.Select(s => s.X / 2.0), frames.Select(s => s.PosX));
+            Assert.Contains(frames, s => s.ReadingType == "c");
+        }
+
+        [Fact]
         public void ListSelectorSortsAndStopsAtBothEnds()
         {
             var selector = new ListSelector<int> { Items = new List<int> { 3, 1, 2 } };
