@@ -141,6 +141,35 @@ namespace Lorrelix.Tests
             Assert.Equal(XLBorderStyleValues.Medium, sheet.Cell(9, 9).Style.Border.RightBorder);
         }
 
+        [Fact]
+        public void WprintExcelCopyWithTheCheckPrintWritesFiveColumnsPerUnit()
+        {
+            string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");
+            using var input = new XLWorkbook(Path.Combine(templates, "Excel入力(観点別入力表-Wプリント).xlsx"));
+            using var output = new XLWorkbook(Path.Combine(templates, "Excel出力.xlsx"));
+            var headers = new List<ViewPointInputHeaderW>
+            {
+                new ViewPointInputHeaderW { Semester = 1, UnitNumber = "1", UnitName = "a", FullScoreKakuninThinking = 6 },
+                new ViewPointInputHeaderW { Semester = 2, UnitNumber = "2", UnitName = "b" },
+            };
+            var score = new ItemScoreHK { ThinkingMaxScoreK = 6 };
+            score.ThinkingScoreK = "5";
+            var writer = new ViewPointViewExcelWPrintHK();
+            Set(writer, "Headers", headers);
+            Set(writer, "ItemList", new ObservableCollection<ViewPointItemWprintHKModel> { new ViewPointItemWprintHKModel { Name = "x", Scores = new List<ItemScoreHK> { score } } });
+            Set(writer, "Config", new ParmViewpointInput { SelectedSemester = SemesterPeriod.SemesterType.First, DisplayKakuninPrint = true });
+            var args = new object[] { input.Worksheets.First(), output.Worksheets.First() };
+
+            Call(writer, "MakeHeader", args);
+            Call(writer, "MakeData", args);
+
+            var sheet = output.Worksheets.First();
+            Assert.Equal(6, sheet.Cell(8, 10).GetValue<int>());
+            Assert.Equal("確認プリント", sheet.Cell(6, 9).GetString());
+            Assert.Equal("", sheet.Cell(4, 11).GetString());
+            Assert.Equal("5", sheet.Cell(9, 10).GetString());
+        }
+
         private static void Set(object target, string field, object value) =>
             target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 
