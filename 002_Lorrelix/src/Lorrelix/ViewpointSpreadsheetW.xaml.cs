@@ -1,5 +1,4 @@
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using Newtonsoft.Json;
 using Lorrelix.DBIO;
 using Lorrelix.View.SubT2;

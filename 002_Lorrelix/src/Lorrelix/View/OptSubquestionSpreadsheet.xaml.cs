@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using FontAwesome.WPF;
-using Lorrelix.Class;
 using Lorrelix.Common;
 using Lorrelix.DBIO;
 
@@ -450,7 +449,7 @@ namespace Lorrelix.View
 
             // Whenever evaluation is not checked, including when the Gakushuu print-kind group is
             // hidden, Confirmation is sent.
-            _parent.ParameterSubquestionSpreadsheet.WPrint = radEvaluationPrint.IsChecked == true ? View.SubT2.ParmSubquestionSpreadsheet.WprintKind.Evaluation : View.SubT2.ParmSubquestionSpreadsheet.WprintKind.Confirmation;
+            _parent.ParameterSubquestionSpreadsheet.WPrint = radEvaluationPrint.IsChecked == true ? View.SubT2.ParmSubquestionSpreadsheet.WprintKind.Evaluation : View.SubT2.ParmSubquestionSpreadsheet.WprintKind.Kakunin;
             _parent.ParameterSubquestionSpreadsheet.DisplayClass = radClass.IsChecked == true ? true : false;
             _parent.ParameterSubquestionSpreadsheet.DisplayPrefectureAverage = _prefectureAverageOnOff;
             _parent.ParameterSubquestionSpreadsheet.DisplayNationwideAverage = _nationwideAverageOnOff;

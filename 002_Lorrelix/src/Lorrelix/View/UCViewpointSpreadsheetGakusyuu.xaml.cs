@@ -128,7 +128,7 @@ namespace Lorrelix.View
 
                 // Only the GakusyuunoTassei material is built here. The early return still passes
                 // through finally, so the wait cursor is cleared.
-                if (_currentTargetModel.Material != DBOperation.BasicMaterial.GakusyuunoTassei)
+                if ((int)_currentTargetModel.Material != (int)DBOperation.BasicMaterial.GakusyuunoTassei)
                 {
                     return;
                 }

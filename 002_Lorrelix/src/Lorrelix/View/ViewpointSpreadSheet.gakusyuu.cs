@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Threading; //ディスパッチャオブジェクト利用のため
 using System.Data; //データテーブル利用のため
 using Lorrelix.DBIO; //自作DB接続モジュール
-using DBIO.MyLib; //自作サブ関数
 using System.IO; //ファイル取扱のため
 using System.Reflection; //リフレクション利用のため
 using Lorrelix.Define; //自作クラス定義

@@ -1,5 +1,4 @@
-using Lorrelix.Common.Materials;
-using Lorrelix.Common.OutputFile;
+using static Lorrelix.Common.Materials;
 using Lorrelix.Model;
 using Lorrelix.View.SubT2;
 using System.Windows;

@@ -1,8 +1,6 @@
-using ExcelHandle;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using FenteRix;
 using Lorrelix.Model;
-using Lorrelix.Util;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;

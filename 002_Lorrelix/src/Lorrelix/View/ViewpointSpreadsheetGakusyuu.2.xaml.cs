@@ -1,9 +1,6 @@
 using ClosedXML.Excel;
 using Lorrelix.Common;
-using Lorrelix.Container;
 using FenteRix;
-using Lorrelix.Signar;
-using Lorrelix.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +9,6 @@ using System.Windows.Controls;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Data.SQLite;
 using System.IO;
-using Lorrelix.Comment;
 namespace Lorrelix.View
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using HocrProcess;
 using Lorrelix.DBIO;
 using FenteRix;
 using System.Windows;

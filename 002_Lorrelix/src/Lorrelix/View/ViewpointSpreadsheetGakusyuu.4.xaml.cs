@@ -1,8 +1,6 @@
 using ClosedXML.Excel;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Newtonsoft.Json;
-using Lorrelix.FenteRix;
-using Lorrelix.util;
 using System;
 using System.Windows;
 using System.Windows.Controls;

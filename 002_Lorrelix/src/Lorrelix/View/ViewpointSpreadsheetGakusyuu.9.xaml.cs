@@ -17,7 +17,6 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reflection.Emit;
-using System.Runtime.Remoting.Contexts;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Windows;
@@ -29,7 +28,6 @@ using System.Windows.Media;
 using DataGrid = System.Windows.Controls.DataGrid;
 using MessageBox = System.Windows.MessageBox;
 using static System.Net.Mime.MediaTypeNames;
-using static FenteRix.FenteRix;
 
 namespace Lorrelix.View
 {

@@ -4,15 +4,10 @@ using Microsoft.Win32;
 using Excel = NetOffice.ExcelApi;
 using Lorrelix.Common;
 using Lorrelix.Dialog;
-using Lorrelix.EventArg;
-using Lorrelix.Excel;
 using Lorrelix.Model;
-using Lorrelix.Preference;
-using Lorrelix.Report;
 using Lorrelix.ScrollControl;
 using FenteRix;
-using Lorrelix.LorrelixDB;
-using Lorrelix.SQliteDatabase;
+using SQliteDatabase;
 using Lorrelix.View.SubT2;
 using System;
 using System.Collections.Generic;
@@ -20,11 +15,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Lorrelix.Common.SemesterPeriod;
+using static Lorrelix.Common.SemesterPeriod;
 using System.Data;
-using Lorrelix.UserContorlSaskContentTemplate;
-using Lorrelix.UserContorlSaskContentTemplate.DataGridBehaviors;
-using Lorrelix.WindowsP;
 
 namespace Lorrelix.View
 {

@@ -1,3 +1,4 @@
+using Range = NetOffice.ExcelApi.Range;
 using FontAwesome.WPF;
 
 using LiveCharts;
@@ -8,15 +9,12 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using NetOffice;
 using NetOffice.ExcelApi;
 using NetOffice.ExcelApi.Enums;
-using NetOffice.OfficeApi.Enums;
-using NetOffice.Tools;
 
 using Newtonsoft.Json;
 
 using Lorrelix.Common;
 using Lorrelix.DBIO;
 using Lorrelix.Model;
-using Lorrelix.Printing;
 using Lorrelix.View.SubT2;
 
 using System;

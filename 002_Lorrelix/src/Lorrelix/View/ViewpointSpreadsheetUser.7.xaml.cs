@@ -8,7 +8,6 @@ using ClosedXML.Excel;
 using System.Reactive;
 using Lorrelix.Dialog;
 using System.Windows.Threading;
-using HocrProcess;
 using System.Data;
 
 namespace Lorrelix.View

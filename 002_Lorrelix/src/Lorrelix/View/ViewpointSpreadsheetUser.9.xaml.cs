@@ -6,13 +6,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Lorrelix.SQliteDatabase;
+using SQliteDatabase;
 using Lorrelix.Common;
 using Lorrelix.DBIO;
-using Lorrelix.SH;
 using Lorrelix.View.SubT2;
-using Lorrelix.Tool;
-using Excel = Lorrelix.Tool.Excel;
 
 namespace Lorrelix.View
 {

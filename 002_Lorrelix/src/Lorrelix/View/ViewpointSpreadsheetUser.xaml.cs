@@ -13,7 +13,6 @@ using Lorrelix.Model;
 using Lorrelix.ScrollControl;
 using Lorrelix.View.SubT2;
 using SQliteDatabase;
-using XLSXLibrary;
 
 namespace Lorrelix.View
 {

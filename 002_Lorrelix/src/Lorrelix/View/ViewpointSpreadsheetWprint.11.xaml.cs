@@ -1,5 +1,4 @@
 using ClosedXML.Excel;
-using HocrProcess;
 using Newtonsoft.Json;
 using Lorrelix.Model;
 using FenteRix;

@@ -1,3 +1,4 @@
+using Range = NetOffice.ExcelApi.Range;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,19 +7,15 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Data.SQLite;
 using Lorrelix.Model;
-using Lorrelix.Window;
-using Lorrelix.Utility.Tool;
 using SQliteDatabase;
 using Lorrelix.Common;
 using NetOffice.ExcelApi;
 using NetOffice.ExcelApi.Enums;
-using Constans = Lorrelix.Common.Constans;
 using Lorrelix.ScrollControl;
 using Lorrelix.View.SubT2;
 using static Lorrelix.Common.Materials;
 using Lorrelix.DBIO;
 using System.Windows.Media.TextFormatting;
-using SqlDBAccess.MasterDataDBAccess;
 
 namespace Lorrelix.View
 {
@@ -547,7 +544,7 @@ namespace Lorrelix.View
             foreach (ViewPointHeaderInfoForSolranex unitviewHeaderInfo in lstViewPointHeaderInfo)
             {
                 //知　表現,思　内容
-                string[] strPrintCode = Lorrelix.DBIO.DBOperation.GetPrintCodeFromBasicCode(unitviewHeaderInfo.BasicCode, unitviewHeaderInfo.UnitOrder);
+                string[] strPrintCode = Lorrelix.DBOperation.GetPrintCodeFromBasicCode(unitviewHeaderInfo.BasicCode, unitviewHeaderInfo.UnitOrder);
                 string printCode = string.Empty;
                 printCode = strPrintCode[0];
                 List<ViewPointFullScore> lstViewPointFullScoreKnowledge = DBOperation.GetViewPointFullScore(unitviewHeaderInfo.BasicCode, printCode);
@@ -573,7 +570,7 @@ namespace Lorrelix.View
                     if (kt.Count > 0)
                     {
                         kcode = kt.First().BasicDataCode2;
-                        strPrintCode = Lorrelix.DBIO.DBOperation.GetPrintCodeFromBasicCode(kcode, unitviewHeaderInfo.UnitOrder);
+                        strPrintCode = Lorrelix.DBOperation.GetPrintCodeFromBasicCode(kcode, unitviewHeaderInfo.UnitOrder);
                         printCode = strPrintCode[0];
                         lstViewPointKakuninFullScoreKnowledge = DBOperation.GetViewPointFullScore(kcode, printCode);
                         printCode = strPrintCode[1];

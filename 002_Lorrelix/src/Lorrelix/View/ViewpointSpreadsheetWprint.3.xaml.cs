@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Lorrelix.DBIO;
-using Lorrelix.Util;
-using FenteRix.Viewmodel;
 
 namespace Lorrelix.View
 {

@@ -1,8 +1,6 @@
 using ClosedXML.Excel;
-using HocrProcess;
 using Microsoft.Win32;
 using Lorrelix.DBIO;
-using Lorrelix.Lib;
 using System;
 using System.IO.Compression;
 using System.Linq;

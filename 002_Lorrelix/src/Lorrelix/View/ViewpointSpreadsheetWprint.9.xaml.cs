@@ -1,7 +1,6 @@
 #region　.
 
 using Lorrelix.DBIO;
-using Lorrelix.Setting;
 using System;
 using System.Collections.Generic;
 using System.Linq;

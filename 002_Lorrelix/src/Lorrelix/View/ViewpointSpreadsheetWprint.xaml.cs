@@ -7,18 +7,14 @@ namespace Lorrelix.View
   using System.Windows.Controls;
   using System.Windows.Media;
   using Microsoft.Win32;
-  using Lorrelix.Cell;
   using Lorrelix.Common;
-  using Lorrelix.Common.Materials;
-  using Lorrelix.Common.Prefecture;
-  using Lorrelix.Common.SemesterPeriod;
-  using Lorrelix.Convert;
+  using static Lorrelix.Common.Materials;
+  using static Lorrelix.Common.SemesterPeriod;
   using Lorrelix.Dialog;
   using Lorrelix.Model;
   using Lorrelix.ScrollControl;
   using Lorrelix.View.SubT2;
   using SQliteDatabase;
-  using SQLiteMaster;
 
   public partial class ViewpointSpreadsheetWprint : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
   {
@@ -86,6 +82,9 @@ namespace Lorrelix.View
     private const string CST_HEADER_SYUKUSYOU="    ";
 
     private const string CST_ALL_CLASS_STR = "全組";
+
+    // 年間（学期で区切らない）：学年合計 gSum を作り直す期間（学習の達成の ACTION_JUDGE.MODE_NO_SEMESTER と同じ）
+    private const SemesterType CST_ONE_SEMESTER = SemesterType.All;
 
     ////////////////////////////////////////////ABC評価のためのデータ
 

@@ -6,12 +6,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
-using Models;
 using Lorrelix.Dialog;
 using Lorrelix.Model;
 using Microsoft.Win32;
 using FenteRix;
-using Excel;
 
 namespace Lorrelix.View
 {

@@ -1,9 +1,9 @@
 using LiveCharts;
 using LiveCharts.Wpf;
 using Lorrelix.Common;
+using Lorrelix.Define;
 using Lorrelix.Model;
 using SQliteDatabase;
-using SQliteDatabase.Extension;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
