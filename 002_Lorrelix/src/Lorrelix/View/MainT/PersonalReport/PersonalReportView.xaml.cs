@@ -107,8 +107,8 @@ namespace Lorrelix.View.MainT.PersonalReport
             foreach (var (score, number) in new[] { (d.Knowlage, (int)ExtStatistics.PRateItem.KNOWLEDGE), (d.Thinking, (int)ExtStatistics.PRateItem.THINKING) })
             {
                 var values = stats.Where(s => s.Number == number).Select(s => (s.Prefecture, ok: double.TryParse(s.Value, out double v), v)).Where(x => x.ok).ToList();
-                var mine = values.Where(x => x.Prefecture == pref).ToList();
-                if (flags.prefectureAverageOnOff && mine.Count > 0) score.chartScoreAvePref = new ChartValues<double> { mine.Average(x => x.v) };
+                var local = values.Where(x => x.Prefecture == pref).ToList();
+                if (flags.prefectureAverageOnOff && local.Count > 0) score.chartScoreAvePref = new ChartValues<double> { local.Average(x => x.v) };
                 if (flags.nationalAverageOnOff && values.Count > 0) score.chartScoreAveNational = new ChartValues<double> { values.Average(x => x.v) };
             }
 
