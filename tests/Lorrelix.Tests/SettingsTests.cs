@@ -83,5 +83,33 @@ namespace Lorrelix.Tests
             Assert.Equal(new[] { (1, 0, 34), (1, 1, 33), (1, 2, 33), (2, 0, 100), (3, 0, 100) },
                 rows.Select(r => (r.Semester.Value, r.Unit.Value, r.Weight.Value)));
         }
+
+        [Fact]
+        public void ParaprintUnitDefaultsFollowTheBasicDataCode()
+        {
+            using var dir = new TestDirectory();
+            var data = AppDataManeger.GetInstance();
+            data.CreateTable<BasicDataUnitInfo>();
+            data.Insert(new BasicDataUnitInfo { BasicDataCode = "1A", UnitOrder = 1, AbBoundaryOfKnowledge = "0.75", BcBoundaryOfKnowledge = "0.5", AbBoundaryOfThinking = "0.8", BcBoundaryOfThinking = "0.4" });
+            data.Insert(new BasicDataUnitInfo { BasicDataCode = "2A", UnitOrder = 1, AbBoundaryOfKnowledge = "7", BcBoundaryOfKnowledge = "3", AbBoundaryOfThinking = "6", BcBoundaryOfThinking = "2" });
+            data.Insert(new BasicDataUnitInfo { BasicDataCode = "3A", UnitOrder = 1, AbBoundaryOfKnowledge = "7", BcBoundaryOfKnowledge = "3", AbBoundaryOfThinking = "6", BcBoundaryOfThinking = "2" });
+            BPrintSetting Row(string code) => new BPrintSetting
+            {
+                BasicDataCode = code,
+                UnitOrderDefault = 1,
+                Params = new ObservableCollection<Lorrelix.DBIO.UserDefine.ScoreParams>
+                {
+                    new Lorrelix.DBIO.UserDefine.ScoreParams { Max = 50, ThAtoB = 1, ThBtoC = 1 },
+                    new Lorrelix.DBIO.UserDefine.ScoreParams { Max = 25, ThAtoB = 1, ThBtoC = 1 },
+                }
+            };
+            var rows = new[] { Row("1A"), Row("2A"), Row("3A") };
+
+            ParaprintSettingStore.SetDefaultUnit(rows);
+
+            // '1': ratios of the points, truncated; '2': the values as they are; anything else: 0.
+            Assert.Equal(new[] { 37, 25, 20, 10, 7, 3, 6, 2, 0, 0, 0, 0 },
+                rows.SelectMany(r => r.Params).SelectMany(p => new[] { p.ThAtoB, p.ThBtoC }));
+        }
     }
 }
