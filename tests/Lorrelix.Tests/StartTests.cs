@@ -12,7 +12,7 @@ using Xunit;
 namespace Lorrelix.Tests
 {
     /// <summary>
-    /// The start: statistics sending and the version check, each against its replacement server in
+    /// The start: reading the settings, statistics sending and the version check, each against its replacement server in
     /// stubs/, started here on 127.0.0.1 with a free port and stopped at the end.
     /// </summary>
     public class StartTests
@@ -98,6 +98,53 @@ namespace Lorrelix.Tests
             var checker = (VersionChecker)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(VersionChecker));
             checker.ExecuteNoWindow(current, url, isNew => result.TrySetResult(isNew));
             return result.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>
+        /// DisplayControlInfo and AppMainManeger are process-wide; each run of the start begins
+        /// with nothing loaded.
+        /// </summary>
+        private static void ResetStart()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            typeof(DisplayControlInfo).GetField("_loadAppConfig", flags).SetValue(null, false);
+            typeof(DisplayControlInfo).GetProperty(nameof(DisplayControlInfo.ExistenceOfAppConfig)).SetValue(DisplayControlInfo.GetInstance(), false);
+            typeof(AppMainManeger).GetField("_instance", flags).SetValue(null, null);
+        }
+
+        [Fact]
+        public void GetInfoWithoutAppConfigTakesTheFirstRunPath()
+        {
+            using var dir = new TestDirectory();
+            ResetStart();
+
+            DisplayControlInfo.GetInfo(false);
+
+            Assert.False(DisplayControlInfo.GetInstance().ExistenceOfAppConfig);
+        }
+
+        [Fact]
+        public void GetInfoWithAppConfigOpensItsDatabase()
+        {
+            using var dir = new TestDirectory();
+            ResetStart();
+            var data = Path.Combine(dir.Path, "data") + "/";
+            Directory.CreateDirectory(data);
+            var config = AppConfig.GetInstance();
+            config.DataPath = data;
+            config.SendFlag = true;
+            config.SchoolAffairs = 7;
+            config.Save();
+
+            DisplayControlInfo.GetInfo(false);
+
+            var info = DisplayControlInfo.GetInstance();
+            Assert.True(info.ExistenceOfAppConfig);
+            Assert.True(File.Exists(Path.Combine(data, "AppMain.db")));
+            Assert.Equal(data, info.SaveDestinationFolder);
+            Assert.True(info.SendEnable);
+            // A stored school-affairs value outside 0..3 is read as 0.
+            Assert.Equal(0, (int)info.SchoolAffairs);
         }
     }
 }

@@ -624,8 +624,8 @@ namespace Lorrelix.View
 				if (File.Exists(updateExe))
 				{
 					FileVersionInfo item = FileVersionInfo.GetVersionInfo(updateExe);
-					Version updateVer = new Version(item.FileVersion);
-					Version appVer = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+					System.Version updateVer = new System.Version(item.FileVersion);
+					System.Version appVer = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 					// Refuses packages that are not newer than the running assembly. A lower Minor
 					// number gets its own message, because Minor stands for the school year the
 					// package applies to.
