@@ -114,8 +114,10 @@ namespace Lorrelix.Tests
         public void SelectedSubjectIsSavedAndReadBack()
         {
             using var dir = new TestDirectory();
+            // The file goes to the Documents folder, which on Linux lies under HOME; with HOME on
+            // the empty test folder there is none, and the file lands in the current folder.
             var home = Environment.GetEnvironmentVariable("HOME");
-            Environment.SetEnvironmentVariable("HOME", dir.Path + "/");
+            Environment.SetEnvironmentVariable("HOME", dir.Path);
             try
             {
                 var subject = new SelectedSubjectInformation();
