@@ -12,11 +12,13 @@ using Xunit;
 namespace Lorrelix.Tests
 {
     /// <summary>
-    /// The start: reading the settings, statistics sending and the version check, each against its replacement server in
-    /// stubs/, started here on 127.0.0.1 with a free port and stopped at the end.
+    /// The start: reading the settings; statistics sending and the version check against their
+    /// replacement servers in stubs/, started here on 127.0.0.1 with a free port and stopped at the end.
     /// </summary>
-    public class StartTests
+    public class StartTests : IDisposable
     {
+        public void Dispose() => ResetStart();
+
         private static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
