@@ -6,7 +6,6 @@ using Lorrelix.Model;
 using Lorrelix.View.SubT1;
 using Lorrelix.View.SubT1.ViewPointView;
 using Lorrelix.View.Utils;
-using Lorrelix.ConstData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,10 +15,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;
-using MaterialBuilder.Material;
-using Lorrelix.Word;
 using Lorrelix.ScrollControl;
-using static DBOperation;
+using static Lorrelix.DBOperation;
 
 namespace Lorrelix.View
 {
@@ -499,7 +496,7 @@ namespace Lorrelix.View
                 Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
                 // このユーザコントロール配下の処理では種別と科目のみ対象とする
-                if (CurrentTargetModel.Instance.Material != MaterialType.Grade)
+                if (CurrentTargetModel.Instance.Material != Lorrelix.Common.Materials.TYPE.G)
                 {
                     return;
                 }

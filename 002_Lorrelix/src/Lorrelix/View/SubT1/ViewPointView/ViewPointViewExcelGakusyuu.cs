@@ -1,10 +1,8 @@
 using Lorrelix.Common;
 using Lorrelix.Model;
-using Lorrelix.SQLite;
 using ClosedXML.Excel;
 using System;
 using System.Linq;
-using NetOffice.ExcelApi.Tools;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
