@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Lorrelix.Common;
 using Lorrelix.Model;
@@ -8,7 +9,8 @@ namespace Lorrelix.Tests
 {
     /// <summary>
     /// The initial setting wizard (B1) without its window: the model it fills, the textbook
-    /// lookup its textbook page runs against AppData.db, and the writes its confirm step makes.
+    /// lookup its textbook page runs against AppData.db, and the writes its confirm step makes;
+    /// and the class dialog's result.
     /// </summary>
     public class DialogsTests
     {
@@ -65,6 +67,14 @@ namespace Lorrelix.Tests
 
             // From grade 3 both layouts read history and civics, so both find the same row.
             Assert.Equal(SocialRows(pai, out _).Single().BasicDataCode, SocialRows(zab, out _).Single().BasicDataCode);
+        }
+
+        [Fact]
+        public void ClassResultJoinsTheChosenClassesWithCommas()
+        {
+            // The class dialog's answer as the screens store it; no choice gives an empty string.
+            Assert.Equal("1,3", new Dialog.ClassResult { ListClassName = new List<string> { "1", "3" } }.GetClassCSV());
+            Assert.Equal("", new Dialog.ClassResult { ListClassName = new List<string>() }.GetClassCSV());
         }
     }
 }
