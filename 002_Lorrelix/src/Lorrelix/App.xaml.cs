@@ -69,12 +69,12 @@ namespace Lorrelix
 			//バックアップ・送信スレッドに終了を要求
 			if (_dspCntlInfo != null)
 			{
-				if (_dspCntlInfo.BackupThreadEndRequest)
+				if (!_dspCntlInfo.BackupThreadEndRequest)
 				{
 					_dspCntlInfo.BackupThreadEndRequest = true;
 
 				}
-				if (_dspCntlInfo.SendThreadEndRequest)
+				if (!_dspCntlInfo.SendThreadEndRequest)
 				{
 					_dspCntlInfo.SendThreadEndRequest = true;
 				}
