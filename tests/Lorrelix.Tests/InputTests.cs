@@ -115,6 +115,20 @@ namespace Lorrelix.Tests
         }
 
         [Fact]
+        public void UserItemScoreAboveTheMaximumIsKeptButReported()
+        {
+            var score = new Lorrelix.View.SubT1.UserItemView.ItemScore { KnowledgeMaxScore = 5 };
+            int errors = 0;
+            score.ScoreRangeError += (s, e) => errors++;
+
+            score.KnowledgeScore = "7";
+
+            Assert.Equal(1, errors);
+            Assert.Equal(7, score.KnowledgeScoreValue);
+            Assert.Throws<FormatException>(() => score.KnowledgeScore = "-1");
+        }
+
+        [Fact]
         public void ViewpointInputExcelCopyFillsTheShippedTemplate()
         {
             string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");

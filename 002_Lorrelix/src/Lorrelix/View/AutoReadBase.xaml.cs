@@ -112,7 +112,7 @@ namespace Lorrelix.View
             // dialog calls go through Dispatcher.Invoke.
             if (_ReadData == null)
             {
-                Message.Show(Reader.ErrMessage);
+                Dispatcher.Invoke(() => { Message.Show(Reader.ErrMessage); });
                 return;
             }
             // A fixed class name overwrites the read class on every print and every "c" rectangle.

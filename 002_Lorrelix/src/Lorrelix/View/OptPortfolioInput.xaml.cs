@@ -234,6 +234,7 @@ namespace Lorrelix.View
         /// <param name="e"></param>
         private void btnSoftKeybord_Click(object sender, RoutedEventArgs e)
         {
+            SoftKeyboard.Instance.Toggle();
         }
 	}
 }
