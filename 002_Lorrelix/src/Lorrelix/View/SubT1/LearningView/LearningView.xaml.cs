@@ -831,7 +831,7 @@ namespace Lorrelix.View.SubT1.LearningView
             int? colNo = hit.VisualHit.GetParentOfType<DataGridCell>()?.Column.DisplayIndex;
             // Clicks on the fixed columns are ignored. A null column index is not caught by this
             // check.
-            if (colNo <= 4) return;
+            if (colNo < CST_DATA_START_COLUMN_NO) return;
 
             var score = hit.VisualHit.GetParentOfType<LearningScoreView>();
             if (score != null)
@@ -914,8 +914,8 @@ namespace Lorrelix.View.SubT1.LearningView
             // itself.
             for (int row = (int)startRow; row < ItemList.Count; row++)
             {
-                // Excel指定列 - 名前やクラスのカラム数 - 1（０始まり
-                int j = (int)startCol - CST_DATA_START_COLUMN_NO - 1;
+                // Excel指定列 - 名前やクラスのカラム数（DisplayIndexは０始まり）
+                int j = (int)startCol - CST_DATA_START_COLUMN_NO;
                 foreach (var cellText in tempList2[prow])
                 {
                     

@@ -472,9 +472,8 @@ namespace Lorrelix.View.SubT1.UserItemView
             var row = Extentions.GetParentOfType<DataGridRow>(hit.VisualHit)?.GetIndex();
             var column = Extentions.GetParentOfType<DataGridColumn>(hit.VisualHit);
             var cell = Extentions.GetParentOfType<DataGridCell>(hit.VisualHit)?.Column.DisplayIndex;
-            // Frozen columns and the first item column, display index 4, are rejected here, so
-            // paste can never start from item 0.
-            if (cell <= CST_DATA_START_COLUMN_NO)
+            // Clicks on the frozen columns are rejected here.
+            if (cell < CST_DATA_START_COLUMN_NO)
             {
                 return;
             }
@@ -592,7 +591,7 @@ namespace Lorrelix.View.SubT1.UserItemView
             for (int a = (int)startRow, n = 0; a < ItemList.Count; a++, n++)
             {
                 // 貼り付け開始カラムIndex取得(item-score配列Index)
-                var c = (int)startCol - CST_DATA_START_COLUMN_NO - 1;
+                var c = (int)startCol - CST_DATA_START_COLUMN_NO;
 
                 // 範囲
                 bool subStart = false;
