@@ -1748,9 +1748,8 @@ namespace Lorrelix.View {
 		/// </summary>
 		/// <returns>保存が必要かどうか</returns>
 		internal bool GetRequiredSaving() {
-            // This checks IsWprintWithKakunin only, not the display setting, so it reads
-            // ItemListHK whenever confirmation is enabled for the material.
-            if (IsWprintWithKakunin()) {
+            // The list read is the one ReDisplayViewPointInputDataW put on the grid.
+            if (IsWprintWithKakunin() && _parent.ParameterViewpointInput.DisplayKakuninPrint) {
                 foreach (ViewPointItemWprintHKModel student in this.ItemListHK) {
                     foreach (ItemScoreHK score in student.Scores) {
                         if (score.isEdit) {
@@ -1774,8 +1773,8 @@ namespace Lorrelix.View {
         /// 保存する
         /// </summary>
         public void Save() {
-            // The branch matches GetRequiredSaving, not the display setting used when loading.
-            if (IsWprintWithKakunin()) {
+            // The branch matches the layout ReDisplayViewPointInputDataW showed.
+            if (IsWprintWithKakunin() && _parent.ParameterViewpointInput.DisplayKakuninPrint) {
                 Save_H_K();
             } else {
                 Save_H();
