@@ -5,7 +5,10 @@ namespace Lorrelix.DBIO {
     //
     //*********************
     public class StudentInfo {
-        public int StudentId { get; set; }
+        /// <summary>
+        /// -1 はまだ保存していない生徒（ClassRosterBase.Save が INSERT する）
+        /// </summary>
+        public int StudentId { get; set; } = -1;
         public int Grade { get; set; }
         public int Class { get; set; }
         public int No { get; set; }

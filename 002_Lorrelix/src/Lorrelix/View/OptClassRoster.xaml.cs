@@ -70,7 +70,12 @@ namespace Lorrelix.View
             {
                 return;
             }
-            _parent.SetClassNum((int)cmbClassNum.SelectedItem);
+            // SetClassNum は1クラスずつ増減する（削除確認も最後の組1つ分）ので、選んだ数まで1つずつ進める
+            int target = (int)cmbClassNum.SelectedItem;
+            while (_parent.GetClassNum() != target
+                && _parent.SetClassNum(_parent.GetClassNum() + (target > _parent.GetClassNum() ? 1 : -1)))
+            {
+            }
             Init(IsEdit);
         }
 
