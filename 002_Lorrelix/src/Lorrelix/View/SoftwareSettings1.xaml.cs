@@ -661,6 +661,8 @@ namespace Lorrelix.View
 				string msgText = CST_MSG_CLOSE_WINDOW1 + "\r\n" + CST_MSG_CLOSE_WINDOW2 + "\r\n" + CST_MSG_CLOSE_WINDOW3;
 				if (Lorrelix.Dialog.Message.Show(msgText, Lorrelix.Dialog.MessageType.JudgmentYesNo) == Lorrelix.Dialog.MessageResult.Yes)
 				{
+					// Windowを閉じることを許可する（閉じる確認を重ねて出さない）
+					this._parent.GetMainwindow().CloseRequest = true;
 					((App)Application.Current).UpdateProgram = updateProgram;
 					((App)Application.Current).Shutdown();
 				}
