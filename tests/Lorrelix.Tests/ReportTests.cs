@@ -15,8 +15,11 @@ namespace Lorrelix.Tests
         {
             var db = AppMainManeger.CreateInstance(dir.Path + "/");
             db.Insert(new Student { Grade = 1, Class = 1, No = 1, Gender = 1, Name = "a" });
-            db.Insert(new PrintSetting { BasicDataCode = "X", PrintCodeFront = "F1", PrintCodeBack = "B1", Grade = 1, Subject = 3, UnitOrder = 1, UnitOrderDefault = 1, Semester = 1, ScoreOfKnowledge = 50, ScoreOfThinking = 50 });
-            db.Insert(new PrintSetting { BasicDataCode = "X", PrintCodeFront = "F2", PrintCodeBack = "B2", Grade = 1, Subject = 3, UnitOrder = 2, UnitOrderDefault = 2, Semester = 1, ScoreOfKnowledge = 20, ScoreOfThinking = 30 });
+            // An empty roster row is not a student.
+            db.Insert(new Student { Grade = 1, Class = 1, No = 2, Gender = 0, Name = "名前を入力して下さい" });
+            // The units are shown in swapped order; scores are keyed by the default order.
+            db.Insert(new PrintSetting { BasicDataCode = "X", PrintCodeFront = "F1", PrintCodeBack = "B1", Grade = 1, Subject = 3, UnitOrder = 2, UnitOrderDefault = 1, Semester = 1, ScoreOfKnowledge = 50, ScoreOfThinking = 50 });
+            db.Insert(new PrintSetting { BasicDataCode = "X", PrintCodeFront = "F2", PrintCodeBack = "B2", Grade = 1, Subject = 3, UnitOrder = 1, UnitOrderDefault = 2, Semester = 1, ScoreOfKnowledge = 20, ScoreOfThinking = 30 });
             void Print(int unit, int type, int view, int score, string abc = null) =>
                 db.Insert(new PrintData { Grade = 1, Subject = 3, Semester = 1, Unit = unit, PrintType = type, StudentId = 1, ViewType = view, Score = score, ScoreABC = abc, Surface = 0 });
             Print(1, 1, 1, 40); Print(1, 1, 2, 25); Print(2, 1, 1, 10); Print(2, 1, 2, 30);

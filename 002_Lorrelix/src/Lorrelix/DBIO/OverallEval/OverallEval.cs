@@ -30,7 +30,8 @@ namespace Lorrelix.DBIO.OverallEval
         public static List<EvaluationDataModel> GetData(int grade, int subject, string basicDataCode)
         {
             var db = AppMainManeger.GetInstance();
-            var students = db.GetList(new Student { Grade = grade }, "Class, No").Where(s => !string.IsNullOrEmpty(s.Name)).ToList();
+            // 名簿の未入力行（ClassRosterBase.MSG_INPUT_PLACEHOLDER / MSG_INPUT_INIT_NAME）は除く
+            var students = db.GetList(new Student { Grade = grade }, "Class, No").Where(s => !string.IsNullOrEmpty(s.Name) && s.Name != "名前を入力して下さい" && s.Name != "(未定)").ToList();
             var units = db.GetList(new PrintSetting { BasicDataCode = basicDataCode });
             // 確認プリントは評価に使わない
             var prints = db.GetList(new PrintData { Grade = grade, Subject = subject }).Where(p => p.PrintType != (int)DBOperation.BasicMaterial.WprintKakunin).ToList();
@@ -211,7 +212,8 @@ namespace Lorrelix.DBIO.OverallEval
             var rates = new List<double>();
             foreach (var unit in units)
             {
-                var rows = prints.Where(p => p.Unit == unit.UnitOrder && p.ViewType == view).ToList();
+                // PrintData.Unit は既定の単元順（UnitOrderDefault）
+                var rows = prints.Where(p => p.Unit == unit.UnitOrderDefault && p.ViewType == view).ToList();
                 if (view == ConstView.Subjective.Id)
                 {
                     var abc = rows.Select(p => string.IsNullOrEmpty(p.ScoreABC) ? p.Subjective : p.ScoreABC).FirstOrDefault(x => !string.IsNullOrEmpty(x));

@@ -45,7 +45,8 @@ namespace Lorrelix.View.MainT.PersonalReport
             var info = AppDataManeger.GetInstance().GetList(new BasicDataUnitInfo { BasicDataCode = basicDataCodes[0], UnitOrder = unit.UnitOrderDefault }).FirstOrDefault() ?? new BasicDataUnitInfo();
             // 比較対象のクラスの生徒
             var classIds = db.GetList(new Student { Grade = student.Grade, Class = student.Class }).Select(s => s.StudentId).ToList();
-            var prints = db.GetList(new PrintData { Subject = subject, Unit = unit.UnitOrder })
+            // PrintData.Unit は既定の単元順（UnitOrderDefault）
+            var prints = db.GetList(new PrintData { Subject = subject, Unit = unit.UnitOrderDefault })
                 .Where(p => p.PrintType != (int)DBOperation.BasicMaterial.WprintKakunin && classIds.Contains(p.StudentId)).ToList();
             var attrs = GetAttributes(info);
 
