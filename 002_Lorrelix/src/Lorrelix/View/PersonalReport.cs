@@ -302,7 +302,7 @@ namespace Lorrelix.View
 			this.Dispatcher.Invoke(() =>
 			{
 				this.WaitingDialog = new LoadDialog();
-				this.WaitingDialog.Run();
+				this.WaitingDialog.Run(false);
 			});
 		}
 
