@@ -1380,7 +1380,7 @@ namespace Lorrelix.View
         /// クラス名が数値かを判断する
         /// </summary>
         /// <returns></returns>
-        private bool ClassNameIsNumeric()
+        internal static bool ClassNameIsNumeric()
         {
             bool ret = true;
             // A class name that starts with a half-width or full-width Latin letter counts as

@@ -170,11 +170,29 @@ namespace Lorrelix.View
 
             var targetGrade = this._parent.ParameterAutoReading.TargetGrade;
 
-            // The method catches its own errors, so a partial dictionary can reach the finish call
-            // below.
-            this.MakeDictionaryAutoReadingData(targetGrade, targetClassName);
+            // 画像フォルダを読み取り、終了イベントで受け取った読取結果から辞書を作る（読取は別スレッドで終わる）
+            var reader = new AutomaticReading(imgFilePath, AutoReadBase.ClassNameIsNumeric());
+            reader.FinishReadHandler += (sender, results) => Dispatcher.Invoke(() =>
+            {
+                this._lstResultReadingData = results;
+                if (results == null)
+                {
+                    Lorrelix.Dialog.Message.Show(reader.ErrMessage);
+                    this._parent.FinishAutomaticReading(false);
+                    return;
+                }
 
-            this._parent.FinishAutomaticReading(true);
+                // The method catches its own errors, so a partial dictionary can reach the finish call
+                // below.
+                this.MakeDictionaryAutoReadingData(targetGrade, targetClassName);
+
+                this._parent.FinishAutomaticReading(true);
+            });
+            if (reader.Execute(false) < 1)
+            {
+                Lorrelix.Dialog.Message.Show(reader.ErrMessage);
+                this._parent.FinishAutomaticReading(false);
+            }
             
         }
 
@@ -944,8 +962,8 @@ namespace Lorrelix.View
                 // attendeceCount is not used in this method.
                 var attendeceCount = DBOperation.GetMaxAttendenceNo(grade, className);
 
-                // Throws if _lstResultReadingData is null. That includes the state right after
-                // CancelAutoReading, which ExecuteAutoReadingProc calls just before this method.
+                // Throws if _lstResultReadingData is null. ExecuteAutoReadingProc calls this only
+                // once the reader has handed its results on.
                 foreach (var item in _lstResultReadingData)
                 {
                     //@comment クラス名が一致した場合
