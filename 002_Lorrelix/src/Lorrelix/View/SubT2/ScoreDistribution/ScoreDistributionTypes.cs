@@ -14,23 +14,23 @@ namespace Lorrelix.View.SubT2.ScoreDistribution
     }
 
     /// <summary>
-    /// 学習の達成の PrintData.Surface の値（PrintData.SurfaceType と同じ）
+    /// 学習の達成の PrintData.Surface の値（表は 1、無ければ 3、裏は 2、無ければ 4：観点入力・観点別集計表と同じ組）
     /// </summary>
     public enum WBPaperSurfaceType
     {
         Upper = 1,
-        Lower = 2,
-        ConfirmPaper = 3,
+        Lower = 3,
+        ConfirmPaper = 2,
         ConfirmPaperWrong = 4
     }
 
     /// <summary>
-    /// Wプリントの PrintData.Surface の値
+    /// Wプリントの PrintData.Surface の値（0 は両面一括、無ければ表 1＋裏 2：観点入力・観点別集計表と同じ）
     /// </summary>
     public enum WPPaperSurfaceType
     {
-        Problem = 1,
-        ProblemCollectionRight = 2,
-        ProblemCollectionWrong = 3
+        Problem = 0,
+        ProblemCollectionRight = 1,
+        ProblemCollectionWrong = 2
     }
 }
