@@ -458,6 +458,7 @@ namespace Lorrelix.View
             string printCodeSurface = string.Empty;
             string printCodeBackSide = string.Empty;
             bool surfaceOn = radSurface.IsChecked == true ? true : false;
+            _parent.ParameterSubquestionSpreadsheet.SurfaceFlg = surfaceOn;
             //教科書、評価、確認
             if (_currentTargetModel.Material == Common.Materials.TYPE.Gakushuu)
             {
