@@ -240,6 +240,9 @@ namespace Lorrelix.View
             // Switching display unit resets every toggle, the standard, the classes and the period
             // before the matching sheet is shown.
             InitUserControl();
+            // 問単位で無効にした達成率の規準を戻す
+            radNumberOfTimesStandard.IsEnabled = true;
+            radTermStandard.IsEnabled = true;
 
             if (this._currentTargetModel != null)
             {
