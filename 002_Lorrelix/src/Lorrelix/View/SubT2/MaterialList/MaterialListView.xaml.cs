@@ -200,7 +200,7 @@ namespace Lorrelix.View.SubT2.MaterialList
             );
 
             // 対象の学期分ループさせ、学期ごとにデータを取得する
-            var semesterList = semester == 0 ? new[] { 1, 2, 3 } : new[] { semester };
+            var semesterList = semester == 0 ? new[] { 1, 2, 3, 0 } : new[] { semester };
 
             // 年間合計の算出用
             double fullKnowlage = 0;
@@ -573,8 +573,8 @@ namespace Lorrelix.View.SubT2.MaterialList
                         UnitColor = System.Windows.Media.Brushes.Lavender,
                     };
 
-                    // Divides by 3 whatever the semester list held. semesterList never contains 0,
-                    // so this yearly branch does not run.
+                    // Divides by 3 whatever the semester list held; 0 comes last in the yearly list,
+                    // after the three semesters have been summed.
                     semesterIdxLine.Knowlage.ScoreRate = $"{(fullKnowlage / 3): 0.0}";
                     semesterIdxLine.Thinking.ScoreRate = $"{(fullThinking / 3): 0.0}";
                     semesterIdxLine.Total.ScoreRate = $"{(fullTotal / 3): 0.0}";
