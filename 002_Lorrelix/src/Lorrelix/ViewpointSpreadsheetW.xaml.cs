@@ -1253,7 +1253,7 @@ namespace Lorrelix
                                 {
                                     if (h + 1 != adminClassNo)
                                     {
-                                        iAveNo += StudentsFromDB.Where(s => s.Class == (h + 1)).Where(s => s.Name != ClassRosterBase.MSG_INPUT_INIT_NAME || s.Name != ClassRosterBase.MSG_INPUT_PLACEHOLDER).Count();
+                                        iAveNo += StudentsFromDB.Where(s => s.Class == (h + 1)).Where(s => s.Name != ClassRosterBase.MSG_INPUT_INIT_NAME && s.Name != ClassRosterBase.MSG_INPUT_PLACEHOLDER).Count();
                                     }
                                     else
                                     {
