@@ -148,5 +148,46 @@ namespace Lorrelix.Tests
             // A stored school-affairs value outside 0..3 is read as 0.
             Assert.Equal(0, (int)info.SchoolAffairs);
         }
+
+        [Fact]
+        public void StartUpScreenIsSavedAndOtherContentReadsAsUndefined()
+        {
+            using var dir = new TestDirectory();
+            var home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", dir.Path);
+            try
+            {
+                var info = new StartUpScreenInformation();
+                Assert.Equal(DisplayControlInfo.Screen.Undefined, info.Get());
+                info.Save(DisplayControlInfo.Screen.SubjectSelection);
+                Assert.Equal(DisplayControlInfo.Screen.SubjectSelection, info.Get());
+                // Only "1" and "2" are read; a trailing newline is not.
+                File.WriteAllText(info.GetFileName(), "2\n");
+                Assert.Equal(DisplayControlInfo.Screen.Undefined, info.Get());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+            }
+        }
+
+        [Fact]
+        public void AppDataNewReplacesTheReferenceDataWhenTheMainDatabaseOpens()
+        {
+            using var dir = new TestDirectory(withAppData: true);
+            File.Copy("AppData.db", "AppDataNew.db");
+            using (var con = new System.Data.SQLite.SQLiteConnection("Data Source=AppDataNew.db"))
+            {
+                con.Open();
+                using var cmd = new System.Data.SQLite.SQLiteCommand("update AppData set SupportUrl = 'http://127.0.0.1/new/'", con);
+                cmd.ExecuteNonQuery();
+            }
+            System.Data.SQLite.SQLiteConnection.ClearAllPools();
+
+            AppMainManeger.CreateInstance(dir.Path + "/");
+
+            Assert.False(File.Exists("AppDataNew.db"));
+            Assert.Equal("http://127.0.0.1/new/", DBOperation.GetAppDataSetting().SupportUrl);
+        }
     }
 }

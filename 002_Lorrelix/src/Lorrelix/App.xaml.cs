@@ -74,7 +74,9 @@ namespace Lorrelix
 					_dspCntlInfo.BackupThreadEndRequest = true;
 
 				}
-				if (!_dspCntlInfo.SendThreadEndRequest)
+				// Nothing answers a stop request to the sending task (it runs Exec once and ends), so a
+				// request here would hold the exit for the whole wait below.
+				if (_dspCntlInfo.SendThreadEndRequest)
 				{
 					_dspCntlInfo.SendThreadEndRequest = true;
 				}

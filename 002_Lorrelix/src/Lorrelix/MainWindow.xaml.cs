@@ -474,6 +474,15 @@ namespace Lorrelix
       // 変更可能かどうかを聞く。この結果が返ってくるまで待つ必要があるので、デリゲードで変換可否をみる
       this.OnMoveView(arg);
 
+      // A move confirmed at the prompt is recorded like a permitted one, so the next move asks
+      // the screen that is then shown.
+      if (!arg.MovePermit)
+      {
+        if (Lorrelix.Dialog.Message.Show(MainWindow.MSG_CONFIRM_VIEW_MOVING, MessageType.JudgmentYesNo) == MessageResult.Yes)
+        {
+          arg.MovePermit = true;
+        }
+      }
       // 指定された画面に変更
       if (arg.MovePermit)
       {
@@ -486,13 +495,6 @@ namespace Lorrelix
         else
         {
           SelectedSub = sv;
-        }
-      }
-      else
-      {
-        if (Lorrelix.Dialog.Message.Show(MainWindow.MSG_CONFIRM_VIEW_MOVING, MessageType.JudgmentYesNo) == MessageResult.Yes)
-        {
-          arg.MovePermit = true;
         }
       }
       return arg.MovePermit;

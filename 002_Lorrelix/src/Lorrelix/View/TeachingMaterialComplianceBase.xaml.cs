@@ -211,6 +211,8 @@ namespace Lorrelix.View
             _mw.Hide();
             initialSettingWindow.ShowDialog();
             initialSettingWindow.RegisterNewMaterialEventHandler -= Isw_RegisterNewMaterialEventHandler;
+            // The screens built for the old material are built again on their next visit.
+            DisplayControlInfo.SetInitFlgAll();
             _mw.Show();
             _mw.GoToTop();
         }
