@@ -143,10 +143,9 @@ namespace Lorrelix.View.MainT.VersionCheck
                 }
             };
 
-            if (!task.IsCompleted && !task.IsFaulted)
-            {
-                loading.ShowDialog();
-            }
+            // The answer is handled in the Loaded handler above, so the dialog is shown even when the
+            // request has already finished (a fast reply was otherwise never handled).
+            loading.ShowDialog();
 
             return;
         }
