@@ -68,6 +68,8 @@ namespace Lorrelix.SettingView
             }
 
             this.Model.EnableBackup = radEnable.IsChecked ?? true;
+            // The folder checked above is the one stored, also when it was typed in.
+            this.Model.BackupPath = this.txtBackupPath.Text.Trim();
 
             this._parent.TransitNext(this.GetType().Name);
         }
