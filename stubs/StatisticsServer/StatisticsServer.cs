@@ -42,14 +42,12 @@ namespace StatisticsServer
         private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.Create(UnicodeRanges.All) };
         private readonly HttpListener listener = new HttpListener();
         private readonly string store;
-        private readonly string national;
         private readonly List<Upload> uploads;
 
-        public Server(int port, string dataFolder, string nationalName = "全国")
+        public Server(int port, string dataFolder)
         {
             Directory.CreateDirectory(dataFolder);
             store = Path.Combine(dataFolder, "uploads.json");
-            national = nationalName;
             uploads = File.Exists(store) ? JsonSerializer.Deserialize<List<Upload>>(File.ReadAllText(store)) : new List<Upload>();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
@@ -86,7 +84,7 @@ namespace StatisticsServer
                         statisticalData = new[]
                         {
                             new { prefecture = up.Prefecture, printData = Averages(uploads.Where(u => u.Prefecture == up.Prefecture), codes) },
-                            new { prefecture = national, printData = Averages(uploads, codes) },
+                            new { prefecture = "全国", printData = Averages(uploads, codes) },
                         }
                     };
                     answer = JsonSerializer.Serialize(result, Json);
@@ -157,19 +155,17 @@ namespace StatisticsServer
 
     public static class Program
     {
-        // StatisticsServer [--port 8081] [--data <folder>] [--national 全国]
+        // StatisticsServer [--port 8081] [--data <folder>]
         public static void Main(string[] args)
         {
             int port = 8081;
             string data = Directory.GetCurrentDirectory();
-            string national = "全国";
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
                 else if (args[i] == "--data") data = args[i + 1];
-                else if (args[i] == "--national") national = args[i + 1];
             }
-            using (new Server(port, data, national))
+            using (new Server(port, data))
             {
                 Console.WriteLine($"statistics server on http://127.0.0.1:{port}/API/upload.php, data in {data}; Ctrl+C stops it");
                 var stop = new System.Threading.ManualResetEventSlim();
