@@ -104,7 +104,9 @@ namespace Lorrelix
     #endregion
 
     private GridLength _gridLength;
-    private DisplayControlInfo _dspCntlInfo;
+    // Set here as well as in Window_Loaded: App calls SetSubjectAndGrade on the start with subject
+    // selection before the window has loaded.
+    private DisplayControlInfo _dspCntlInfo = DisplayControlInfo.GetInstance();
     public bool ClassListDisplayRequest { get; set; }
     public bool CloseRequest { get; set; }
     private bool _firstTop = true;
