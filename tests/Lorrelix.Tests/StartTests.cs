@@ -189,5 +189,20 @@ namespace Lorrelix.Tests
             Assert.False(File.Exists("AppDataNew.db"));
             Assert.Equal("http://127.0.0.1/new/", DBOperation.GetAppDataSetting().SupportUrl);
         }
+
+        [Fact]
+        public void TheStoredMaterialNameGivesTheMaterialTypeTheTopScreenShows()
+        {
+            using var dir = new TestDirectory(withAppData: true);
+            AppMainManeger.CreateInstance(dir.Path + "/");
+            // The wizard stores the confirm page's label as GradeSetting.Material.
+            var codes = DBOperation.FindBasicCode(2023, 2, "Wプリント(確認プリントあり)", "英語", "標準英語");
+            Assert.Equal(1, DBInitalize.InitalizeGradeSetting(2023, 2, "英語", "Wプリント(確認プリントあり)", "標準英語", codes,
+                Lorrelix.Common.Const.SocialStudeisType.PAI, 0, 0, "", ""));
+
+            Assert.Equal(3, Utility.GetTeachingMaterialType(DBOperation.GetTeachingMarerial(2023, 52)));
+            // A grade without material reads as none (shown as ??).
+            Assert.Equal(0, Utility.GetTeachingMaterialType(DBOperation.GetTeachingMarerial(2023, 51)));
+        }
     }
 }
