@@ -104,7 +104,9 @@ namespace Lorrelix
     #endregion
 
     private GridLength _gridLength;
-    private DisplayControlInfo _dspCntlInfo;
+    // Set here as well as in Window_Loaded: App calls SetSubjectAndGrade on the start with subject
+    // selection before the window has loaded.
+    private DisplayControlInfo _dspCntlInfo = DisplayControlInfo.GetInstance();
     public bool ClassListDisplayRequest { get; set; }
     public bool CloseRequest { get; set; }
     private bool _firstTop = true;
@@ -474,6 +476,15 @@ namespace Lorrelix
       // 変更可能かどうかを聞く。この結果が返ってくるまで待つ必要があるので、デリゲードで変換可否をみる
       this.OnMoveView(arg);
 
+      // A move confirmed at the prompt is recorded like a permitted one, so the next move asks
+      // the screen that is then shown.
+      if (!arg.MovePermit)
+      {
+        if (Lorrelix.Dialog.Message.Show(MainWindow.MSG_CONFIRM_VIEW_MOVING, MessageType.JudgmentYesNo) == MessageResult.Yes)
+        {
+          arg.MovePermit = true;
+        }
+      }
       // 指定された画面に変更
       if (arg.MovePermit)
       {
@@ -486,13 +497,6 @@ namespace Lorrelix
         else
         {
           SelectedSub = sv;
-        }
-      }
-      else
-      {
-        if (Lorrelix.Dialog.Message.Show(MainWindow.MSG_CONFIRM_VIEW_MOVING, MessageType.JudgmentYesNo) == MessageResult.Yes)
-        {
-          arg.MovePermit = true;
         }
       }
       return arg.MovePermit;
