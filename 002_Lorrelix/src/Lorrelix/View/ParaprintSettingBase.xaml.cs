@@ -2,7 +2,6 @@ using Lorrelix.Common;
 using Lorrelix.DBIO.BPrint;
 using Lorrelix.Dialog;
 using Lorrelix.Model;
-using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;

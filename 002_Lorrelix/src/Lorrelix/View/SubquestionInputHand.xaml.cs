@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Lorrelix.Common;
-using Lorrelix.DBIO;
 using Lorrelix.Dialog;
 using Lorrelix.Model;
 using Lorrelix.View.SubT1;
