@@ -1,4 +1,4 @@
-// Stand-in for WindowsAPICodePack-Shell (not served here): the common open/folder and save dialogs.
+// Stand-in for WindowsAPICodePack-Shell (not served here): the common folder and save dialogs.
 // Each hands the work on to the matching Windows Forms dialog.
 using System;
 using System.Collections.Generic;
@@ -37,7 +37,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     }
 
     /// <summary>
-    /// Picks a file, or with IsFolderPicker a folder; FileName is then the chosen path.
+    /// Picks a folder (every caller sets IsFolderPicker); FileName is then the chosen path.
     /// </summary>
     public class CommonOpenFileDialog : IDisposable
     {
@@ -51,25 +51,13 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         public CommonFileDialogResult ShowDialog()
         {
-            if (IsFolderPicker)
-            {
-                using (var dialog = new FolderBrowserDialog { Description = Title, UseDescriptionForTitle = true, InitialDirectory = InitialDirectory })
-                {
-                    if (dialog.ShowDialog() != DialogResult.OK)
-                    {
-                        return CommonFileDialogResult.Cancel;
-                    }
-                    FileName = dialog.SelectedPath;
-                    return CommonFileDialogResult.Ok;
-                }
-            }
-            using (var dialog = new OpenFileDialog { Title = Title, InitialDirectory = InitialDirectory })
+            using (var dialog = new FolderBrowserDialog { Description = Title, UseDescriptionForTitle = true, InitialDirectory = InitialDirectory })
             {
                 if (dialog.ShowDialog() != DialogResult.OK)
                 {
                     return CommonFileDialogResult.Cancel;
                 }
-                FileName = dialog.FileName;
+                FileName = dialog.SelectedPath;
                 return CommonFileDialogResult.Ok;
             }
         }

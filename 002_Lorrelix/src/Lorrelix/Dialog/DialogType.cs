@@ -15,7 +15,7 @@ namespace Lorrelix.Dialog {
     //
     //*********************
     public enum MessageResult {
-        // OK comes first: a dialog closed without a button keeps this default, which is neither Yes nor No.
+        // OK を先頭に置く（ボタンを押さずに閉じたダイアログはこの既定値のままで、はい・いいえのどちらでもない）
         OK,
         Yes,
         No,
