@@ -20,10 +20,6 @@ namespace Lorrelix.Common
         public int Min { get; } = 1;
         public int Max { get; } = Const.SubjectString.Length;
 
-        private SubjectSetting()
-        {
-        }
-
         /// <summary>
         /// 教科番号の教科名。範囲外の番号は空文字
         /// </summary>

@@ -14,10 +14,6 @@ namespace Lorrelix.View
 
         public static PerspectSetting Instance { get; } = new PerspectSetting();
 
-        private PerspectSetting()
-        {
-        }
-
         /// <summary>
         /// 観点番号の観点名。範囲外の番号は空文字
         /// </summary>
