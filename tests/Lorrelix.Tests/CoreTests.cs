@@ -114,25 +114,13 @@ namespace Lorrelix.Tests
         public void SelectedSubjectIsSavedAndReadBack()
         {
             using var dir = new TestDirectory();
-            // The file goes to the Documents folder, which on Linux lies under HOME; with HOME on
-            // the empty test folder there is none, and the file lands in the current folder.
-            var home = Environment.GetEnvironmentVariable("HOME");
-            Environment.SetEnvironmentVariable("HOME", dir.Path);
-            try
-            {
-                var subject = new SelectedSubjectInformation();
-                Assert.Equal(0, subject.Get());
-                subject.Save(31);
-                Assert.Equal(31, subject.Get());
-                // Subject 6 is out of range and reads as nothing chosen.
-                subject.Save(61);
-                Assert.Equal(0, subject.Get());
-
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HOME", home);
-            }
+            var subject = new SelectedSubjectInformation();
+            Assert.Equal(0, subject.Get());
+            subject.Save(31);
+            Assert.Equal(31, subject.Get());
+            // Subject 6 is out of range and reads as nothing chosen.
+            subject.Save(61);
+            Assert.Equal(0, subject.Get());
         }
 
         [Fact]

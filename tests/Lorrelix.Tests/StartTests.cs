@@ -153,22 +153,13 @@ namespace Lorrelix.Tests
         public void StartUpScreenIsSavedAndOtherContentReadsAsUndefined()
         {
             using var dir = new TestDirectory();
-            var home = Environment.GetEnvironmentVariable("HOME");
-            Environment.SetEnvironmentVariable("HOME", dir.Path);
-            try
-            {
-                var info = new StartUpScreenInformation();
-                Assert.Equal(DisplayControlInfo.Screen.Undefined, info.Get());
-                info.Save(DisplayControlInfo.Screen.SubjectSelection);
-                Assert.Equal(DisplayControlInfo.Screen.SubjectSelection, info.Get());
-                // Only "1" and "2" are read; a trailing newline is not.
-                File.WriteAllText(info.GetFileName(), "2\n");
-                Assert.Equal(DisplayControlInfo.Screen.Undefined, info.Get());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HOME", home);
-            }
+            var info = new StartUpScreenInformation();
+            Assert.Equal(DisplayControlInfo.Screen.Undefined, info.Get());
+            info.Save(DisplayControlInfo.Screen.SubjectSelection);
+            Assert.Equal(DisplayControlInfo.Screen.SubjectSelection, info.Get());
+            // Only "1" and "2" are read; a trailing newline is not.
+            File.WriteAllText(info.GetFileName(), "2\n");
+            Assert.Equal(DisplayControlInfo.Screen.Undefined, info.Get());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -9,12 +10,15 @@ using Xunit;
 namespace Lorrelix.Tests
 {
     /// <summary>
-    /// An empty folder made the current directory for one test; the shipped AppData.db is
-    /// copied in when asked for.
+    /// An empty folder made the current directory and HOME (where the app keeps its Documents
+    /// files) for one test, under the app's own ja-JP culture whatever the machine's; the shipped
+    /// AppData.db is copied in when asked for.
     /// </summary>
     public sealed class TestDirectory : IDisposable
     {
         private readonly string previous = Directory.GetCurrentDirectory();
+        private readonly string home = Environment.GetEnvironmentVariable("HOME");
+        private readonly CultureInfo culture = CultureInfo.CurrentCulture;
         public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lorrelix-" + Guid.NewGuid().ToString("N"));
 
         public TestDirectory(bool withAppData = false)
@@ -25,12 +29,17 @@ namespace Lorrelix.Tests
                 File.Copy(System.IO.Path.Combine(AppContext.BaseDirectory, "AppData.db"), System.IO.Path.Combine(Path, "AppData.db"));
             }
             Directory.SetCurrentDirectory(Path);
+            Environment.SetEnvironmentVariable("HOME", Path);
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ja-JP");
             SQliteDatabase.AppDataManeger.CreateInstance(null);
         }
 
         public void Dispose()
         {
             Directory.SetCurrentDirectory(previous);
+            Environment.SetEnvironmentVariable("HOME", home);
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = null;
             try { Directory.Delete(Path, true); } catch (IOException) { }
         }
     }
