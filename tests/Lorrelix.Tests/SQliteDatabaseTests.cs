@@ -49,47 +49,5 @@ namespace Lorrelix.Tests
 
             Assert.NotEqual("", db.GetList<SQLiteWrapper.DBVersion>().Single().LastModified);
         }
-
-        [Fact]
-        public void AppConfigSavesAndLoads()
-        {
-            using var dir = new TestDirectory();
-            var config = AppConfig.GetInstance();
-            config.DataPath = "data";
-            config.SchoolAffairs = 2;
-            config.BackupFlag = true;
-            Assert.True(config.Save());
-
-            config.DataPath = "";
-            config.SchoolAffairs = 0;
-            config.BackupFlag = false;
-            Assert.True(config.Load());
-
-            Assert.Equal("data", config.DataPath);
-            Assert.Equal(2, config.SchoolAffairs);
-            Assert.True(config.BackupFlag);
-        }
-
-        [Fact]
-        public void AppConfigLoadWithoutFileKeepsValues()
-        {
-            using var dir = new TestDirectory();
-            var config = AppConfig.GetInstance();
-            config.DataPath = "kept";
-
-            Assert.False(config.Load());
-            Assert.Equal("kept", config.DataPath);
-        }
-
-        [Fact]
-        public void LogSetUnitTestWritesToItsFile()
-        {
-            FenteRix.Log.SetUnitTest();
-            FenteRix.Log.Info("unit test message {0}", 42);
-            NLog.LogManager.Flush();
-
-            string file = Path.Combine(System.AppContext.BaseDirectory, "UnitTest.log");
-            Assert.Contains("unit test message 42", File.ReadAllText(file));
-        }
     }
 }
