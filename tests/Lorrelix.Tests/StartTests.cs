@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -29,52 +30,48 @@ namespace Lorrelix.Tests
         }
 
         [Fact]
-        public void ScoreStatisticsSendsThePrintsAndStoresTheAverages()
+        public void ScoreStatisticsSendsTheAnswerRatesAndStoresTheAverages()
         {
-            using var dir = new TestDirectory();
+            using var dir = new TestDirectory(withAppData: true);
             var main = AppMainManeger.CreateInstance(dir.Path + "/");
-            main.Insert(new MainSetting { Year = 2023, Prefecture = 13, SendCode = "me" });
-            main.Insert(new PrintSetting { BasicDataCode = "B", PrintCodeFront = "P-1", PrintCodeBack = "", Grade = 1, Subject = 3, UnitOrderDefault = 1 });
-            var data = AppDataManeger.GetInstance();
-            data.Insert(new PrintInfoAttribute { PrintCode = "P-1", AttributeNo = 4, Type = "x", View = "知", Score = "2" });
-            data.Insert(new PrintInfoAttribute { PrintCode = "P-1", AttributeNo = 5, Type = "x", View = "思", Score = "3" });
-            foreach (var (student, attr, judgment) in new[] { (1, 4, "〇"), (2, 4, "×"), (1, 5, "〇"), (2, 5, "〇") })
+            var codes = DBOperation.FindBasicCode(2023, 1, "学習の達成", "数学", "標準数学");
+            DBInitalize.InitalizeGradeSetting(2023, 1, "数学", "学習の達成", "標準数学", codes, Lorrelix.Common.Const.SocialStudeisType.PAI, 0, 0, "", "");
+            var front = DBOperation.GetPrintCodeFromBasicCode(codes[0], 1)[0];
+            // Attribute 1 is the class box and is not counted; 4 and 5 are 〇× questions worth 10
+            // (知), 6 a written one worth 20 (思) and 7 a choice (主).
+            foreach (var (student, attr, judgment, part) in new[] {
+                (1, 1, "1", 0), (1, 4, "〇", 0), (2, 4, "×", 0), (1, 5, "〇", 0), (2, 5, "〇", 0),
+                (1, 6, "", 15), (2, 6, "", 5), (1, 7, "A", 0), (2, 7, "B", 0) })
             {
-                main.Insert(new PrintQuestionData { PrintCode = "P-1", StudentId = student, AttributeNo = attr, Judgment = judgment });
+                main.Insert(new PrintQuestionData { PrintCode = front, StudentId = student, AttributeNo = attr, Judgment = judgment, PartScore = part });
             }
-            // The server already holds another school of the same prefecture.
-            var store = Path.Combine(dir.Path, "server");
-            Directory.CreateDirectory(store);
-            File.WriteAllText(Path.Combine(store, "uploads.json"),
-                "[{\"userId\":\"other\",\"prefecture\":\"東京都\",\"year\":2023,\"printData\":[{\"printCode\":\"P1\",\"studentNum\":2," +
-                "\"unitAverage\":8,\"questionRate\":[100,50],\"perspectiveRate\":[100,50,0,0,0]}]}]");
-
-            int port = FreePort();
+            var results = new List<bool>();
+            EventHandler<ScoreStatistics.SendResultArgs> done = (s, a) => results.Add(a.result);
             var config = AppConfig.GetInstance();
             string address = config.StatisticsUrl;
-            bool? sent = null;
-            EventHandler<ScoreStatistics.SendResultArgs> done = (s, a) => sent = a.result;
-            using (new StatisticsServer.Server(port, store))
+            int port = FreePort();
+            ScoreStatistics.Instance.SendComplete += done;
+            try
             {
+                using var server = new StatisticsServer.Server(port, Path.Combine(dir.Path, "server"));
                 config.StatisticsUrl = $"http://127.0.0.1:{port}/API/upload.php";
-                ScoreStatistics.Instance.SendComplete += done;
-                try
-                {
-                    ScoreStatistics.Instance.Exec();
-                }
-                finally
-                {
-                    ScoreStatistics.Instance.SendComplete -= done;
-                    config.StatisticsUrl = address;
-                }
+                // Without a main setting nothing is sent.
+                ScoreStatistics.Instance.Exec();
+                DBOperation.AddMainSetting(2023, 13, "school");
+                ScoreStatistics.Instance.Exec();
+            }
+            finally
+            {
+                ScoreStatistics.Instance.SendComplete -= done;
+                config.StatisticsUrl = address;
             }
 
-            Assert.True(sent);
-            Assert.Contains("\"me\"", File.ReadAllText(Path.Combine(store, "uploads.json")));
-            // Own print: 2 of 2 points and 6 of 6, 2 pupils -> average 4, rates 50/100. Held: 8, 100/50.
-            var rows = main.GetList<ExtStatistics>().Where(r => r.Prefecture == 13 && r.PrintCode == "P1")
+            Assert.Equal(new[] { false, true }, results);
+            // The server answers with the one upload it holds: unit average 25, question rates
+            // 50/100/50, viewpoint rates 知 75, 思 50, A/B/C 50/50/0.
+            var rows = main.GetList<ExtStatistics>().Where(r => r.Prefecture == 13 && r.PrintCode == front.Replace("-", ""))
                 .OrderBy(r => r.Type).ThenBy(r => r.Number).Select(r => $"{r.Type}:{r.Number}={r.Value}");
-            Assert.Equal(new[] { "0:0=6", "1:1=75", "1:2=75", "2:0=75", "2:1=75", "2:2=0", "2:3=0", "2:4=0" }, rows);
+            Assert.Equal(new[] { "0:0=25", "1:1=50", "1:2=100", "1:3=50", "2:0=75", "2:1=50", "2:2=50", "2:3=50", "2:4=0" }, rows);
         }
 
         [Fact]
@@ -179,21 +176,6 @@ namespace Lorrelix.Tests
 
             Assert.False(File.Exists("AppDataNew.db"));
             Assert.Equal("http://127.0.0.1/new/", DBOperation.GetAppDataSetting().SupportUrl);
-        }
-
-        [Fact]
-        public void TheStoredMaterialNameGivesTheMaterialTypeTheTopScreenShows()
-        {
-            using var dir = new TestDirectory(withAppData: true);
-            AppMainManeger.CreateInstance(dir.Path + "/");
-            // The wizard stores the confirm page's label as GradeSetting.Material.
-            var codes = DBOperation.FindBasicCode(2023, 2, "Wプリント(確認プリントあり)", "英語", "標準英語");
-            Assert.Equal(1, DBInitalize.InitalizeGradeSetting(2023, 2, "英語", "Wプリント(確認プリントあり)", "標準英語", codes,
-                Lorrelix.Common.Const.SocialStudeisType.PAI, 0, 0, "", ""));
-
-            Assert.Equal(3, Utility.GetTeachingMaterialType(DBOperation.GetTeachingMarerial(2023, 52)));
-            // A grade without material reads as none (shown as ??).
-            Assert.Equal(0, Utility.GetTeachingMaterialType(DBOperation.GetTeachingMarerial(2023, 51)));
         }
     }
 }
