@@ -24,24 +24,15 @@ namespace Lorrelix.Tests
         public void ReadSheetTakesClassAndNumberFromTheirFrames()
         {
             var data = new ResultReadingData { ListRect = new List<ReadingRectangleInfo> { Rect("c", "2", 1), Rect("n", "1", 2), Rect("n2", "7", 3), Rect("x", "〇", 4) } };
+            var noClass = new ResultReadingData { ListRect = new List<ReadingRectangleInfo> { Rect("c", ""), Rect("n", ""), Rect("n2", "7") } };
 
             AutomaticReading.Judge(data);
+            AutomaticReading.Judge(noClass);
 
-            Assert.Equal("2", data.ClassName);
-            Assert.Equal(17, data.AttendanceNumber);
-            Assert.Equal(0, data.Result);
+            Assert.Equal(("2", 17, 0), (data.ClassName, data.AttendanceNumber, data.Result));
             Assert.Equal(new[] { "2", "1", "7", "〇" }, data.ListJudge.Select(s => s.Result));
-        }
-
-        [Fact]
-        public void ReadSheetWithoutClassIsUnreadableAndAOnesDigitAloneIsTheNumber()
-        {
-            var data = new ResultReadingData { ListRect = new List<ReadingRectangleInfo> { Rect("c", ""), Rect("n", ""), Rect("n2", "7") } };
-
-            AutomaticReading.Judge(data);
-
-            Assert.Equal(-11, data.Result);
-            Assert.Equal(7, data.AttendanceNumber);
+            // Without a class the sheet is unreadable (-11); a ones digit alone is the number.
+            Assert.Equal((-11, 7), (noClass.Result, noClass.AttendanceNumber));
         }
 
         [Fact]
@@ -131,22 +122,13 @@ namespace Lorrelix.Tests
         [Fact]
         public void ViewpointInputExcelCopyFillsTheShippedTemplate()
         {
-            string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");
-            using var input = new XLWorkbook(Path.Combine(templates, "Excel入力(観点別入力表-学習の達成).xlsx"));
-            using var output = new XLWorkbook(Path.Combine(templates, "Excel出力.xlsx"));
             var header = new ViewPointInputHeaderG { Semester = 1, UnitNumber = "3", UnitName = "式の計算", FullScoreSurfaceKnowledge = 20, FullScoreSurfaceThinking = 10, FullScoreBacksideKnowledge = 15, FullScoreBacksideThinking = 5 };
             var student = new ViewPointItemGakusyuuModel { Class = "1", Gender = "男", No = 4, Name = "山田", Scores = new List<ItemScoreSB> { new ItemScoreSB { KnowledgeMaxScoreS = 20 } } };
             student.Scores[0].KnowledgeScoreS = "18";
-            var writer = new ViewPointViewExcelGakusyuu();
-            Set(writer, "Headers", new List<ViewPointInputHeaderG> { header });
-            Set(writer, "ItemList", new ObservableCollection<ViewPointItemGakusyuuModel> { student });
-            Set(writer, "Config", new ParmViewpointInput { SelectedSemester = SemesterPeriod.SemesterType.All });
-            var args = new object[] { input.Worksheets.First(), output.Worksheets.First() };
 
-            Call(writer, "MakeHeader", args);
-            Call(writer, "MakeData", args);
+            var sheet = Fill(new ViewPointViewExcelGakusyuu(), "Excel入力(観点別入力表-学習の達成).xlsx", new List<ViewPointInputHeaderG> { header },
+                new ObservableCollection<ViewPointItemGakusyuuModel> { student }, new ParmViewpointInput { SelectedSemester = SemesterPeriod.SemesterType.All });
 
-            var sheet = output.Worksheets.First();
             Assert.Equal("3回", sheet.Cell(4, 6).GetString());
             Assert.Equal("式の計算", sheet.Cell(5, 6).GetString());
             Assert.Equal(15, sheet.Cell(8, 8).GetValue<int>());
@@ -158,9 +140,6 @@ namespace Lorrelix.Tests
         [Fact]
         public void WprintExcelCopyWithTheCheckPrintWritesFiveColumnsPerUnit()
         {
-            string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");
-            using var input = new XLWorkbook(Path.Combine(templates, "Excel入力(観点別入力表-Wプリント).xlsx"));
-            using var output = new XLWorkbook(Path.Combine(templates, "Excel出力.xlsx"));
             var headers = new List<ViewPointInputHeaderW>
             {
                 new ViewPointInputHeaderW { Semester = 1, UnitNumber = "1", UnitName = "a", FullScoreKakuninThinking = 6 },
@@ -168,26 +147,34 @@ namespace Lorrelix.Tests
             };
             var score = new ItemScoreHK { ThinkingMaxScoreK = 6 };
             score.ThinkingScoreK = "5";
-            var writer = new ViewPointViewExcelWPrintHK();
-            Set(writer, "Headers", headers);
-            Set(writer, "ItemList", new ObservableCollection<ViewPointItemWprintHKModel> { new ViewPointItemWprintHKModel { Name = "x", Scores = new List<ItemScoreHK> { score } } });
-            Set(writer, "Config", new ParmViewpointInput { SelectedSemester = SemesterPeriod.SemesterType.First, DisplayKakuninPrint = true });
-            var args = new object[] { input.Worksheets.First(), output.Worksheets.First() };
 
-            Call(writer, "MakeHeader", args);
-            Call(writer, "MakeData", args);
+            var sheet = Fill(new ViewPointViewExcelWPrintHK(), "Excel入力(観点別入力表-Wプリント).xlsx", headers,
+                new ObservableCollection<ViewPointItemWprintHKModel> { new ViewPointItemWprintHKModel { Name = "x", Scores = new List<ItemScoreHK> { score } } },
+                new ParmViewpointInput { SelectedSemester = SemesterPeriod.SemesterType.First, DisplayKakuninPrint = true });
 
-            var sheet = output.Worksheets.First();
             Assert.Equal(6, sheet.Cell(8, 10).GetValue<int>());
             Assert.Equal("確認プリント", sheet.Cell(6, 9).GetString());
             Assert.Equal("", sheet.Cell(4, 11).GetString());
             Assert.Equal("5", sheet.Cell(9, 10).GetString());
         }
 
-        private static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-
-        private static void Call(object target, string method, object[] args) =>
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        /// <summary>
+        /// The ClosedXML part of an Excel copy (MakeHeader, MakeData) run over the shipped template;
+        /// returns the filled output sheet.
+        /// </summary>
+        private static IXLWorksheet Fill(object writer, string template, object headers, object items, ParmViewpointInput config)
+        {
+            string templates = Path.Combine(AppContext.BaseDirectory, "..", "Data", "ExcelTemplate");
+            using var input = new XLWorkbook(Path.Combine(templates, template));
+            var output = new XLWorkbook(Path.Combine(templates, "Excel出力.xlsx"));
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            writer.GetType().GetField("Headers", flags).SetValue(writer, headers);
+            writer.GetType().GetField("ItemList", flags).SetValue(writer, items);
+            writer.GetType().GetField("Config", flags).SetValue(writer, config);
+            var args = new object[] { input.Worksheets.First(), output.Worksheets.First() };
+            writer.GetType().GetMethod("MakeHeader", flags).Invoke(writer, args);
+            writer.GetType().GetMethod("MakeData", flags).Invoke(writer, args);
+            return output.Worksheets.First();
+        }
     }
 }

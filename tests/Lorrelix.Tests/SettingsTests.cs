@@ -9,13 +9,12 @@ namespace Lorrelix.Tests
 {
     public class SettingsTests
     {
-        private static AppMainManeger NewMain(TestDirectory dir)
+        /// <summary>
+        /// The B-para screen loaded over one unit and the term-1 and year boundaries of grade 3, subject 2.
+        /// </summary>
+        private static AppMainManeger LoadParaprint(TestDirectory dir, out ObservableCollection<BPrintSetting> units, out ObservableCollection<BPrintSetting> semesters)
         {
-            return AppMainManeger.CreateInstance(dir.Path + "/");
-        }
-
-        private static void InsertParaprintRows(AppMainManeger db)
-        {
+            var db = AppMainManeger.CreateInstance(dir.Path + "/");
             db.Insert(new PrintSetting { BasicDataCode = "1A", PrintCodeFront = "P1", PrintCodeBack = "", Grade = 3, Subject = 2, UnitNumber = "1", UnitOrder = 1, UnitOrderDefault = 1, UnitName = "u1", Semester = 1, ScoreOfKnowledge = 50, ScoreOfThinking = 0, AbBoundaryOfKnowledge = 37, BcBoundaryOfKnowledge = 25, AbBoundaryOfThinking = 0, BcBoundaryOfThinking = 0 });
             foreach (int semester in new[] { 0, 1 })
             {
@@ -23,18 +22,18 @@ namespace Lorrelix.Tests
                 db.Insert(new PrintSemesterSetting { Grade = 3, Subject = 2, Semester = semester, View = ConstView.Thinking.Id, Score = 100, AbBoundary = 80, BcBoundary = 50 });
             }
             db.Insert(new PrintSemesterSetting { Grade = 3, Subject = 2, Semester = 1, View = ConstView.Subjective.Id, Subjective = "s" });
+            units = new ObservableCollection<BPrintSetting>();
+            semesters = new ObservableCollection<BPrintSetting>();
+            ParaprintSettingStore.Load(3, 2, units, semesters);
+            return db;
         }
 
         [Fact]
         public void ParaprintBoundariesSaveToPrintSettingAndPrintSemesterSetting()
         {
             using var dir = new TestDirectory();
-            var db = NewMain(dir);
-            InsertParaprintRows(db);
-            var units = new ObservableCollection<BPrintSetting>();
-            var semesters = new ObservableCollection<BPrintSetting>();
+            var db = LoadParaprint(dir, out var units, out var semesters);
 
-            ParaprintSettingStore.Load(3, 2, units, semesters);
             // Terms come first and the year (0) last.
             Assert.Equal(new[] { 1, 0 }, semesters.Select(s => s.Semester));
             // 60% of 50 is 30; the thinking viewpoint with no points keeps its boundaries.
@@ -55,11 +54,7 @@ namespace Lorrelix.Tests
         public void ParaprintSaveRollsBackWhenAUnitRowIsGone()
         {
             using var dir = new TestDirectory();
-            var db = NewMain(dir);
-            InsertParaprintRows(db);
-            var units = new ObservableCollection<BPrintSetting>();
-            var semesters = new ObservableCollection<BPrintSetting>();
-            ParaprintSettingStore.Load(3, 2, units, semesters);
+            var db = LoadParaprint(dir, out var units, out var semesters);
             db.ExecuteQuery("delete from PrintSetting");
             ParaprintSettingStore.SetCuttingPoint(semesters, true, 90);
 
@@ -71,7 +66,7 @@ namespace Lorrelix.Tests
         public void MaterialWeightSplitsEachTermBetweenTheTestAndTheUserItems()
         {
             using var dir = new TestDirectory();
-            var db = NewMain(dir);
+            var db = AppMainManeger.CreateInstance(dir.Path + "/");
             db.Insert(new MaterialWeightSetting { Grade = 3, Subject = 2, Semester = 1, Unit = 0, Weight = 100 });
             db.Insert(new UserItemSetting { Grade = 3, Subject = 2, Semester = 1, Unit = 1, Name = "a" });
             db.Insert(new UserItemSetting { Grade = 3, Subject = 2, Semester = 1, Unit = 2, Name = "b" });
