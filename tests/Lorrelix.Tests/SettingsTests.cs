@@ -51,15 +51,19 @@ namespace Lorrelix.Tests
         }
 
         [Fact]
-        public void ParaprintSaveRollsBackWhenAUnitRowIsGone()
+        public void ParaprintSaveRollsBackWhenAUnitRowIsGoneAndTheNextSaveWorks()
         {
             using var dir = new TestDirectory();
             var db = LoadParaprint(dir, out var units, out var semesters);
-            db.ExecuteQuery("delete from PrintSetting");
-            ParaprintSettingStore.SetCuttingPoint(semesters, true, 90);
+            ParaprintSettingStore.SetCuttingPoint(units, true, 60);
+            // A second unit whose row was deleted meanwhile fails after the first one is written.
+            units.Add(new BPrintSetting { Id = 999, Params = units[0].Params });
 
             Assert.False(ParaprintSettingStore.Save(3, 2, units, semesters));
-            Assert.All(db.GetList(new PrintSemesterSetting { Grade = 3, Subject = 2, View = ConstView.Knowlage.Id }), r => Assert.Equal(80, r.AbBoundary));
+            Assert.Equal(37, db.GetList(new PrintSetting()).Single().AbBoundaryOfKnowledge);
+            // The failed save let go of its transaction, so the next one can start.
+            units.RemoveAt(1);
+            Assert.True(ParaprintSettingStore.Save(3, 2, units, semesters));
         }
 
         [Fact]
