@@ -69,13 +69,16 @@ namespace Lorrelix.Tests
         {
             using var dir = new TestDirectory(withAppData: true);
             var db = AppMainManeger.CreateInstance(dir.Path + "/");
-            AppDataManeger.GetInstance().ExecuteQuery("delete from BasicDataUnitInfo where UnitOrder = 2");
+            var science = DBOperation.FindBasicCode(Year, 2, "学習の達成", "理科", "標準理科")[0];
+            AppDataManeger.GetInstance().ExecuteQuery($"delete from BasicDataUnitInfo where UnitOrder = 2 and BasicDataCode = '{science}'");
 
             Assert.Equal(-1, Init(2, "理科", "学習の達成", out _));
 
             Assert.Empty(db.GetList<GradeSetting>());
             Assert.Empty(db.GetList<PrintSetting>());
             Assert.Empty(db.GetList<RatingBaseSetting>());
+            // The failed registration let go of its transaction, so the next one can start.
+            Assert.Equal(1, Init(1, "数学", "学習の達成", out _));
         }
 
         [Fact]
