@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using SQliteDatabase;
 using Xunit;
@@ -7,22 +6,6 @@ namespace Lorrelix.Tests
 {
     public class SQliteDatabaseTests
     {
-        [Fact]
-        public void CreateInstanceOnEmptyFolderCreatesTablesAndTriggers()
-        {
-            using var dir = new TestDirectory();
-            var db = AppMainManeger.CreateInstance(dir.Path + "/");
-
-            Assert.True(File.Exists(Path.Combine(dir.Path, "AppMain.db")));
-            var tables = db.ExecuteReader("select name from sqlite_master where type='table'").Select(r => (string)r["name"]).ToList();
-            Assert.Contains("PrintData", tables);
-            Assert.Contains("ExtStatistics", tables);
-            Assert.Contains("DBVersion", tables);
-            var triggers = db.ExecuteReader("select name from sqlite_master where type='trigger'");
-            Assert.Equal(50, triggers.Count);
-            Assert.Equal(AppMainManeger.VERSION, db.GetList<SQLiteWrapper.DBVersion>().Single().Version);
-        }
-
         [Fact]
         public void OlderVersionRunsTheVersionSteps()
         {

@@ -140,6 +140,11 @@ namespace Lorrelix.Tests
             var info = DisplayControlInfo.GetInstance();
             Assert.True(info.ExistenceOfAppConfig);
             Assert.True(File.Exists(Path.Combine(data, "AppMain.db")));
+            // The new database has the 26 tables and DBVersion, the change-time triggers and the current version.
+            var db = AppMainManeger.GetInstance();
+            Assert.Equal(27, db.ExecuteReader("select name from sqlite_master where type = 'table' and name <> 'sqlite_sequence'").Count);
+            Assert.Equal(50, db.ExecuteReader("select name from sqlite_master where type = 'trigger'").Count);
+            Assert.Equal(AppMainManeger.VERSION, db.GetList<SQLiteWrapper.DBVersion>().Single().Version);
             Assert.Equal(data, info.SaveDestinationFolder);
             Assert.True(info.SendEnable);
             // A stored school-affairs value outside 0..3 is read as 0.
