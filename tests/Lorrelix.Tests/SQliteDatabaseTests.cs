@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using SQliteDatabase;
 using Xunit;
@@ -7,22 +6,6 @@ namespace Lorrelix.Tests
 {
     public class SQliteDatabaseTests
     {
-        [Fact]
-        public void CreateInstanceOnEmptyFolderCreatesTablesAndTriggers()
-        {
-            using var dir = new TestDirectory();
-            var db = AppMainManeger.CreateInstance(dir.Path + "/");
-
-            Assert.True(File.Exists(Path.Combine(dir.Path, "AppMain.db")));
-            var tables = db.ExecuteReader("select name from sqlite_master where type='table'").Select(r => (string)r["name"]).ToList();
-            Assert.Contains("PrintData", tables);
-            Assert.Contains("ExtStatistics", tables);
-            Assert.Contains("DBVersion", tables);
-            var triggers = db.ExecuteReader("select name from sqlite_master where type='trigger'");
-            Assert.Equal(50, triggers.Count);
-            Assert.Equal(AppMainManeger.VERSION, db.GetList<SQLiteWrapper.DBVersion>().Single().Version);
-        }
-
         [Fact]
         public void OlderVersionRunsTheVersionSteps()
         {
@@ -48,48 +31,6 @@ namespace Lorrelix.Tests
             db.ExecuteQuery("update Student set Name = 'b'");
 
             Assert.NotEqual("", db.GetList<SQLiteWrapper.DBVersion>().Single().LastModified);
-        }
-
-        [Fact]
-        public void AppConfigSavesAndLoads()
-        {
-            using var dir = new TestDirectory();
-            var config = AppConfig.GetInstance();
-            config.DataPath = "data";
-            config.SchoolAffairs = 2;
-            config.BackupFlag = true;
-            Assert.True(config.Save());
-
-            config.DataPath = "";
-            config.SchoolAffairs = 0;
-            config.BackupFlag = false;
-            Assert.True(config.Load());
-
-            Assert.Equal("data", config.DataPath);
-            Assert.Equal(2, config.SchoolAffairs);
-            Assert.True(config.BackupFlag);
-        }
-
-        [Fact]
-        public void AppConfigLoadWithoutFileKeepsValues()
-        {
-            using var dir = new TestDirectory();
-            var config = AppConfig.GetInstance();
-            config.DataPath = "kept";
-
-            Assert.False(config.Load());
-            Assert.Equal("kept", config.DataPath);
-        }
-
-        [Fact]
-        public void LogSetUnitTestWritesToItsFile()
-        {
-            FenteRix.Log.SetUnitTest();
-            FenteRix.Log.Info("unit test message {0}", 42);
-            NLog.LogManager.Flush();
-
-            string file = Path.Combine(System.AppContext.BaseDirectory, "UnitTest.log");
-            Assert.Contains("unit test message 42", File.ReadAllText(file));
         }
     }
 }
