@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using SQliteDatabase;
 using Xunit;
@@ -31,6 +32,16 @@ namespace Lorrelix.Tests
             db.ExecuteQuery("update Student set Name = 'b'");
 
             Assert.NotEqual("", db.GetList<SQLiteWrapper.DBVersion>().Single().LastModified);
+        }
+
+        [Fact]
+        public void LogSetUnitTestSendsMessagesToItsFile()
+        {
+            FenteRix.Log.SetUnitTest();
+            FenteRix.Log.Info("unit test message {0}", 42);
+            NLog.LogManager.Flush();
+
+            Assert.Contains("unit test message 42", File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "UnitTest.log")));
         }
     }
 }
