@@ -47,6 +47,9 @@ namespace Lorrelix.Tests
             Assert.Equal(attributes.Select(s => (s.AttributeNo, s.Type, s.View)), frames.Select(s => (s.AttributeNumber, s.ReadingType, s.Kind)));
             Assert.Equal(attributes.Select(s => s.X / 2.0), frames.Select(s => s.PosX));
             Assert.Contains(frames, s => s.ReadingType == "c");
+            // The review screen takes the ones frame right after the tens frame, and the tens frame right before it.
+            var types = frames.Select(s => s.ReadingType).ToList();
+            Assert.Equal(types.IndexOf("n") + 1, types.IndexOf("n2"));
         }
 
         [Fact]

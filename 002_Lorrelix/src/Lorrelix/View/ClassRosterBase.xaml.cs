@@ -231,13 +231,18 @@ namespace Lorrelix.View
             {
                 IsRequiredSaving = false;
                 // Reloading rebuilds studentInfos from the database and drops all unsaved edits.
-                // Every child control is then re-initialised so none keeps showing the discarded
-                // rows.
+                // The current class is kept within the stored class count, every child control is
+                // re-initialised, and ChangeEdit shows the view of the stored roster type.
                 LoadFromDatabase();
+                if (Clss > GetClassNum())
+                {
+                    Clss = GetClassNum();
+                }
                 ((ClassRosterBoysAndGirls)_uc[TYPE_UNITY_VIEW]).Init(Grade, Clss);
                 ((ClassRosterByGender)_uc[TYPE_GENDER_VIEW]).Init(Grade, Clss);
                 ((ClassRosterBoysAndGirlsEdit)_uc[TYPE_UNITY_EDIT]).Init(Grade, Clss);
                 ((ClassRosterByGenderEdit)_uc[TYPE_GENDER_EDIT]).Init(Grade, Clss);
+                ChangeEdit(Mode);
             }
         }
 

@@ -123,7 +123,11 @@ namespace Lorrelix.View
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            _parent.Save();
+            // 保存で名簿が読み直されるので、表示中の画面に読み直した行を持たせる
+            if (_parent.Save())
+            {
+                _parent.ChangeEdit(IsEdit ? ClassRosterBase.MODE.EDIT : ClassRosterBase.MODE.VIEW);
+            }
             Init(IsEdit);
         }
 

@@ -221,7 +221,9 @@ namespace Lorrelix.View
                 this.btnNumberUp.IsEnabled = false;
                 //自動読取で使用する変数の初期化
                 this._parent.ParameterAutoReading.ClearAll();
-                this._parent.ParameterAutoReading.SetParameters(this.txtFolder.Text, this.txtClass.Text, _dspCntlInfo.SelectedGrade);
+                //男女別名簿のときは選んだ性別（1:男 2:女）を読取データに持たせる
+                int gender = this.grdGender.Visibility != Visibility.Visible ? 0 : (this.radBoy.IsChecked == true ? 1 : 2);
+                this._parent.ParameterAutoReading.SetParameters(this.txtFolder.Text, this.txtClass.Text, _dspCntlInfo.SelectedGrade, gender);
                 //自動採点を実施
                 this._parent.ExcuteAutomaticReading();
             }

@@ -1006,7 +1006,7 @@ namespace Lorrelix.View
                                     Result = item.ListJudge[dif].Result,
                                     ClassName = item.ClassName,
                                     AttendenceNumber = item.AttendanceNumber,
-                                    Gender = 0,
+                                    Gender = this._parent.ParameterAutoReading.TargetGender,
                                 };
 
                                 dif += 1;
@@ -1093,7 +1093,7 @@ namespace Lorrelix.View
                                         Result = item.ListJudge[dif].Result,
                                         ClassName = item.ClassName,
                                         AttendenceNumber = item.AttendanceNumber,
-                                        Gender = 0,
+                                        Gender = this._parent.ParameterAutoReading.TargetGender,
                                     };
 
                                     lstData.Add(current);
@@ -1120,7 +1120,7 @@ namespace Lorrelix.View
                                     Result = item.ListJudge[dif].Result,
                                     ClassName = item.ClassName,
                                     AttendenceNumber = item.AttendanceNumber,
-                                    Gender = 0,
+                                    Gender = this._parent.ParameterAutoReading.TargetGender,
                                 };
 
                                 lstData.Add(current);
@@ -1225,7 +1225,7 @@ namespace Lorrelix.View
                                 Result = item.ListJudge[dif].Result,
                                 ClassName = item.ClassName,
                                 AttendenceNumber = item.AttendanceNumber,
-                                Gender = 0,
+                                Gender = this._parent.ParameterAutoReading.TargetGender,
                             };
 
 

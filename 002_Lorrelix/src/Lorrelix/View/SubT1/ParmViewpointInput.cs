@@ -163,25 +163,32 @@ namespace Lorrelix.View.SubT1
         /// 対象学年
         /// </summary>
         public int TargetGrade { get; set; }
+
+        /// <summary>
+        /// 対象性別（男女別名簿のとき 1:男 2:女、それ以外 0）
+        /// </summary>
+        public int TargetGender { get; set; }
         /// <summary>
         /// クリア―メソッド
         /// </summary>
         /// <remarks>独自</remarks>
         public void ClearAll()
         {
-            // Empty strings and grade 0 mark an unset target.
+            // Empty strings, grade 0 and gender 0 mark an unset target.
             this.InputImageFolder = string.Empty;
             this.TargetClass = string.Empty;
             this.TargetGrade = 0;
+            this.TargetGender = 0;
         }
 
         // 設定メソッド
-        public void SetParameters(string folder, string targetClass, int grade)
+        public void SetParameters(string folder, string targetClass, int grade, int gender)
         {
             // Values are stored as given, without checks.
             this.InputImageFolder = folder;
             this.TargetClass = targetClass;
             this.TargetGrade = grade;
+            this.TargetGender = gender;
         }
 
         public ParmAutoReading()

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using LiveCharts;
+using Lorrelix.View.SubT2.SubQuestionSpreadsheet;
 using SQliteDatabase;
 
 namespace Lorrelix.View.MainT.PersonalReport
@@ -110,7 +111,9 @@ namespace Lorrelix.View.MainT.PersonalReport
                 var values = stats.Where(s => s.Number == number).Select(s => (s.Prefecture, ok: double.TryParse(s.Value, out double v), v)).Where(x => x.ok).ToList();
                 var local = values.Where(x => x.Prefecture == pref).ToList();
                 if (flags.prefectureAverageOnOff && local.Count > 0) score.chartScoreAvePref = new ChartValues<double> { local.Average(x => x.v) };
-                if (flags.nationalAverageOnOff && values.Count > 0) score.chartScoreAveNational = new ChartValues<double> { values.Average(x => x.v) };
+                // 全国は都道府県番号0（PREF_NAME の先頭）で保存されている
+                var national = values.Where(x => x.Prefecture == 0).ToList();
+                if (flags.nationalAverageOnOff && national.Count > 0) score.chartScoreAveNational = new ChartValues<double> { national.Average(x => x.v) };
             }
 
             this.DataContext = this.Data;
@@ -204,6 +207,10 @@ namespace Lorrelix.View.MainT.PersonalReport
                 foreach (var a in attrs.Where(x => x.PrintCode == code))
                 {
                     var q = answers.Where(x => x.AttributeNo == a.AttributeNo).ToList();
+                    // 記述(p)は部分点を配点に照らして小問集計表と同じく〇△×にし、平均は得た点から出す
+                    bool part = a.Type == "p";
+                    int.TryParse(a.Score, out int point);
+                    var mine = q.FirstOrDefault(x => x.StudentId == studentId);
                     var item = new SubQuestionData
                     {
                         LargeNo = a.LargeQuestion ?? "",
@@ -212,11 +219,11 @@ namespace Lorrelix.View.MainT.PersonalReport
                         SmallContent = a.Summary ?? "",
                         ViewPoint = a.View,
                         SameQuestion = a.SameQuestion ?? "",
-                        Judge = q.FirstOrDefault(x => x.StudentId == studentId)?.Judgment ?? "-",
+                        Judge = mine == null ? "-" : part ? SubQuestionSpreadsheetInput.MarkOf(mine.PartScore ?? 0, point) : mine.Judgment ?? "-",
                     };
                     if (q.Count > 0)
                     {
-                        item.AveRaw = System.Math.Round(q.Count(x => x.Judgment == "〇") * 100.0 / q.Count, 1);
+                        item.AveRaw = System.Math.Round(part ? q.Sum(x => x.PartScore ?? 0) * 100.0 / (point * q.Count) : q.Count(x => x.Judgment == "〇") * 100.0 / q.Count, 1);
                         item.Average = $"{item.AveRaw:0.0}";
                     }
                     ret.Add(item);

@@ -132,7 +132,8 @@ namespace Lorrelix.View.SubT1.LearningView
                     }
                 }
 
-                var rowIndex = this.dataGrid.Items.IndexOf(this.dataGrid.SelectedItem);
+                // SelectionUnit="Cell" leaves SelectedItem null, so the row is the current cell's.
+                var rowIndex = this.dataGrid.Items.IndexOf(this.dataGrid.CurrentItem);
                 if (rowIndex < 0) return;
 
                 var cur = this.dataGrid.CurrentColumn;
@@ -142,8 +143,9 @@ namespace Lorrelix.View.SubT1.LearningView
                 // its editing template and shows the value set on the model.
                 this.dataGrid.BeginEdit();
                 // The four frozen columns (組, 番号, 性別, 氏名) come before the score columns, so
-                // DisplayIndex 4 maps to Scores[0].
-                ItemList[rowIndex].Scores[cur.DisplayIndex - 4].Score = args.Text;
+                // DisplayIndex 4 maps to Scores[0]. The row is the one the grid shows, whose
+                // Scores hold the shown columns in a term or class view too.
+                ((LearningItemModel)this.dataGrid.Items[rowIndex]).Scores[cur.DisplayIndex - 4].Score = args.Text;
                 this.dataGrid.CancelEdit();
             }
             catch { }
@@ -909,11 +911,11 @@ namespace Lorrelix.View.SubT1.LearningView
             if (tempList2.Count < 1) return result;
 
             int prow = 0;
-            // Rows are indexed into ItemList. Init's filtered views hold copies or subsets of
-            // ItemList, so a grid row number only matches ItemList when the grid shows ItemList
-            // itself.
-            for (int row = (int)startRow; row < ItemList.Count; row++)
+            // Rows are the ones the grid shows: in a term or class view these hold only the shown
+            // scores, which they share with ItemList.
+            for (int row = (int)startRow; row < this.dataGrid.Items.Count; row++)
             {
+                var rowItem = (LearningItemModel)this.dataGrid.Items[row];
                 // Excel指定列 - 名前やクラスのカラム数（DisplayIndexは０始まり）
                 int j = (int)startCol - CST_DATA_START_COLUMN_NO;
                 foreach (var cellText in tempList2[prow])
@@ -923,19 +925,19 @@ namespace Lorrelix.View.SubT1.LearningView
                     var result_ABC = CheckABCValue(cellText);
                     if (result_ABC == null)
                     {
-                        ItemList[row].Scores[j].Score = "";
+                        rowItem.Scores[j].Score = "";
                         result = false;
                     }
                     else
                     {
-                        ItemList[row].Scores[j].Score = result_ABC;
+                        rowItem.Scores[j].Score = result_ABC;
                     }
 
                     
                     j++;
                     // Cells past the last score column of a row are dropped rather than wrapped
                     // onto the next row.
-                    if (j >= ItemList[row].Scores.Count) break;
+                    if (j >= rowItem.Scores.Count) break;
                 }
                 prow++;
                 // Stops when the pasted rows run out. Students below the pasted block keep their
@@ -943,9 +945,8 @@ namespace Lorrelix.View.SubT1.LearningView
                 if (prow >= tempList2.Count) break;
             }
 
-            //リバインドは必要
-            ItemList = new ObservableCollection<LearningItemModel>(ItemList);
-            this.dataGrid.ItemsSource = ItemList;
+            //再表示は必要（ItemsSource は Init が結び付けた DataContext のまま）
+            this.dataGrid.Items.Refresh();
 
             return result;
         }

@@ -398,8 +398,9 @@ namespace Lorrelix.View.SubT2.MaterialList
                         model.Total.TotalScore = $"{total}";
 
                         sb.Clear();
-                        // Maps A to 3, B to 2 and anything else, including null, to 1; every
-                        // student's row counts at least 1.
+                        // kScore and tScore are the class sums. sScore maps A to 3, B to 2 and
+                        // anything else to 1; the subjective score is a number, so sScore is
+                        // recomputed below from the graded counts.
                         sb.Append("select sum(KnowledgeScore) as kScore, sum(ThinkingScore) as tScore,");
                         sb.Append(" sum(case when SubjectiveScore = 'A' then 3");
                         sb.Append(" when SubjectiveScore = 'B' then 2 else 1 end)");
@@ -450,10 +451,12 @@ namespace Lorrelix.View.SubT2.MaterialList
                         long sB = 0;
                         long sC = 0;
 
-                        // Any grade other than A or B, null included, is added into C.
+                        // SubjectiveScore is a number: it is graded A/B/C by the item's subjective
+                        // boundaries. The NULL group counts no rows, so it adds nothing to C.
                         foreach (var tran in dataList)
                         {
-                            var type = (string)tran["SubjectiveScore"];
+                            var type = !(tran["SubjectiveScore"] is long score) ? ""
+                                : score >= target.AbBoundaryOfSubjective ? "A" : score >= target.BcBoundaryOfSubjective ? "B" : "C";
 
                             if (type == "A")
                             {
@@ -468,6 +471,9 @@ namespace Lorrelix.View.SubT2.MaterialList
                                 sC += (long)tran["count"];
                             }
                         }
+                        // The subjective rate is taken from these grades (A 3, B 2, C 1), not from the
+                        // query's sScore, which compares the number with 'A' and 'B'.
+                        sScore = sA * 3 + sB * 2 + sC;
                         var knowledgeAverage = (double)kScore / students.Count;
                         var thinkingAverage = (double)tScore / students.Count;
                         // Example: 30 students with sScore 75 gives 2.5, a rate of 2.5/3*100 =

@@ -715,7 +715,7 @@ namespace Lorrelix.View.SubT2.SubQuestionSpreadsheet
         /// <summary>
         /// 満点は〇、0点は×、その間は△
         /// </summary>
-        private static string MarkOf(double value, double full)
+        internal static string MarkOf(double value, double full)
         {
             if (value >= full)
             {
