@@ -133,8 +133,8 @@ namespace Lorrelix.View.SubT1.LearningView
                 }
 
                 // SelectionUnit="Cell" leaves SelectedItem null, so the row is the current cell's.
-                var rowIndex = this.dataGrid.Items.IndexOf(this.dataGrid.CurrentItem);
-                if (rowIndex < 0) return;
+                var row = this.dataGrid.CurrentItem as LearningItemModel;
+                if (row == null) return;
 
                 var cur = this.dataGrid.CurrentColumn;
                 if (cur == null) return;
@@ -145,7 +145,7 @@ namespace Lorrelix.View.SubT1.LearningView
                 // The four frozen columns (組, 番号, 性別, 氏名) come before the score columns, so
                 // DisplayIndex 4 maps to Scores[0]. The row is the one the grid shows, whose
                 // Scores hold the shown columns in a term or class view too.
-                ((LearningItemModel)this.dataGrid.Items[rowIndex]).Scores[cur.DisplayIndex - 4].Score = args.Text;
+                row.Scores[cur.DisplayIndex - 4].Score = args.Text;
                 this.dataGrid.CancelEdit();
             }
             catch { }

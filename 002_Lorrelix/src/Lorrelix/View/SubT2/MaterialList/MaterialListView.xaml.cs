@@ -398,9 +398,9 @@ namespace Lorrelix.View.SubT2.MaterialList
                         model.Total.TotalScore = $"{total}";
 
                         sb.Clear();
-                        // kScore and tScore are the class sums. sScore maps A to 3, B to 2 and
-                        // anything else to 1; the subjective score is a number, so sScore is
-                        // recomputed below from the graded counts.
+                        // Only kScore and tScore, the class sums, are read. The query's sScore
+                        // compares the numeric subjective score with 'A' and 'B', so the
+                        // subjective sum is taken below from the graded counts instead.
                         sb.Append("select sum(KnowledgeScore) as kScore, sum(ThinkingScore) as tScore,");
                         sb.Append(" sum(case when SubjectiveScore = 'A' then 3");
                         sb.Append(" when SubjectiveScore = 'B' then 2 else 1 end)");
@@ -421,7 +421,6 @@ namespace Lorrelix.View.SubT2.MaterialList
 
                         long kScore = 0;
                         long tScore = 0;
-                        long sScore = 0;
 
                         if (record["kScore"] != null && !(record["kScore"] is DBNull))
                         {
@@ -430,10 +429,6 @@ namespace Lorrelix.View.SubT2.MaterialList
                         if (record["tScore"] != null && !(record["tScore"] is DBNull))
                         {
                             tScore = (long)record["tScore"];
-                        }
-                        if (record["sScore"] != null && !(record["sScore"] is DBNull))
-                        {
-                            sScore = (long)record["sScore"];
                         }
 
                         sb.Clear();
@@ -471,9 +466,8 @@ namespace Lorrelix.View.SubT2.MaterialList
                                 sC += (long)tran["count"];
                             }
                         }
-                        // The subjective rate is taken from these grades (A 3, B 2, C 1), not from the
-                        // query's sScore, which compares the number with 'A' and 'B'.
-                        sScore = sA * 3 + sB * 2 + sC;
+                        // The subjective rate is taken from these grades (A 3, B 2, C 1).
+                        long sScore = sA * 3 + sB * 2 + sC;
                         var knowledgeAverage = (double)kScore / students.Count;
                         var thinkingAverage = (double)tScore / students.Count;
                         // Example: 30 students with sScore 75 gives 2.5, a rate of 2.5/3*100 =
