@@ -3,6 +3,7 @@ using Lorrelix.DBIO;
 using SQliteDatabase;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -373,6 +374,136 @@ namespace Lorrelix
 
             // Dividing an int by a double yields a double, so no cast is needed here.
             return score / full * 100d;
+        }
+
+        /// <summary>
+        /// 表示中の要素を１ページに印刷します。
+        /// </summary>
+        /// <param name="targetElement">印刷する要素（表示中の表やグラフ）</param>
+        public static void PrintElement(FrameworkElement targetElement)
+        {
+            try
+            {
+                // ScoreDistributionTableBase.CopyImage と同じく、要素の範囲を VisualBrush で描く
+                var area = System.Windows.Media.VisualTreeHelper.GetDescendantBounds(targetElement);
+                RenderTargetBitmap elementImage = new RenderTargetBitmap((int)area.Width, (int)area.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
+                var dv = new System.Windows.Media.DrawingVisual();
+                using (var ctx = dv.RenderOpen())
+                {
+                    ctx.DrawRectangle(new System.Windows.Media.VisualBrush(targetElement), null, area);
+                }
+                elementImage.Render(dv);
+
+                using (Bitmap bmp = new Bitmap(elementImage.PixelWidth, elementImage.PixelHeight, PixelFormat.Format32bppArgb))
+                {
+                    BitmapData data = bmp.LockBits(new Rectangle(System.Drawing.Point.Empty, bmp.Size), ImageLockMode.WriteOnly, bmp.PixelFormat);
+                    elementImage.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+                    bmp.UnlockBits(data);
+
+                    // PersonalReport の印刷と同じく、印刷可能範囲に縦横比を保って縮め、中央に描く
+                    var pd = new System.Drawing.Printing.PrintDocument();
+                    pd.PrintPage += (sender, e) =>
+                    {
+                        double rasioFactor = Math.Min((int)e.PageSettings.PrintableArea.Width / (double)bmp.Width, (int)e.PageSettings.PrintableArea.Height / (double)bmp.Height);
+                        e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                        int left = (int)((e.PageSettings.PrintableArea.Width - bmp.Width * rasioFactor) / 2);
+                        int top = (int)((e.PageSettings.PrintableArea.Height - bmp.Height * rasioFactor) / 2);
+                        e.Graphics.DrawImage(bmp, left, top, (int)(bmp.Width * rasioFactor), (int)(bmp.Height * rasioFactor));
+                    };
+                    pd.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins(10, 10, 10, 10);
+                    System.Windows.Forms.PrintDialog pdlg = new System.Windows.Forms.PrintDialog();
+                    pdlg.Document = pd;
+                    if (pdlg.ShowDialog() == System.Windows.Forms.DialogResult.OK) pd.Print();
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex);
+                Lorrelix.Dialog.Message.Show("印刷に失敗しました。", Lorrelix.Dialog.MessageType.Information);
+            }
+        }
+
+        /// <summary>
+        /// 表をタブ区切りのテキストでクリップボードにコピーします。Excel に貼り付けると同じセルになります。
+        /// </summary>
+        /// <param name="rows">見出しの行から順に、１行ずつのセルの値</param>
+        public static void CopyTable(IEnumerable<IEnumerable<object>> rows)
+        {
+            StringWriter writer = new StringWriter();
+            foreach (var row in rows)
+            {
+                writer.WriteLine(string.Join("\t", row));
+            }
+            System.Windows.Clipboard.SetDataObject(writer.ToString());
+            Lorrelix.Dialog.Message.Show("クリップボードにコピーしました。", Lorrelix.Dialog.MessageType.Information);
+        }
+
+        /// <summary>
+        /// 見出しパネルと表を、表に見えている列のとおりにクリップボードにコピーします。
+        /// 見出しと列の少ない表は、列の一番多い表に右端をそろえます。
+        /// </summary>
+        /// <param name="header">見出しパネル</param>
+        /// <param name="grids">上から順の表（DataTable を表示している）</param>
+        public static void CopyTable(Panel header, params DataGrid[] grids)
+        {
+            int width = grids.Max(g => g.Columns.Count);
+            var rows = new List<IEnumerable<object>>();
+
+            // 見出しは列ごとに下の段をそろえる（題名はその列のまとまりの先頭の列に入る）
+            List<List<string>> columns = HeaderColumns(header);
+            int height = columns.Select(c => c.Count).DefaultIfEmpty(0).Max();
+            for (int r = 0; r < height; r++)
+            {
+                int line = r - height;
+                rows.Add(Enumerable.Repeat(string.Empty, width - grids.Min(g => g.Columns.Count))
+                    .Concat(columns.Select(c => line + c.Count >= 0 ? c[line + c.Count] : string.Empty)).ToArray());
+            }
+
+            foreach (DataGrid grid in grids)
+            {
+                foreach (System.Data.DataRowView row in grid.Items.OfType<System.Data.DataRowView>())
+                {
+                    rows.Add(Enumerable.Repeat<object>(string.Empty, width - grid.Columns.Count)
+                        .Concat(grid.Columns.OfType<DataGridBoundColumn>().Select(c => row[((System.Windows.Data.Binding)c.Binding).Path.Path])).ToArray());
+                }
+            }
+
+            CopyTable(rows);
+        }
+
+        /// <summary>
+        /// 見出しの文字を列ごとに上から取得します。縦の StackPanel は段を積み、横の StackPanel は列を並べます。
+        /// </summary>
+        private static List<List<string>> HeaderColumns(object element)
+        {
+            var columns = new List<List<string>>();
+            if (element is Border border)
+            {
+                return HeaderColumns(border.Child);
+            }
+            if (element is TextBlock text)
+            {
+                // 縦書き表示のための改行は取り除く
+                columns.Add(new List<string> { text.Text.Replace("\r", string.Empty).Replace("\n", string.Empty) });
+            }
+            if (element is StackPanel panel)
+            {
+                foreach (var child in panel.Children)
+                {
+                    List<List<string>> sub = HeaderColumns(child);
+                    if (panel.Orientation == Orientation.Horizontal)
+                    {
+                        columns.AddRange(sub);
+                        continue;
+                    }
+                    for (int i = 0; i < sub.Count; i++)
+                    {
+                        if (i == columns.Count) columns.Add(new List<string>());
+                        columns[i].AddRange(sub[i]);
+                    }
+                }
+            }
+            return columns;
         }
 
         private static object ExitFrames(object obj)

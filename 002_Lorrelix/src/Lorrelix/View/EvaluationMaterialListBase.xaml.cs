@@ -47,6 +47,14 @@ namespace Lorrelix.View
                 ((EvaluationMaterialList)_uc[0]).UpdateData(clss, semester, isUnit);
         }
 
+        /// <summary>
+        /// 表示中の一覧をエクセル整形コピーする
+        /// </summary>
+        public void CopyExcel()
+        {
+            ((EvaluationMaterialList)_uc[0]).MaterialListView.CopyExcel();
+        }
+
         private void Parent_ViewMoving(object sender, MainWindow.MoveViewEventArgs e)
         {
             // The handler returns early when hidden and does nothing otherwise.

@@ -211,9 +211,9 @@ namespace Lorrelix.View
 			UpdateData();
 		}
 
-		// 印刷は次期バージョンにて・・・
 		private void btnPrint_Click( object sender, RoutedEventArgs e )
 		{
+			Utility.PrintElement( this._parent.grdInputOperation );
 		}
 
 		private void btnSaveImage_Click( object sender, RoutedEventArgs e )

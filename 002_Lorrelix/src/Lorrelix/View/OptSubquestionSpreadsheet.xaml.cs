@@ -150,11 +150,11 @@ namespace Lorrelix.View
 
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
-
+            Utility.PrintElement(_parent.grdInputOperation);
         }
         private void btnExcelFormatCopy_Click(object sender, RoutedEventArgs e)
         {
-
+            _parent.CopyExcel();
         }
 
         /// <summary>

@@ -195,6 +195,7 @@ namespace Lorrelix.View
         /// <param name="e"></param>
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
+            Utility.PrintElement(_parent.grdInputOperation);
         }
         /// <summary>
         /// エクセル整形コピーボタンクリック

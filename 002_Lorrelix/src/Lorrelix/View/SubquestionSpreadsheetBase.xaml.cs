@@ -69,6 +69,15 @@ namespace Lorrelix.View {
         }
 
 
+        // エクセル整形コピー（表示中の組または学年の表）
+        public void CopyExcel() {
+            if (_uc[(int)AggregateType.Class].Visibility == Visibility.Visible) {
+                ((SubquestionSpreadsheetClass)_uc[(int)AggregateType.Class]).CopyExcel();
+            } else {
+                ((SubquestionSpreadsheetGrade)_uc[(int)AggregateType.College]).CopyExcel();
+            }
+        }
+
         public void GoSubquestionInput() {
             _mw.GoSubquestionInput();
         }

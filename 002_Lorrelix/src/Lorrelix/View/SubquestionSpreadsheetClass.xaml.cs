@@ -193,6 +193,14 @@ namespace Lorrelix.View
         #endregion
 
         /// <summary>
+        /// 見出しと生徒別・人数・平均の表をエクセル整形コピーする
+        /// </summary>
+        public void CopyExcel()
+        {
+            Utility.CopyTable(stkHeader, dgvQuestion, dgvPersonsNumber, dgvAverage);
+        }
+
+        /// <summary>
         /// 画面表示Loaded時
         /// </summary>
         /// <param name="sender"></param>

@@ -192,6 +192,14 @@ namespace Lorrelix.View
                 dgvAverage.DataContext = _averageDataTable;
             }
         }
+
+        /// <summary>
+        /// 見出しと組別・平均の表をエクセル整形コピーする
+        /// </summary>
+        public void CopyExcel()
+        {
+            Utility.CopyTable(stkHeader, dgvQuestion, dgvAverage);
+        }
         #endregion
 
 

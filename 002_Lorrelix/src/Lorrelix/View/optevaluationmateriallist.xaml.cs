@@ -102,6 +102,7 @@ namespace Lorrelix.View
 
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
+            Utility.PrintElement(this._parent.grdInputOperation);
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -110,6 +111,7 @@ namespace Lorrelix.View
 
         private void btnExcelFormatCopy_Click(object sender, RoutedEventArgs e)
         {
+            this._parent.CopyExcel();
         }
 
 

@@ -93,6 +93,7 @@ namespace Lorrelix.View
 
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
+            Utility.PrintElement(this._parent.grdInputOperation);
         }
 
         /// <summary>

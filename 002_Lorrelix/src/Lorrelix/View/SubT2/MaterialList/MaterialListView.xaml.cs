@@ -588,6 +588,27 @@ namespace Lorrelix.View.SubT2.MaterialList
             this.DataContext = uiList;
         }
 
+        /// <summary>
+        /// 表示中の一覧を、MaterialListViewHeader の見出しと MaterialListViewCell の並びでクリップボードにコピーする
+        /// </summary>
+        public void CopyExcel()
+        {
+            var rows = new List<IEnumerable<object>>();
+            // 見出しはそのまとまりの先頭の列に置く
+            rows.Add(new object[] { "回", "単元名", "資料", "知識・技能（満点・平均・得点率）", "", "", "思考・判断・表現（満点・平均・得点率）", "", "",
+                "主体的に学習に取り組む態度（満点・平均・得点率・A・B・C）", "", "", "", "", "", "合計（満点・平均・得点率）", "", "", "確認P（問題数・平均・正答率）", "", "" });
+            foreach (var m in (this.DataContext as List<MaterialListModel>) ?? new List<MaterialListModel>())
+            {
+                rows.Add(new object[] { m.UnitNumber, m.UnitName, m.Printname,
+                    m.Knowlage.TotalScore, m.Knowlage.AgerageScore, m.Knowlage.ScoreRate,
+                    m.Thinking.TotalScore, m.Thinking.AgerageScore, m.Thinking.ScoreRate,
+                    m.Subjective.TotalScore, m.Subjective.AgerageScore, m.Subjective.ScoreRate, m.Subjective.A, m.Subjective.B, m.Subjective.C,
+                    m.Total.TotalScore, m.Total.AgerageScore, m.Total.ScoreRate,
+                    m.Confirm.TotalScore, m.Confirm.AgerageScore, m.Confirm.ScoreRate });
+            }
+            Utility.CopyTable(rows);
+        }
+
         // 確認プリント表示追加
         private PrintScore InitConfirm(MaterialScore score, string basicDataCode, int unitOrder, int grade, int clss, int studentCount)
         {
