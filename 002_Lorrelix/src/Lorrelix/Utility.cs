@@ -377,6 +377,64 @@ namespace Lorrelix
         }
 
         /// <summary>
+        /// 要素の表示範囲を画像にします。
+        /// </summary>
+        /// <param name="targetElement">画像にする要素</param>
+        /// <returns>96dpi の画像</returns>
+        public static RenderTargetBitmap RenderElement(System.Windows.Media.Visual targetElement)
+        {
+            //取得対象のサイズを取得
+            var area = System.Windows.Media.VisualTreeHelper.GetDescendantBounds(targetElement);
+
+            //ビットマップを作成
+            RenderTargetBitmap bmp = new RenderTargetBitmap((int)area.Width, (int)area.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
+
+            var dv = new System.Windows.Media.DrawingVisual();
+            using (var ctx = dv.RenderOpen())
+            {
+                // Drawing through a VisualBrush into the bounds rectangle places the content at
+                // the origin of the bitmap, whatever offset the element has.
+                var vb = new System.Windows.Media.VisualBrush(targetElement);
+                ctx.DrawRectangle(vb, null, area);
+            }
+            bmp.Render(dv);
+            return bmp;
+        }
+
+        /// <summary>
+        /// WPF の画像を印刷用の Bitmap に写します。
+        /// </summary>
+        /// <param name="elementImage">32ビットの WPF の画像</param>
+        /// <returns>同じ大きさの Bitmap</returns>
+        public static Bitmap ToBitmap(BitmapSource elementImage)
+        {
+            Bitmap bmp = new Bitmap(elementImage.PixelWidth, elementImage.PixelHeight, PixelFormat.Format32bppArgb);
+            BitmapData data = bmp.LockBits(new Rectangle(System.Drawing.Point.Empty, bmp.Size), ImageLockMode.WriteOnly, bmp.PixelFormat);
+            // Copies the WPF pixels straight into the GDI+ bitmap buffer; the 32-bit formats on
+            // both sides have the same byte size per pixel.
+            elementImage.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+            bmp.UnlockBits(data);
+            return bmp;
+        }
+
+        /// <summary>
+        /// 画像を印刷可能範囲に縦横比を保って合わせ、中央に描きます。
+        /// </summary>
+        /// <param name="e">印刷するページ</param>
+        /// <param name="bmp">描く画像</param>
+        public static void DrawImageToFit(System.Drawing.Printing.PrintPageEventArgs e, Bitmap bmp)
+        {
+            // For example, a 2400x1800 bitmap on an 800x1100 area gives a factor of 1/3 and a top
+            // offset of 250.
+            double rasioFactor = Math.Min((int)e.PageSettings.PrintableArea.Width / (double)bmp.Width, (int)e.PageSettings.PrintableArea.Height / (double)bmp.Height);
+            e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+
+            int left = (int)((e.PageSettings.PrintableArea.Width - bmp.Width * rasioFactor) / 2);
+            int top = (int)((e.PageSettings.PrintableArea.Height - bmp.Height * rasioFactor) / 2);
+            e.Graphics.DrawImage(bmp, left, top, (int)(bmp.Width * rasioFactor), (int)(bmp.Height * rasioFactor));
+        }
+
+        /// <summary>
         /// 表示中の要素を１ページに印刷します。
         /// </summary>
         /// <param name="targetElement">印刷する要素（表示中の表やグラフ）</param>
@@ -384,32 +442,10 @@ namespace Lorrelix
         {
             try
             {
-                // ScoreDistributionTableBase.CopyImage と同じく、要素の範囲を VisualBrush で描く
-                var area = System.Windows.Media.VisualTreeHelper.GetDescendantBounds(targetElement);
-                RenderTargetBitmap elementImage = new RenderTargetBitmap((int)area.Width, (int)area.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
-                var dv = new System.Windows.Media.DrawingVisual();
-                using (var ctx = dv.RenderOpen())
+                using (Bitmap bmp = ToBitmap(RenderElement(targetElement)))
                 {
-                    ctx.DrawRectangle(new System.Windows.Media.VisualBrush(targetElement), null, area);
-                }
-                elementImage.Render(dv);
-
-                using (Bitmap bmp = new Bitmap(elementImage.PixelWidth, elementImage.PixelHeight, PixelFormat.Format32bppArgb))
-                {
-                    BitmapData data = bmp.LockBits(new Rectangle(System.Drawing.Point.Empty, bmp.Size), ImageLockMode.WriteOnly, bmp.PixelFormat);
-                    elementImage.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
-                    bmp.UnlockBits(data);
-
-                    // PersonalReport の印刷と同じく、印刷可能範囲に縦横比を保って縮め、中央に描く
                     var pd = new System.Drawing.Printing.PrintDocument();
-                    pd.PrintPage += (sender, e) =>
-                    {
-                        double rasioFactor = Math.Min((int)e.PageSettings.PrintableArea.Width / (double)bmp.Width, (int)e.PageSettings.PrintableArea.Height / (double)bmp.Height);
-                        e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                        int left = (int)((e.PageSettings.PrintableArea.Width - bmp.Width * rasioFactor) / 2);
-                        int top = (int)((e.PageSettings.PrintableArea.Height - bmp.Height * rasioFactor) / 2);
-                        e.Graphics.DrawImage(bmp, left, top, (int)(bmp.Width * rasioFactor), (int)(bmp.Height * rasioFactor));
-                    };
+                    pd.PrintPage += (sender, e) => DrawImageToFit(e, bmp);
                     pd.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins(10, 10, 10, 10);
                     System.Windows.Forms.PrintDialog pdlg = new System.Windows.Forms.PrintDialog();
                     pdlg.Document = pd;
@@ -452,10 +488,11 @@ namespace Lorrelix
             // 見出しは列ごとに下の段をそろえる（題名はその列のまとまりの先頭の列に入る）
             List<List<string>> columns = HeaderColumns(header);
             int height = columns.Select(c => c.Count).DefaultIfEmpty(0).Max();
+            int lead = width - grids.Min(g => g.Columns.Count);
             for (int r = 0; r < height; r++)
             {
                 int line = r - height;
-                rows.Add(Enumerable.Repeat(string.Empty, width - grids.Min(g => g.Columns.Count))
+                rows.Add(Enumerable.Repeat(string.Empty, lead)
                     .Concat(columns.Select(c => line + c.Count >= 0 ? c[line + c.Count] : string.Empty)).ToArray());
             }
 

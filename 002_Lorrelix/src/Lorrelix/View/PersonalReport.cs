@@ -109,16 +109,10 @@ namespace Lorrelix.View
 			RenderTargetBitmap elementImage = new RenderTargetBitmap((int)PersonalReportViewDrower.ActualWidth * 3, (int)PersonalReportViewDrower.ActualHeight * 3, 96 * 3, 96 * 3, PixelFormats.Pbgra32);
 			elementImage.Render(PersonalReportViewDrower);
 
-			Bitmap bmp = new Bitmap(elementImage.PixelWidth, elementImage.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bmp.Size), ImageLockMode.WriteOnly, bmp.PixelFormat);
-			// Copies the WPF pixels straight into the GDI+ bitmap buffer; the 32-bit formats on
-			// both sides have the same byte size per pixel.
-			elementImage.CopyPixels(System.Windows.Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
-			bmp.UnlockBits(data);
+			Bitmap bmp = Utility.ToBitmap(elementImage);
 
 			PersonalReportViewDrower = null;
 			elementImage = null;
-			data = null;
 
 			return bmp;
 		}
@@ -135,14 +129,8 @@ namespace Lorrelix.View
 			using (Bitmap bmp = this.Render(this._listPrintStudent[this._printedPagenum].StudentId.Value))
 			{
 				// Scales the image to fit the printable area while keeping its aspect ratio, then
-				// centres it. For example, a 2400x1800 bitmap on an 800x1100 area gives a factor
-				// of 1/3 and a top offset of 250.
-				double rasioFactor = Math.Min((int)e.PageSettings.PrintableArea.Width / (double)bmp.Width, (int)e.PageSettings.PrintableArea.Height / (double)bmp.Height);
-				e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-
-				int left = (int)((e.PageSettings.PrintableArea.Width - bmp.Width * rasioFactor) / 2);
-				int top = (int)((e.PageSettings.PrintableArea.Height - bmp.Height * rasioFactor) / 2);
-				e.Graphics.DrawImage(bmp, left, top, (int)(bmp.Width * rasioFactor), (int)(bmp.Height * rasioFactor));
+				// centres it.
+				Utility.DrawImageToFit(e, bmp);
 			}
 
 			this._printedPagenum++;

@@ -125,23 +125,7 @@ namespace Lorrelix.View
 		/// </summary>
 		public void CopyImage()
 		{
-			var targetElement = this.grdInputOperation;
-
-			//取得対象のサイズを取得
-			var area = System.Windows.Media.VisualTreeHelper.GetDescendantBounds(targetElement);
-
-			//ビットマップを作成
-			RenderTargetBitmap bmp = new RenderTargetBitmap((int)area.Width, (int)area.Height, 96, 96, PixelFormats.Pbgra32);
-
-			DrawingVisual dv = new DrawingVisual();
-			using (var ctx = dv.RenderOpen())
-			{
-				// Drawing through a VisualBrush into the bounds rectangle places the content at
-				// the origin of the bitmap, whatever offset the element has.
-				VisualBrush vb = new VisualBrush(targetElement);
-				ctx.DrawRectangle(vb, null, area);
-			}
-			bmp.Render(dv);
+			RenderTargetBitmap bmp = Utility.RenderElement(this.grdInputOperation);
 			// The bitmap is frozen before it is placed on the clipboard.
 			bmp.Freeze();
 
