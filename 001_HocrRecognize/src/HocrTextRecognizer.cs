@@ -42,11 +42,11 @@ namespace HocrRecognize
             Bitmap regionImage = image;
             string strRes = null;
 
-            // The whole image is sent to the engine for a rectangle; it is not cropped to
-            // RectBounding.
+            // For a rectangle, the image is cropped to RectBounding before it is sent to the
+            // engine.
             if (region.ShapeType == HocrTarget.ShapeCategory.SC_Rectangle)
             {
-                regionImage = image;
+                regionImage = image.Clone(region.RectBounding, image.PixelFormat);
             }
             else if (region.ShapeType == HocrTarget.ShapeCategory.SC_Ellipse)
             {
@@ -103,8 +103,8 @@ namespace HocrRecognize
                 strRes = HandsCharRecognize(regionImage);
             }
 
-            // Only crops made here are disposed; for a rectangle regionImage is the same object as
-            // the input.
+            // Only crops made here are disposed; for an unhandled shape regionImage is the same
+            // object as the input.
             if (regionImage != image)
             {
                 regionImage.Dispose();
@@ -327,7 +327,7 @@ namespace HocrRecognize
 
             if (region.ShapeType == HocrTarget.ShapeCategory.SC_Rectangle)
             {
-                regionImage = image;
+                regionImage = image.Clone(region.RectBounding, image.PixelFormat);
             }
             else if (region.ShapeType == HocrTarget.ShapeCategory.SC_Ellipse)
             {
@@ -391,8 +391,11 @@ namespace HocrRecognize
             {
                 Bitmap temp2 = Segment(image, r, erase);
                 // White becomes transparent so each segmentation preview overlays the page and
-                // doesn't blank out the area around it. A null result from the engine would throw
-                // here.
+                // doesn't blank out the area around it. A null result from the engine is skipped.
+                if (temp2 == null)
+                {
+                    continue;
+                }
                 temp2.MakeTransparent(Color.White);
                 // Previews are placed at the region's top-left corner on the page, so the engine's
                 // output must keep the size of the crop to line up.
