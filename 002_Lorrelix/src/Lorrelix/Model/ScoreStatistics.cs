@@ -190,7 +190,7 @@ namespace Lorrelix.Model
             // アクセスするURIを作る
             HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(IsDebug ? URL_STRING_DEBUG : URL_STRING);
 
-            // The first attempt uses the system proxy; on any failure the same request is retried
+            // The first attempt uses the system proxy; on any failure the request is sent again
             // once without a proxy.
             try
             {
@@ -221,6 +221,9 @@ namespace Lorrelix.Model
             {
                 Log.Error(e);
                 // プロキシ設定変更して再トライ
+                webReq = (HttpWebRequest)WebRequest.Create(IsDebug ? URL_STRING_DEBUG : URL_STRING);
+                webReq.ContentType = "application/json; charset=UTF-8";
+                webReq.Method = "POST";
                 webReq.Proxy = null;
                 try
                 { 
@@ -352,8 +355,8 @@ namespace Lorrelix.Model
                 int count = 0;
                 try
                 {
-                    // A non-numeric Score leaves the point value at 0, which makes that question's
-                    // rate divide by zero.
+                    // A non-numeric Score leaves the point value at 0, and that question's rate is
+                    // then left out.
                     unitPoint = Int32.Parse(attr.Score);
                 }
                 catch
@@ -438,7 +441,7 @@ namespace Lorrelix.Model
                 }
 
                 // 正答率 
-                if (count > 0)
+                if (count > 0 && unitPoint > 0)
                 {
                     // Percent of available points. E.g. 8 correct of 10 attempts at 2 points:
                     // 16*100/(10*2) = 80.
