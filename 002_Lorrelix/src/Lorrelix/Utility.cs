@@ -130,7 +130,10 @@ namespace Lorrelix
                 using (ms = new System.IO.MemoryStream(b))
                 {
                     //MemoryStreamから画像オブジェクトを作る
-                    img = new System.Drawing.Bitmap(ms);
+                    using (Image src = new System.Drawing.Bitmap(ms))
+                    {
+                        img = new System.Drawing.Bitmap(src);
+                    }
                     // Saving needs both saveFlg and a saveDir. The BMP keeps the source file name
                     // with a .bmp extension.
                     if (saveFlg == true && saveDir != null)
@@ -238,7 +241,7 @@ namespace Lorrelix
         {
             if (row < 0 || dgvTarget.Items.Count <= row || column < 0 || dgvTarget.Columns.Count <= column)
             {
-                return true;
+                return false;
             }
 
             DataGridCellInfo cellInfo = new DataGridCellInfo(dgvTarget.Items[row], dgvTarget.Columns[column]);
