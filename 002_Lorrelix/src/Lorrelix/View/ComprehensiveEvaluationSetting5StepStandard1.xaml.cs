@@ -66,6 +66,7 @@ namespace Lorrelix.View
                     {
                         tbList[i][j].PreviewTextInput += tb_PreviewTextInput;
                         tbList[i][j].GotFocus += tb_GotFocus;
+                        tbList[i][j].TextChanged += tb_TextChanged;
                     }
                 }
             }
@@ -140,9 +141,35 @@ namespace Lorrelix.View
                     tbList[i][j].Text = testString;
                 }
             }
-            // Marked handled in every branch, so the box changes only through the assignment
-            // above, and the box text and SettingData change together.
+            // Marked handled in every branch, so typed input changes the box only through the
+            // assignment above; other edits are checked in tb_TextChanged.
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Keeps SettingData in step with edits that bypass PreviewTextInput, such as deleting or pasting.
+        /// An emptied box is left empty so that a new digit can be typed; SettingData keeps its value.
+        /// </summary>
+        private void tb_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            for (int i = 0; i < NUM_SEMESTER; i++)
+            {
+                for (int j = 0; j < NUM_POINT; j++)
+                {
+                    if (tbList[i][j] != null && tbList[i][j].Equals(sender))
+                    {
+                        if (Regex.IsMatch(tbList[i][j].Text, @"^[1-5]$"))
+                        {
+                            SettingData[i][j] = int.Parse(tbList[i][j].Text);
+                        }
+                        else if (tbList[i][j].Text.Length != 0)
+                        {
+                            tbList[i][j].Text = SettingData[i][j].ToString();
+                        }
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>
