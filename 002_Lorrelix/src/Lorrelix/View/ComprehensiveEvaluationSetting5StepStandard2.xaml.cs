@@ -58,6 +58,7 @@ namespace Lorrelix.View
                 {
                     tbList[i][j].PreviewTextInput += tb_PreviewTextInput;
                     tbList[i][j].GotFocus += tb_GotFocus;
+                    tbList[i][j].TextChanged += tb_TextChanged;
                 }
             }
         }
@@ -126,9 +127,36 @@ namespace Lorrelix.View
                     tbList[i][j].Text = testString;
                 }
             }
-            // Handled in every branch, so text reaches the box only through the assignment above,
-            // which keeps it equal to SettingData.
+            // Handled in every branch, so typed text reaches the box only through the assignment
+            // above; other edits are checked in tb_TextChanged.
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Keeps SettingData in step with edits that bypass PreviewTextInput, such as deleting or pasting.
+        /// An emptied box is left empty so that a new value can be typed; SettingData keeps its value.
+        /// </summary>
+        private void tb_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            for (int i = 0; i < NUM_SEMESTER; i++)
+            {
+                for (int j = 0; j < NUM_THRESH; j++)
+                {
+                    if (tbList[i][j].Equals(sender))
+                    {
+                        // 1 to 99 without a leading zero, the values tb_PreviewTextInput accepts.
+                        if (Regex.IsMatch(tbList[i][j].Text, @"^[1-9][0-9]?$"))
+                        {
+                            SettingData[i][j] = int.Parse(tbList[i][j].Text);
+                        }
+                        else if (tbList[i][j].Text.Length != 0)
+                        {
+                            tbList[i][j].Text = SettingData[i][j].ToString();
+                        }
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>
