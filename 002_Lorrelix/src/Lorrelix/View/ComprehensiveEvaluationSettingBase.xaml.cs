@@ -565,6 +565,7 @@ namespace Lorrelix.View
             {
                 Console.WriteLine("Error! Save data. " + e.Message);
                 mManager.RollbackTransaction();
+                Message.Show(e.Message, MessageType.Information);
                 return (false, -1);
             }
         }
@@ -1051,11 +1052,11 @@ namespace Lorrelix.View
                     int nNoUnit = 0;
                     // 単元番号が被っている項目の番号を変更する
                     var updateSetMaterialSequenceNolist = setMaterialSequenceNoList
-                        .Where(s => s.Unit == unitNumber);
+                        .Where(s => s.Unit == unitNumber).ToList();
                     var updateUserMaterailOfYear = userItems
                         .Where(s => s.Semester == semester)
                         .Where(s => s.Unit == unitNumber)
-                        ;
+                        .ToList();
                     for (int i = 0; i < updateSetMaterialSequenceNolist.Count(); i++)
                     {
                 
