@@ -102,7 +102,7 @@ namespace Lorrelix.View
             }
 
             //入力値の作成
-            string tmpText = tbList[i][j].Text.Remove(tb.SelectionStart, tb.SelectionLength) + e.Text;
+            string tmpText = tbList[i][j].Text.Remove(tb.SelectionStart, tb.SelectionLength).Insert(tb.SelectionStart, e.Text);
 
             if (!regex.IsMatch(tmpText))
             {
@@ -123,8 +123,10 @@ namespace Lorrelix.View
                     //SettingData更新
                     SettingData[i][j] = t;
                     // The box is rewritten by hand because the input event is cancelled below;
-                    // this also moves the caret to the start.
+                    // that moves the caret to the start, so it is put back after the typed text.
+                    int caret = tb.SelectionStart + e.Text.Length;
                     tbList[i][j].Text = tmpText;
+                    tbList[i][j].CaretIndex = caret;
                 }
             }
 
