@@ -256,7 +256,6 @@ namespace Lorrelix.View.MainT.VersionCheck
                     catch (Exception ee)
                     {
                         SQliteDatabase.Log.Warn(ee);
-                        callback(isNew);
                         return;
                     }
 
@@ -386,6 +385,7 @@ namespace Lorrelix.View.MainT.VersionCheck
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
             finally
