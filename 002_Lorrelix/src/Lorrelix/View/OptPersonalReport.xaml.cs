@@ -306,6 +306,12 @@ namespace Lorrelix.View
                 new Student() { Grade = Grade, Class = SelectedClass }, orderString);
             foreach (Student student in cmbList)
             {
+                // データが無い場合はリストに加えない
+                if (student.Name == "" || student.Name == ClassRosterBase.MSG_INPUT_PLACEHOLDER || student.Name == ClassRosterBase.MSG_INPUT_INIT_NAME)
+                {
+                    continue;
+                }
+
                 if (student.Gender == 0) // 女子
                 {
                     cmbStudentNumber.Items.Add(string.Format("{0,2}:{1}", student.No, student.Name));
