@@ -95,9 +95,9 @@ namespace Lorrelix.View
             this._maxAttendenceNumber = 1;
             this._currentAttendenceNumber = 0;
             List<ClassSettingInfo> classSettingInfo = DBOperation.GetClassSettingInfo(_dspCntlInfo.SelectedGrade);
-            // Only the first settings row decides the roster type; an empty list here throws,
-            // unlike SetUpDownButtonValue which checks the count first.
-            if (classSettingInfo[0].RosterType == 0)
+            // Only the first settings row decides the roster type; an empty list falls back to
+            // type 0, as in SetUpDownButtonValue.
+            if (classSettingInfo.Count <= 0 || classSettingInfo[0].RosterType == 0)
             {
                 //男女区別クラス名簿の場合
                 this.grdGender.Visibility = Visibility.Hidden;
