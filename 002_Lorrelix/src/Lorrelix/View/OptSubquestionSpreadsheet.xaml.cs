@@ -396,8 +396,10 @@ namespace Lorrelix.View
                     this._parent.ReDisplaySubquestionSpreadSheetClassSchool();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                SQliteDatabase.Log.Error(ex);
+                Dialog.Message.Show("例外発生 " + ex.Message, Dialog.MessageType.Information);
                 return;
             }
             finally
