@@ -261,6 +261,10 @@ namespace Lorrelix.View
                     if (!this._currentTargetModel.WPKakunin)
                     {
                         this.stpKakuninPrint.IsEnabled = false;
+                        this._kakuninnPrintOnOff = false;
+                        this.imageToggleKakuninnPrint.Icon = FontAwesome.WPF.FontAwesomeIcon.CaretDown;
+                        this.lblKakuninnPrintState.Content = "OFF";
+                        this.SetParameters();
                         this._parent?.ChangePanelToSingakusya();
                         this._parent.ReDisplayViewPointSheetW();
                     }
