@@ -218,6 +218,7 @@ namespace Lorrelix.View
 		public bool ExcelOut()
 		{
 			if (this.IsLoaded == false) return true;
+			bool waitShown = false;
 
 			try
 			{
@@ -238,6 +239,7 @@ namespace Lorrelix.View
 					SQliteDatabase.Log.Info("", "START: Excel file export.");
 
 					ShowWaitDialog();
+					waitShown = true;
 
 					//ExcelInstance
 					PersonalReportExcel ExcelWriter = new PersonalReportExcel();
@@ -251,14 +253,15 @@ namespace Lorrelix.View
 					Dictionary<int, PersonalReportModel> scoreList = this.CreateScoreList(PersonalReportViewDrower, ids);
 
 					ExcelWriter.ExcelSaveComplete += this.ExcelOutComplete;
-					// The wait dialog shown above is closed only by ExcelOutComplete, and an
-					// exception here returns false while it is still open.
+					// The wait dialog shown above is closed by ExcelOutComplete, or by the catch
+					// below when an exception is thrown.
 					ExcelWriter.Exex(scoreList, _SaveFileDialog.FileName, this._subject, this._basicDataCodes, this._unitNumber, this._viewFlags);
 				}
 			}
 			catch (Exception e)
 			{
 				SQliteDatabase.Log.Warn(e);
+				if (waitShown && this.WaitingDialog != null) this.Dispatcher.Invoke(() => this.WaitingDialog.Stop());
 				return false;
 			}
 			return true;
