@@ -520,8 +520,10 @@ namespace Lorrelix.View
 
 				try
 				{
-					DoBakupData(folderBrowserDialog.SelectedPath);
-					Lorrelix.Dialog.Message.Show(SoftwareSettings1.CST_MSG_009, Lorrelix.Dialog.MessageType.Information);
+					if (DoBakupData(folderBrowserDialog.SelectedPath))
+					{
+						Lorrelix.Dialog.Message.Show(SoftwareSettings1.CST_MSG_009, Lorrelix.Dialog.MessageType.Information);
+					}
 				}
 				catch (Exception ex)
 				{
@@ -779,7 +781,7 @@ namespace Lorrelix.View
 		}
 
 		//データベースのバックアップ
-		public static void DoBakupData(string bkupFolder)
+		public static bool DoBakupData(string bkupFolder)
 		{
 			string fileDatabaseSrc = string.Empty;
 			string fileDatabaseDst = string.Empty;
@@ -797,13 +799,13 @@ namespace Lorrelix.View
 				strMsg = string.Format(SoftwareSettings1.CST_MSG_005,
 									SoftwareSettings1.CST_MSG_003, SoftwareSettings1.CST_MSG_004);
 				Lorrelix.Dialog.Message.Show(strMsg, Lorrelix.Dialog.MessageType.Information);
-				return;
+				return false;
 			}
 
 			strMsg = SoftwareSettings1.CST_MSG_007 + "\r\n" + bkupFolder;
 			if (Lorrelix.Dialog.Message.Show(strMsg, Lorrelix.Dialog.MessageType.JudgmentYesNo) != Lorrelix.Dialog.MessageResult.Yes)
 			{
-				return;
+				return false;
 			}
 
 			//バックアップファイル名の作成
@@ -826,7 +828,7 @@ namespace Lorrelix.View
 				strMsg = SoftwareSettings1.CST_MSG_008;
 				if (Lorrelix.Dialog.Message.Show(strMsg, Lorrelix.Dialog.MessageType.JudgmentYesNo) != MessageResult.Yes)
 				{
-					return;
+					return false;
 				}
 			}
 
@@ -840,6 +842,7 @@ namespace Lorrelix.View
 			{
 				Mouse.OverrideCursor = null;
 			}
+			return true;
 		}
 
 		//データベースのリストア
@@ -1482,9 +1485,9 @@ namespace Lorrelix.View
 							conn.Close();
 						}
 
-						// Without the overwrite flag, this throws if the chosen file already
-						// exists; the error is only logged, and the user sees no message.
-						File.Copy(tmpfile, path);
+						// An existing file chosen in the dialog is overwritten; the save dialog
+						// has already asked the user to confirm that.
+						File.Copy(tmpfile, path, true);
 
 						// Deletion of the temp file is delayed by 10 seconds, presumably so that
 						// SQLite can release its handle; any error from the delete is not
