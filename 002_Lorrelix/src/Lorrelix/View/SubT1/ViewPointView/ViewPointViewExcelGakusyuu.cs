@@ -29,7 +29,7 @@ namespace Lorrelix.View.SubT1.ViewPointView
         }
         /// <summary>
         /// Stores the arguments, then runs the copy on a worker task. ExcelCopyComplete is raised
-        /// on that thread, always with true, and is not raised if ExecCopy throws.
+        /// on that thread, with true on success and false if ExecCopy throws.
         /// </summary>
         public void Exec(List<ViewPointInputHeaderG> header, ObservableCollection<ViewPointItemGakusyuuModel> itemListG ,ParmViewpointInput config)
         {
@@ -37,8 +37,17 @@ namespace Lorrelix.View.SubT1.ViewPointView
             Config = config;
             Headers = header;
             Task.Run(() => {
-                ExecCopy();
-                if (ExcelCopyComplete != null) { ExcelCopyComplete.Invoke(this, true); }
+                bool succeeded = true;
+                try
+                {
+                    ExecCopy();
+                }
+                catch (Exception ex)
+                {
+                    SQliteDatabase.Log.Error(ex);
+                    succeeded = false;
+                }
+                if (ExcelCopyComplete != null) { ExcelCopyComplete.Invoke(this, succeeded); }
             });
         }
         private void ExecCopy()
