@@ -39,11 +39,19 @@ namespace Lorrelix.View.SubT1.ViewPointView
 
             Task.Run(() =>
             {
-                ExecCopy();
+                bool succeeded = true;
+                try
+                {
+                    ExecCopy();
+                }
+                catch (Exception ex)
+                {
+                    SQliteDatabase.Log.Error(ex);
+                    succeeded = false;
+                }
 
-                // Raised only when ExecCopy returns normally; an exception inside the task skips
-                // this and is not seen by the caller.
-                ExcelCopyComplete?.Invoke(this, true);
+                // Raised with true when ExecCopy returns normally and with false when it throws.
+                ExcelCopyComplete?.Invoke(this, succeeded);
             });
 
         }
