@@ -437,22 +437,23 @@ namespace Lorrelix.View.SubT2.ScoreDistribution
             for (int index = 0; index < option.Values.Length; index++)
             {
                 // Each selected unit becomes its own series by passing it as both ends of the
-                // range; the circled number shown is the position in the list, not the unit
-                // number, and more than ten units overrun UnitNumberString.
+                // range; the circled number shown is the unit number, written as plain digits when
+                // it lies outside UnitNumberString.
                 var i = option.Values[index];
+                var unitLabel = (i >= 1 && i <= UnitNumberString.Length) ? UnitNumberString[i - 1] : i.ToString();
                 var table = CalcScoreTable(students, 0, option.ViewType, i, i, option.IsConfirm);
                 if (ScoreAverage.Text.Length != 0)
                 {
                     ScoreAverage.Text += "\n";
                 }
-                ScoreAverage.Text += $"単元{UnitNumberString[index]}：平均得点率 = {table.GetAverage(): 0.0%}";
+                ScoreAverage.Text += $"単元{unitLabel}：平均得点率 = {table.GetAverage(): 0.0%}";
 
                 ValueCollection.Add(new ColumnSeries
                 {
                     StrokeThickness = 1,
                     DataLabels = true,
                     Stroke = Brushes.Black,
-                    Title = "単元" + UnitNumberString[index],
+                    Title = "単元" + unitLabel,
                     Values = table.GetChartValues(),
                 });
             }
