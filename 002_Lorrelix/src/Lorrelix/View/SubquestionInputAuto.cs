@@ -984,10 +984,14 @@ namespace Lorrelix.View
                         {
                             // A p entry is held back rather than added at once. It is added either
                             // when the following p2 joins it, or after the loop if no p2 follows.
-                            // A second p before any p2 replaces the held one, and the earlier p is
-                            // dropped.
+                            // A second p before any p2 first adds the held one, then replaces it.
                             if ("p" == rect.ReadingType)
                             {
+                                if (isDescriptiveJoined)
+                                {
+                                    lstData.Add(recentVal);
+                                }
+
                                 //記述「p」を保持
                                 recentVal = new AutoReadingData()
                                 {
@@ -1402,7 +1406,7 @@ namespace Lorrelix.View
             }
 
 
-            // The Bitmap is not disposed here, so the image file can stay open.
+            // The Bitmap is disposed in the finally block, which releases the image file.
             var bmp = new Bitmap(_lstResultReadingData[idx].BitmapFileName);
             // GetHbitmap makes a GDI handle that WPF does not release. The finally block frees it
             // with DeleteObject even when the conversion fails, which keeps GDI handles from
@@ -1424,6 +1428,7 @@ namespace Lorrelix.View
             finally
             {
                 DeleteObject(hBitmap);
+                bmp.Dispose();
             }
         }
         #endregion ###################################
