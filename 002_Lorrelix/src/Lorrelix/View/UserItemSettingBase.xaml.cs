@@ -731,9 +731,9 @@ namespace Lorrelix.View
                                 new ScoreParams
                                 {
                                     Title="主体的に学習に取り組む態度",
-                                    Max=(int?)subjectives.Score ?? INIT_SEMESTER_MAX,
-                                    ThAtoB=(int?)subjectives.AbBoundary ?? INIT_SEMESTER_AB,
-                                    ThBtoC=(int?)subjectives.BcBoundary ?? INIT_SEMESTER_BC
+                                    Max=(int?)subjectives?.Score ?? INIT_SEMESTER_MAX,
+                                    ThAtoB=(int?)subjectives?.AbBoundary ?? INIT_SEMESTER_AB,
+                                    ThBtoC=(int?)subjectives?.BcBoundary ?? INIT_SEMESTER_BC
                                 }
                             }
                     });
