@@ -186,8 +186,9 @@ namespace Lorrelix.View
             );
 
             // All inserts, updates and deletes for every edited cell run in one transaction. If
-            // any call throws, the whole save is rolled back and the error is only logged. No
-            // exception reaches the caller.
+            // any call throws, the whole save is rolled back, the error is logged and a
+            // failure message is shown.
+            List<ItemScoreSB> savedScores = new List<ItemScoreSB>();
             exm.BeginTransaction();
             try
             {
@@ -446,18 +447,23 @@ namespace Lorrelix.View
                                 exm.Insert(p);
                             }
 
-                            // The edit flag is cleared as soon as this unit's writes are issued,
-                            // before the commit. GetRequiredSaving reads this flag.
-                            question.isEdit = false;
+                            // The unit is recorded once its writes are issued; its edit flag is
+                            // cleared only after the commit. GetRequiredSaving reads this flag.
+                            savedScores.Add(question);
                         }
                     }
                 }
                 exm.CommitTransaction();
+                foreach (var saved in savedScores)
+                {
+                    saved.isEdit = false;
+                }
             }
             catch (Exception e)
             {
                 Log.Error(e);
                 exm.RollbackTransaction();
+                Message.Show("保存に失敗しました。", MessageType.Information);
             }
             return;
         }
