@@ -704,7 +704,7 @@ namespace Lorrelix.View
                                 }
                                 else
                                 {
-                                    dispClassCnt += StudentsFromDB.Where(s => s.Class == i + 1).Where(s => (!(s.Name == ClassRosterBase.MSG_INPUT_INIT_NAME) && !(s.Name == ClassRosterBase.MSG_INPUT_PLACEHOLDER))).Count();
+                                    dispClassCnt += StudentsFromDB.Where(s => s.Class == i + 1).Where(s => (!(s.Name == ClassRosterBase.MSG_INPUT_INIT_NAME) && !(s.Name == ClassRosterBase.MSG_INPUT_PLACEHOLDER))).Count() + (StudentsFromDB.Any(s => s.Class == i + 1) ? 1 : 0);
                                 }
                             }
                             dispClassCnt += gNoCnt;
@@ -1184,7 +1184,7 @@ namespace Lorrelix.View
                             int dispClassCnt = 0;
                             for (int i = 0; i < AllClassNames.Length; i++)
                             {
-                                dispClassCnt += StudentsFromDB.Where(s => s.Class == i + 1).Where(s => !(s.Name == ClassRosterBase.MSG_INPUT_INIT_NAME || s.Name == ClassRosterBase.MSG_INPUT_PLACEHOLDER)).Count();
+                                dispClassCnt += StudentsFromDB.Where(s => s.Class == i + 1).Where(s => !(s.Name == ClassRosterBase.MSG_INPUT_INIT_NAME || s.Name == ClassRosterBase.MSG_INPUT_PLACEHOLDER)).Count() + ((i + 1 != gNum && StudentsFromDB.Any(s => s.Class == i + 1)) ? 1 : 0);
                                 if (i + 1 == gNum)
                                 {
                                     i = AllClassNames.Length;
