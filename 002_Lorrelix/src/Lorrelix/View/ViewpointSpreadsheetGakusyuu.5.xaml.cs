@@ -125,8 +125,8 @@ namespace Lorrelix.View
 			oPanel.Children.Add(oBor2);
 
 
-			// Four empty cells fill the lower rows. The column is check 20 + term 20 + lesson
-			// count 20 + 4 × 20 = 140 high, the same total as the other shrunk header.
+			// Five empty cells fill the lower rows. The column is check 20 + term 20 + lesson
+			// count 20 + 5 × 20 = 160 high, the same total as the other shrunk header.
 			Border oBorGray1 = new Border();
 			oBorGray1.BorderBrush = System.Windows.Media.Brushes.Black;
 			oBorGray1.BorderThickness = new Thickness(0, 1, 1, 0);
@@ -154,6 +154,13 @@ namespace Lorrelix.View
 			oBorGray4.Height = 20d;
 			oBorGray4.Width = CST_CHK_SHRINKED_WIDTH;
 			oPanel.Children.Add(oBorGray4);
+
+			Border oBorGray5 = new Border();
+			oBorGray5.BorderBrush = System.Windows.Media.Brushes.Black;
+			oBorGray5.BorderThickness = new Thickness(0, 1, 1, 0);
+			oBorGray5.Height = 20d;
+			oBorGray5.Width = CST_CHK_SHRINKED_WIDTH;
+			oPanel.Children.Add(oBorGray5);
 
 
 			// ExcelExport用の値をセット
@@ -296,7 +303,7 @@ namespace Lorrelix.View
 			oBor1.BorderThickness = new Thickness(0, 1, 1, 0);
 			// This one cell is 60 high, standing in for the term and lesson-count rows (20 + 20)
 			// plus the 20 they leave. With the check cell and four 20-high cells the column is
-			// again 140 high.
+			// again 160 high.
 			oBor1.Height = 60d;
 			oBor1.Width = CST_CHK_SHRINKED_WIDTH;
 			oBor1.Child = oText1;
