@@ -420,7 +420,7 @@ namespace Lorrelix.View
                     {
                         Math.Round((double)HPSubjective / NumberOfDataH, MidpointRounding.AwayFromZero);
 
-                        knowl = (int)Math.Round((double)HPSubjective / NumberOfDataHI, MidpointRounding.AwayFromZero);
+                        double subjective = (int)Math.Round((double)HPSubjective / NumberOfDataHI, MidpointRounding.AwayFromZero);
                     }
                     else
                     {
@@ -576,11 +576,11 @@ namespace Lorrelix.View
                     // Index 0 of the boundary array is the lower limit for A and index 1 the lower
                     // limit for B; anything below index 1 is C. Both comparisons are inclusive, so
                     // a value exactly on a boundary gets the higher grade.
-                    if ((double)HPKnowledge / (_fullScoreHyoukaKnowledge * 100 * NumberOfDataHC) >= boundaryOfKnowledge[0])
+                    if ((double)HPKnowledge * 100 / (_fullScoreHyoukaKnowledge * NumberOfDataHC) >= boundaryOfKnowledge[0])
                     {
                         judge[0] = "A";
                     }
-                    else if ((double)HPKnowledge / (_fullScoreHyoukaKnowledge * 100 * NumberOfDataHC) >= boundaryOfKnowledge[1])
+                    else if ((double)HPKnowledge * 100 / (_fullScoreHyoukaKnowledge * NumberOfDataHC) >= boundaryOfKnowledge[1])
                     {
                         judge[0] = "B";
                     }
@@ -594,11 +594,11 @@ namespace Lorrelix.View
                 // score, so a student with only knowledge scores gets an empty thinking judgment.
                 if (HPThinking != -1 && _fullScoreHyoukaThinking > 0 && NumberOfDataHS > 0)
                 {
-                    if ((double)HPThinking / (_fullScoreHyoukaThinking * 100 * NumberOfDataHS) >= thinkingBoundary[0])
+                    if ((double)HPThinking * 100 / (_fullScoreHyoukaThinking * NumberOfDataHS) >= thinkingBoundary[0])
                     {
                         judge[1] = "A";
                     }
-                    else if ((double)HPThinking / (_fullScoreHyoukaThinking * 100 * NumberOfDataHS) >= thinkingBoundary[1])
+                    else if ((double)HPThinking * 100 / (_fullScoreHyoukaThinking * NumberOfDataHS) >= thinkingBoundary[1])
                     {
                         judge[1] = "B";
                     }
