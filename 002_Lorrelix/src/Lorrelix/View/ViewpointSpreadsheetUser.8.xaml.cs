@@ -366,10 +366,10 @@ namespace Lorrelix.View
                                     if (0 < CalcJudgeScore(ssJudgment[1])) { arryNumThin[3]++; }
                                     if (0 < CalcJudgeScore(ssJudgment[2])) { arryNumSubj[3]++; }
 
-                                    // Moves to the next unit column only after a record was found.
-                                    // See the note where iNumber starts at 1.
-                                    iNumber += 1;
                                 }
+                                // Moves to the next unit column for every unit, with or without a record.
+                                // See the note where iNumber starts at 1.
+                                iNumber += 1;
                             }
 
                             int iStartTerm = 0;
@@ -381,7 +381,7 @@ namespace Lorrelix.View
                             // 学期ごとの観点別合計＆評定
                             int[] nArryAddTermData = new int[4];
                             // The term summary columns follow straight after the unit columns.
-                            // With 6 unit records and terms 1 to 3 shown, they take positions 7, 8
+                            // With 6 units and terms 1 to 3 shown, they take positions 7, 8
                             // and 9.
                             for (int ii = iStartTerm; ii < iEndTerm; ii++)
                             {
@@ -513,7 +513,8 @@ namespace Lorrelix.View
                                         if (ngc + 1 != classNo)
                                         {
                                             // グリッドの座標は各クラスの人数＋1行(タイトル行)
-                                            nGridCoordinate += DBOperation.GetStudentList(grade, ngc + 1, true).Count + 1;
+                                            List<DBIO.StudentInfo> prevList = DBOperation.GetStudentList(grade, ngc + 1, true);
+                                            nGridCoordinate += prevList.Count(s => ClassRosterBase.MSG_INPUT_INIT_NAME != s.Name && ClassRosterBase.MSG_INPUT_PLACEHOLDER != s.Name) + (prevList.Count > 0 ? 1 : 0);
                                         }
                                         else
                                         {
@@ -521,10 +522,9 @@ namespace Lorrelix.View
                                             break;
                                         }
                                     }
-                                    // Relies on student numbers running from 1 with no gaps.
-                                    // Student No 5 in that third class reads gSum[68]. A gap, or a
-                                    // skipped placeholder student, moves every later index.
-                                    nGridCoordinate += student.No - 1; // 単体クラスのなかの位置を足し込む
+                                    // Adds the student's position among the stored students of the
+                                    // class, in roster order, leaving out placeholder students.
+                                    nGridCoordinate += studList.TakeWhile(s => s != student).Count(s => ClassRosterBase.MSG_INPUT_INIT_NAME != s.Name && ClassRosterBase.MSG_INPUT_PLACEHOLDER != s.Name); // 単体クラスのなかの位置を足し込む
 
                                     // 「年間合計」を単元の位置へ代入
                                     nArryAddTermData[0] = (int)gSum[nGridCoordinate].sKnowScore;
@@ -604,9 +604,8 @@ namespace Lorrelix.View
                                                                                     select userSetting;
                         foreach (SQliteDatabase.UserItemSetting userSetting in queryForClass)
                         {
-                            // iRow here must line up with the students' unit positions (iNumber -
-                            // 1). That holds when students have records for the same units in the
-                            // same order.
+                            // iRow here lines up with the students' unit positions (iNumber - 1),
+                            // which move on for every unit, with or without a record.
                             int clsAve = nClassCnt;
                             double[] arryClassKnowAll = new double[] { 0, 0, 0, 0 };
 
@@ -854,12 +853,13 @@ namespace Lorrelix.View
                                 if (ngc + 1 != classNo)
                                 {
                                     // グリッドの座標は各クラスの人数＋1行(タイトル行)
-                                    nGridCoordinate += DBOperation.GetStudentList(grade, ngc + 1, true).Count + 1;
+                                    List<DBIO.StudentInfo> prevList = DBOperation.GetStudentList(grade, ngc + 1, true);
+                                    nGridCoordinate += prevList.Count(s => ClassRosterBase.MSG_INPUT_INIT_NAME != s.Name && ClassRosterBase.MSG_INPUT_PLACEHOLDER != s.Name) + (prevList.Count > 0 ? 1 : 0);
                                 }
                                 else
                                 {
                                     // グリッドの座標は各クラスの人数＋1行(タイトル行)
-                                    nGridCoordinate += DBOperation.GetStudentList(grade, ngc + 1, true).Count;
+                                    nGridCoordinate += DBOperation.GetStudentList(grade, ngc + 1, true).Count(s => ClassRosterBase.MSG_INPUT_INIT_NAME != s.Name && ClassRosterBase.MSG_INPUT_PLACEHOLDER != s.Name);
                                     // グリッドの座標は選択クラスを含めない
                                     break;
                                 }
