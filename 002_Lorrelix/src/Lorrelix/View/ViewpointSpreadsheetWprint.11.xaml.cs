@@ -738,7 +738,7 @@ namespace Lorrelix.View
                 // The subjective judgment stays empty here; the counts of A, B and C are not
                 // judged.
                 string[] judge = new string[3] { string.Empty, string.Empty, string.Empty };
-                // The ratio below is the score sum divided by (full score × 100 × attendee count).
+                // The ratio below is the score sum × 100 divided by (full score × attendee count).
                 // It is tested against the first boundary for A and the second for B, and anything
                 // else is C.
                 int[] boundaryKnowledge = GetABCBoundaryValue(1);
@@ -748,11 +748,11 @@ namespace Lorrelix.View
                 if ((this.HPKnowledge != -1) && (this._fullScoreHyoukaKnowledge > 0) && (this.NumberOfDataH > 0))
                 {
                     //データの取れた件数がまともなら判定
-                    if (((double)this.HPKnowledge / (double)((_fullScoreHyoukaKnowledge * 100) * NumberOfDataH)) >= boundaryKnowledge[0])
+                    if (((double)this.HPKnowledge * 100 / (double)(_fullScoreHyoukaKnowledge * NumberOfDataH)) >= boundaryKnowledge[0])
                     {
                         judge[0] = "A";
                     }
-                    else if (((double)this.HPKnowledge / (double)((_fullScoreHyoukaKnowledge * 100) * NumberOfDataH)) >= boundaryKnowledge[1])
+                    else if (((double)this.HPKnowledge * 100 / (double)(_fullScoreHyoukaKnowledge * NumberOfDataH)) >= boundaryKnowledge[1])
                     {
                         judge[0] = "B";
                     }
@@ -766,11 +766,11 @@ namespace Lorrelix.View
                 if ((this.HPThinking != -1) && (this._fullScoreHyoukaThinking > 0) && this.NumberOfDataH > 0)
                 {
                     //データの取れた件数がまともなら判定
-                    if ((double)this.HPThinking / (double)((this._fullScoreHyoukaThinking * 100) * this.NumberOfDataH) >= boundaryThinking[0])
+                    if ((double)this.HPThinking * 100 / (double)(this._fullScoreHyoukaThinking * this.NumberOfDataH) >= boundaryThinking[0])
                     {
                         judge[1] = "A";
                     }
-                    else if ((double)this.HPThinking / (double)((this._fullScoreHyoukaThinking * 100) * this.NumberOfDataH) >= boundaryThinking[1])
+                    else if ((double)this.HPThinking * 100 / (double)(this._fullScoreHyoukaThinking * this.NumberOfDataH) >= boundaryThinking[1])
                     {
                         judge[1] = "B";
                     }
