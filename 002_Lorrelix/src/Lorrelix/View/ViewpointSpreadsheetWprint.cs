@@ -170,6 +170,7 @@ namespace Lorrelix.View
                         }
                         else
                         {
+                            end_y = 13;
                             objSheetIn1.Range(end_x, end_y, end_x, end_y + stride_y - 1).CopyTo(objSheetIn2.Range(start_x, start_y, start_x, start_y + stride_y - 1));
                         }
                     }
@@ -189,6 +190,7 @@ namespace Lorrelix.View
                         }
                         else
                         {
+                            end_y = 19;
                             objSheetIn1.Range(end_x, end_y, end_x, end_y + stride_y - 1).CopyTo(objSheetIn2.Range(start_x, start_y, start_x, start_y + stride_y - 1));
                         }
                     }
@@ -208,6 +210,7 @@ namespace Lorrelix.View
                         }
                         else
                         {
+                            end_y = 25;
                             objSheetIn1.Range(end_x, end_y, end_x, end_y + stride_y - 1).CopyTo(objSheetIn2.Range(start_x, start_y, start_x, start_y + stride_y - 1));
                         }
                     }
@@ -227,6 +230,7 @@ namespace Lorrelix.View
                         }
                         else
                         {
+                            end_y = 31;
                             objSheetIn1.Range(end_x, end_y, end_x, end_y + stride_y - 1).CopyTo(objSheetIn2.Range(start_x, start_y, start_x, start_y + stride_y - 1));
                         }
                     }
