@@ -242,9 +242,9 @@ namespace Lorrelix.View
                     int attrNumP1 = SelectRect.AttributeNumber;
                     if (SelectRect.ReadingType.Equals("p2")) // 部分点(十の位の４マス)
                     {
-                        // A "p2" row is the tens part of a split partial score. Its maximum is
+                        // A "p2" row is the ones part of a split partial score. Its maximum is
                         // looked up under the attribute number of the row above, which holds the
-                        // ones part.
+                        // tens part.
                         attrNumP1 =  PrintData.ListRect[index - 1].AttributeNumber;
                     }
 
@@ -307,14 +307,14 @@ namespace Lorrelix.View
                         string temp10 = txtInputNumber.Text.ToString();
                         if (SelectRect.ReadingType.Equals("p2"))
                         {
-                            // When editing the tens cell ("p2"), the ones digit comes from the
+                            // When editing the ones cell ("p2"), the ones digit comes from the
                             // typed text and the tens digit from the row above.
                             temp10 = PrintData.ListRect[index - 1].Result;
                         }
                         string temp1 = txtInputNumber.Text.ToString();
                         if (SelectRect.ReadingType.Equals("p"))
                         {
-                            // When editing the ones cell ("p"), the tens digit comes from the
+                            // When editing the tens cell ("p"), the tens digit comes from the
                             // typed text and the ones digit from the next row.
                             temp1 = PrintData.ListRect[index + 1].Result;
                         }
@@ -1083,6 +1083,7 @@ namespace Lorrelix.View
             finally
             {
                 DeleteObject(hBitmap);
+                bitmap.Dispose();
             }
         }
 
