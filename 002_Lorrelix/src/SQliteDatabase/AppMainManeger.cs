@@ -329,6 +329,8 @@ namespace SQliteDatabase
             catch (Exception ex)
             {
                 Log.Error(ex);
+                RollbackTransaction();
+                throw;
             }
         }
         /// <summary>
@@ -975,10 +977,10 @@ namespace SQliteDatabase
             // Recalculation never creates the first rows.
             if (db.Count() > 0)
             {
-                // The front sheet's computed score takes precedence over the back's, and 0 is used
-                // when neither sheet has a score. Example: front null and back 8 gives 8.
-                knowlege = knowlege_front ?? knowlege_back ?? 0;
-                thinking = thinking_front ?? thinking_back ?? 0;
+                // The computed scores of both sheets are added, and a sheet without a score counts
+                // as 0. Example: front null and back 8 gives 8.
+                knowlege = (knowlege_front ?? 0) + (knowlege_back ?? 0);
+                thinking = (thinking_front ?? 0) + (thinking_back ?? 0);
                 string scoreABC_knowledge = "C";
                 if (knowlege >= printSetting.AbBoundaryOfKnowledge)
                 {
