@@ -500,9 +500,14 @@ namespace SQliteDatabase
                     }
                     catch (SQLiteException e)
                     {
-                        // On an error the rows read so far are still returned, so an empty list
-                        // can mean either no rows or a failed query.
+                        // A busy or locked file is passed on to the caller. On other errors the
+                        // rows read so far are still returned, so an empty list can mean either
+                        // no rows or a failed query.
                         Log.Error(e);
+                        if (e.ResultCode == SQLiteErrorCode.Busy || e.ResultCode == SQLiteErrorCode.Locked)
+                        {
+                            throw;
+                        }
                     }
                 }
             }
