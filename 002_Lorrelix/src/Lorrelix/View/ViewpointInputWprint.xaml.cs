@@ -1434,15 +1434,15 @@ namespace Lorrelix.View {
 			// the per-unit queries below filter this in-memory list.
 			var print_data_all = mrg.GetList<PrintData>(new PrintData() { Grade = Model.CurrentTargetModel.Instance.Grade, Subject = Model.CurrentTargetModel.Instance.Subject });
 
+			var savedScores = new List<ItemScoreHK>();
 			mrg.BeginTransaction();
 			try {
 				foreach (var student in ItemListHK) {
 					foreach (var question in student.Scores) {
 						if (question.isEdit) {
-							// The flag is cleared before the writes, so a cell is no longer
-							// counted by GetRequiredSaving even if the transaction later rolls
-							// back.
-							question.isEdit = false;
+							// The flag is cleared only after the commit, so a cell whose save
+							// rolls back is still counted by GetRequiredSaving.
+							savedScores.Add(question);
 							var print_data = new PrintData() {
 								StudentId = student.StudentId,
 								Grade = student.Grade,
@@ -1616,11 +1616,13 @@ namespace Lorrelix.View {
 					}
 				}
 				// Every edited cell of every student is committed together; any exception rolls
-				// all of them back and is only logged.
+				// all of them back, is logged and shows a failure message.
 				mrg.CommitTransaction();
+				savedScores.ForEach(saved => saved.isEdit = false);
 			} catch (Exception ex) {
 				Log.Error(ex);
 				mrg.RollbackTransaction();
+				Dialog.Message.Show("保存に失敗しました。", Dialog.MessageType.Information);
 			}
 		}
 		/// <summary>
@@ -1631,12 +1633,13 @@ namespace Lorrelix.View {
 			var mrg = AppMainManeger.GetInstance();
 			var print_data_all = mrg.GetList<PrintData>(new PrintData() { Grade = Model.CurrentTargetModel.Instance.Grade, Subject = Model.CurrentTargetModel.Instance.Subject });
 
+			var savedScores = new List<ItemScoreH>();
 			mrg.BeginTransaction();
 			try {
 				foreach (var student in ItemListH) {
 					foreach (var question in student.Scores) {
 						if (question.isEdit) {
-							question.isEdit = false;
+							savedScores.Add(question);
 							var print_data = new PrintData() {
 								StudentId = student.StudentId,
 								Grade = student.Grade,
@@ -1736,9 +1739,11 @@ namespace Lorrelix.View {
 					}
 				}
 				mrg.CommitTransaction();
+				savedScores.ForEach(saved => saved.isEdit = false);
 			} catch (Exception ex) {
 				Log.Error(ex);
 				mrg.RollbackTransaction();
+				Dialog.Message.Show("保存に失敗しました。", Dialog.MessageType.Information);
 			}
 		}
 
