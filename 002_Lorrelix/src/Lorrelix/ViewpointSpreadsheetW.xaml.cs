@@ -830,8 +830,9 @@ namespace Lorrelix
                                 {
 
                                     // Finds this student's gSum entry. The real students of the
-                                    // classes numbered below adminClassNo are counted first, then
-                                    // dataCount (0-based position in this class) is added. This
+                                    // classes numbered below adminClassNo are counted first, with
+                                    // the class year entry stored after each class that has rows,
+                                    // then dataCount (0-based position in this class) is added. This
                                     // relies on class numbers starting at 1 and on StudentsFromDB
                                     // matching the roster used in the all-class run.
                                     int iHenkouNo = 0;
@@ -840,7 +841,7 @@ namespace Lorrelix
                                     {
                                         if (h + 1 != adminClassNo)
                                         {
-                                            iHenkouNo += StudentsFromDB.Where(s => s.Class == (h + 1)).Where(s => s.Name != ClassRosterBase.MSG_INPUT_INIT_NAME && s.Name != ClassRosterBase.MSG_INPUT_PLACEHOLDER).Count();
+                                            iHenkouNo += StudentsFromDB.Where(s => s.Class == (h + 1)).Where(s => s.Name != ClassRosterBase.MSG_INPUT_INIT_NAME && s.Name != ClassRosterBase.MSG_INPUT_PLACEHOLDER).Count() + (StudentsFromDB.Any(s => s.Class == (h + 1)) ? 1 : 0);
                                         }
                                         else
                                         {
@@ -1245,15 +1246,16 @@ namespace Lorrelix
                             else
                             {
                                 // Any other mode reads the class year entry from gSum. The index
-                                // counts the students of earlier classes and then this class's
-                                // real students, which points past this class's students.
+                                // counts the students and class year entries of earlier classes
+                                // and then this class's real students, which points just past
+                                // this class's students.
                                 int iAveNo = 0;
 
                                 for (int h = 0; h < strClassNames.Count(); h++)
                                 {
                                     if (h + 1 != adminClassNo)
                                     {
-                                        iAveNo += StudentsFromDB.Where(s => s.Class == (h + 1)).Where(s => s.Name != ClassRosterBase.MSG_INPUT_INIT_NAME && s.Name != ClassRosterBase.MSG_INPUT_PLACEHOLDER).Count();
+                                        iAveNo += StudentsFromDB.Where(s => s.Class == (h + 1)).Where(s => s.Name != ClassRosterBase.MSG_INPUT_INIT_NAME && s.Name != ClassRosterBase.MSG_INPUT_PLACEHOLDER).Count() + (StudentsFromDB.Any(s => s.Class == (h + 1)) ? 1 : 0);
                                     }
                                     else
                                     {
