@@ -109,7 +109,7 @@ namespace Lorrelix.View
                 }
             }
 
-            string testString = tbList[i][j].Text.Remove(tbList[i][j].SelectionStart, tbList[i][j].SelectionLength) + e.Text;
+            string testString = tbList[i][j].Text.Remove(tbList[i][j].SelectionStart, tbList[i][j].SelectionLength).Insert(tbList[i][j].SelectionStart, e.Text);
             if (!regex.IsMatch(testString))
             {
                 Message.Show("入力は半角数値のみ可能です。", MessageType.Information);
@@ -124,7 +124,10 @@ namespace Lorrelix.View
                 else
                 {
                     SettingData[i][j] = value;
+                    // Setting Text moves the caret to the start, so it is put back after the typed text.
+                    int caret = tbList[i][j].SelectionStart + e.Text.Length;
                     tbList[i][j].Text = testString;
+                    tbList[i][j].CaretIndex = caret;
                 }
             }
             // Handled in every branch, so typed text reaches the box only through the assignment
