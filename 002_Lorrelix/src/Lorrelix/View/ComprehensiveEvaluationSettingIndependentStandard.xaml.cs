@@ -58,6 +58,7 @@ namespace Lorrelix.View
                 {
                     tbList[i][j].PreviewTextInput += new TextCompositionEventHandler(tb_PreviewTextInput);
                     tbList[i][j].GotFocus += new RoutedEventHandler(tb_GotFocus);
+                    tbList[i][j].TextChanged += new TextChangedEventHandler(tb_TextChanged);
                 }
             }
 
@@ -132,6 +133,33 @@ namespace Lorrelix.View
 
             //リストボックスへのテキスト入力イベントをキャンセル
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Keeps SettingData in step with edits that bypass PreviewTextInput, such as deleting or pasting.
+        /// An emptied box is left empty so that a new value can be typed; SettingData keeps its value.
+        /// </summary>
+        private void tb_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            for (int i = 0; i < NUM_SEMESTER; i++)
+            {
+                for (int j = 0; j < NUM_EVAL; j++)
+                {
+                    if (tbList[i][j].Equals(sender))
+                    {
+                        // 1 to 99 without a leading zero, the values tb_PreviewTextInput accepts.
+                        if (Regex.IsMatch(tbList[i][j].Text, @"^[1-9][0-9]?$"))
+                        {
+                            SettingData[i][j] = int.Parse(tbList[i][j].Text);
+                        }
+                        else if (tbList[i][j].Text.Length != 0)
+                        {
+                            tbList[i][j].Text = SettingData[i][j].ToString();
+                        }
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>
