@@ -58,6 +58,7 @@ namespace Lorrelix.View
                 {
                     tbList[i][j].PreviewTextInput += tb_PreviewTextInput;
                     tbList[i][j].GotFocus += tb_GotFocus;
+                    tbList[i][j].TextChanged += tb_TextChanged;
                 }
             }
         }
@@ -108,7 +109,7 @@ namespace Lorrelix.View
                 }
             }
 
-            string testString = tbList[i][j].Text.Remove(tbList[i][j].SelectionStart, tbList[i][j].SelectionLength) + e.Text;
+            string testString = tbList[i][j].Text.Remove(tbList[i][j].SelectionStart, tbList[i][j].SelectionLength).Insert(tbList[i][j].SelectionStart, e.Text);
             if (!regex.IsMatch(testString))
             {
                 Message.Show("入力は半角数値のみ可能です。", MessageType.Information);
@@ -123,12 +124,42 @@ namespace Lorrelix.View
                 else
                 {
                     SettingData[i][j] = value;
+                    // Setting Text moves the caret to the start, so it is put back after the typed text.
+                    int caret = tbList[i][j].SelectionStart + e.Text.Length;
                     tbList[i][j].Text = testString;
+                    tbList[i][j].CaretIndex = caret;
                 }
             }
-            // Handled in every branch, so text reaches the box only through the assignment above,
-            // which keeps it equal to SettingData.
+            // Handled in every branch, so typed text reaches the box only through the assignment
+            // above; other edits are checked in tb_TextChanged.
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Keeps SettingData in step with edits that bypass PreviewTextInput, such as deleting or pasting.
+        /// An emptied box is left empty so that a new value can be typed; SettingData keeps its value.
+        /// </summary>
+        private void tb_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            for (int i = 0; i < NUM_SEMESTER; i++)
+            {
+                for (int j = 0; j < NUM_THRESH; j++)
+                {
+                    if (tbList[i][j].Equals(sender))
+                    {
+                        // 1 to 99 without a leading zero, the values tb_PreviewTextInput accepts.
+                        if (Regex.IsMatch(tbList[i][j].Text, @"^[1-9][0-9]?$"))
+                        {
+                            SettingData[i][j] = int.Parse(tbList[i][j].Text);
+                        }
+                        else if (tbList[i][j].Text.Length != 0)
+                        {
+                            tbList[i][j].Text = SettingData[i][j].ToString();
+                        }
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>

@@ -58,6 +58,7 @@ namespace Lorrelix.View
                 {
                     tbList[i][j].PreviewTextInput += new TextCompositionEventHandler(tb_PreviewTextInput);
                     tbList[i][j].GotFocus += new RoutedEventHandler(tb_GotFocus);
+                    tbList[i][j].TextChanged += new TextChangedEventHandler(tb_TextChanged);
                 }
             }
 
@@ -102,7 +103,7 @@ namespace Lorrelix.View
             }
 
             //入力値の作成
-            string tmpText = tbList[i][j].Text.Remove(tb.SelectionStart, tb.SelectionLength) + e.Text;
+            string tmpText = tbList[i][j].Text.Remove(tb.SelectionStart, tb.SelectionLength).Insert(tb.SelectionStart, e.Text);
 
             if (!regex.IsMatch(tmpText))
             {
@@ -123,13 +124,42 @@ namespace Lorrelix.View
                     //SettingData更新
                     SettingData[i][j] = t;
                     // The box is rewritten by hand because the input event is cancelled below;
-                    // this also moves the caret to the start.
+                    // that moves the caret to the start, so it is put back after the typed text.
+                    int caret = tb.SelectionStart + e.Text.Length;
                     tbList[i][j].Text = tmpText;
+                    tbList[i][j].CaretIndex = caret;
                 }
             }
 
             //リストボックスへのテキスト入力イベントをキャンセル
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Keeps SettingData in step with edits that bypass PreviewTextInput, such as deleting or pasting.
+        /// An emptied box is left empty so that a new value can be typed; SettingData keeps its value.
+        /// </summary>
+        private void tb_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            for (int i = 0; i < NUM_SEMESTER; i++)
+            {
+                for (int j = 0; j < NUM_EVAL; j++)
+                {
+                    if (tbList[i][j].Equals(sender))
+                    {
+                        // 1 to 99 without a leading zero, the values tb_PreviewTextInput accepts.
+                        if (Regex.IsMatch(tbList[i][j].Text, @"^[1-9][0-9]?$"))
+                        {
+                            SettingData[i][j] = int.Parse(tbList[i][j].Text);
+                        }
+                        else if (tbList[i][j].Text.Length != 0)
+                        {
+                            tbList[i][j].Text = SettingData[i][j].ToString();
+                        }
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>
