@@ -67,10 +67,10 @@ namespace HocrRecognize
                 regionImage = new Bitmap(region.RectBounding.Width, region.RectBounding.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 Bitmap temp = image.Clone(region.RectBounding, image.PixelFormat);
                 TextureBrush tBrush = new TextureBrush(temp);
-                Graphics temp2 = Graphics.FromImage(regionImage);
+                Graphics canvas = Graphics.FromImage(regionImage);
                 // The canvas starts white so the pixels outside the polygon read as background to
                 // the engine.
-                temp2.Clear(Color.White);
+                canvas.Clear(Color.White);
                 List<Point> boundingList = new List<Point>();
                 foreach (Point p in region.BoundingPoints)
                 {
@@ -79,7 +79,7 @@ namespace HocrRecognize
                     // point (130,70) becomes (30,20).
                     boundingList.Add(new Point(p.X - region.RectBounding.Left, p.Y - region.RectBounding.Top));
                 }
-                temp2.FillPolygon(tBrush, boundingList.ToArray());
+                canvas.FillPolygon(tBrush, boundingList.ToArray());
                 if (erase)
                 {
                     // Erasing uses the page coordinates unchanged, because it draws on the full
@@ -345,14 +345,14 @@ namespace HocrRecognize
                 regionImage = new Bitmap(region.RectBounding.Width, region.RectBounding.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 Bitmap temp = image.Clone(region.RectBounding, image.PixelFormat);
                 TextureBrush tBrush = new TextureBrush(temp);
-                Graphics temp2 = Graphics.FromImage(regionImage);
-                temp2.Clear(Color.White);
+                Graphics canvas = Graphics.FromImage(regionImage);
+                canvas.Clear(Color.White);
                 List<Point> boundingList = new List<Point>();
                 foreach (Point p in region.BoundingPoints)
                 {
                     boundingList.Add(new Point(p.X - region.RectBounding.Left, p.Y - region.RectBounding.Top));
                 }
-                temp2.FillPolygon(tBrush, boundingList.ToArray());
+                canvas.FillPolygon(tBrush, boundingList.ToArray());
                 if (erase)
                 {
                     Graphics.FromImage(image).FillPolygon(Brushes.White, region.BoundingPoints.ToArray());
@@ -386,20 +386,20 @@ namespace HocrRecognize
             // The regions are drawn over a separate copy, so the caller's image stays untouched
             // even when erase is true. The engine only ever sees the working image passed in.
             Bitmap retImage = image.Clone(new Rectangle(Point.Empty, image.Size), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-            Graphics temp = Graphics.FromImage(retImage);
+            Graphics canvas = Graphics.FromImage(retImage);
             foreach (HocrTarget r in lRegions.OrderBy(a => a.RectBounding.Top).ThenBy(a => a.RectBounding.Left).ToList())
             {
-                Bitmap temp2 = Segment(image, r, erase);
+                Bitmap preview = Segment(image, r, erase);
                 // White becomes transparent so each segmentation preview overlays the page and
                 // doesn't blank out the area around it. A null result from the engine is skipped.
-                if (temp2 == null)
+                if (preview == null)
                 {
                     continue;
                 }
-                temp2.MakeTransparent(Color.White);
+                preview.MakeTransparent(Color.White);
                 // Previews are placed at the region's top-left corner on the page, so the engine's
                 // output must keep the size of the crop to line up.
-                temp.DrawImage(temp2, r.RectBounding.Location);
+                canvas.DrawImage(preview, r.RectBounding.Location);
             }
             return retImage;
         }
