@@ -465,10 +465,10 @@ namespace CushyScoreReadingAPI
             // The native DLL folder is resolved relative to the assembly location. SetDllDirectory
             // must run before the first call into either native DLL, because DllImport binds
             // lazily on that first call.
-            string currentdir = Path.Combine(
+            string dllDirectory = Path.Combine(
                 Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location).ToString(),
                 @"../Dll/x86");
-            SetDllDirectory(currentdir);
+            SetDllDirectory(dllDirectory);
 
             // This default is overwritten when InputParam reads the ini value pcSize.
             pcSize = 100;
@@ -989,7 +989,7 @@ namespace CushyScoreReadingAPI
             int trimSize = 64;
             int cnt = 3;
             int w = trimSize;
-            int h = 64;
+            int h = trimSize;
 
             // The buffer is sized for the whole image (width*height*3) because the native crop
             // writes into it. Only w*h*3 bytes are read back.
@@ -1242,10 +1242,10 @@ namespace CushyScoreReadingAPI
 
         private void CSR_SetHocrABC()
         {
-            UInt16[] num = ShiftJisStrToUShort("ＡＢＣ");
+            UInt16[] abc = ShiftJisStrToUShort("ＡＢＣ");
 
             HocrDllCaller.HandsOcrSetAll(false);
-            HocrDllCaller.HandsOcrSetCustomize(num, num.Length);
+            HocrDllCaller.HandsOcrSetCustomize(abc, abc.Length);
             // Unlike the other target setters, this one applies no preset and relies only on the
             // custom set.
             HocrDllCaller.HandsOcrSetTargetUpdate();
@@ -1326,7 +1326,7 @@ namespace CushyScoreReadingAPI
             // The path is relative to the application base directory. Each key must exist and
             // parse: a missing key returns the default text, which makes int.Parse or double.Parse
             // throw, and so does a malformed value.
-            string filePath = AppDomain.CurrentDomain.BaseDirectory + "../Param/param.ini";
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + Constants.paramFileNmae;
 
             // 入力項目座標調整変数の入力
             GetPrivateProfileString(@"Algorithm", @"tRateJH", "ありません", retValue, Convert.ToUInt32(retValue.Capacity), filePath);
