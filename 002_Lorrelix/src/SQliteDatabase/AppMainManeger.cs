@@ -27,7 +27,7 @@ namespace SQliteDatabase
         /// <summary>
         /// インスタンス
         /// </summary>
-        private static AppMainManeger _instance = (AppMainManeger)null;
+        private static AppMainManeger _instance = null;
         /// <summary>
         /// アプリディレクトリパス
         /// </summary>
@@ -203,13 +203,13 @@ namespace SQliteDatabase
             if (ver_old < new Version("1.0.8") && ver_old >= new Version("1.0.7"))
             {
                 /* バージョン1.0.7->1.0.8のバージョンアップ */
-                string tableName_old = "AppData.db";
-                string tableName_new = "AppDataNew.db";
-                if (File.Exists(tableName_old) && File.Exists(tableName_new))
+                string oldAppDataFile = AppDataManeger.DATA_SOURCE;
+                string newAppDataFile = "AppDataNew.db";
+                if (File.Exists(oldAppDataFile) && File.Exists(newAppDataFile))
                 {
-                    File.Delete(tableName_old);
-                    FileInfo fileInfo = new FileInfo(tableName_new);
-                    fileInfo.MoveTo(tableName_old);
+                    File.Delete(oldAppDataFile);
+                    FileInfo fileInfo = new FileInfo(newAppDataFile);
+                    fileInfo.MoveTo(oldAppDataFile);
                 }
             }
             if (ver_old < new Version("1.1.0")) VerUp_10X_110();
@@ -442,9 +442,7 @@ namespace SQliteDatabase
                     sb.Append(trigLast2);
                     ExecuteQuery(sb.ToString());
                 }
-                StringBuilder addSql = new StringBuilder();
-                addSql.Append(addColumnSql);
-                ExecuteQuery(addSql.ToString());
+                ExecuteQuery(addColumnSql);
                 CommitTransaction();
             }
             catch(Exception ex)
@@ -474,7 +472,6 @@ namespace SQliteDatabase
             sql.Append("UNIQUE(UserItemId, StudentId));");
             ExecuteQuery(sql.ToString());
             StringBuilder sql2 = new StringBuilder();
-            sql2 = new StringBuilder();
             sql2.Append("CREATE TABLE new_UserItemSetting(");
             sql2.Append("UserItemId INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL, ");
             sql2.Append("Grade INTEGER, ");
@@ -775,11 +772,11 @@ namespace SQliteDatabase
                         // int.Parse is not guarded here. A non-numeric score on a "p" attribute
                         // throws out of GetScore, unlike the "x" branch.
                         int maxScore = int.Parse(attr.Score);
-                        int? result = results[i].PartScore;
-                        int? result2 = null;
-                        var tmp = attrs.Where(s => { return s.PrintCode == results[i].PrintCode; })
+                        int? partScore = results[i].PartScore;
+                        int? partScore2 = null;
+                        var nextAttr = attrs.Where(s => { return s.PrintCode == results[i].PrintCode; })
                                         .Where(s => { return s.AttributeNo == results[i].AttributeNo + 1; });
-                        if (tmp.Count() > 0 && tmp.First().Type == "p2")
+                        if (nextAttr.Count() > 0 && nextAttr.First().Type == "p2")
                         {
                             // This relies on the question rows being in the same order as the
                             // attribute numbers. The "p2" cell is taken from the next list
@@ -787,21 +784,21 @@ namespace SQliteDatabase
                             int indexOfP2 = i + 1;
                             if (indexOfP2 < results.Count)
                             {
-                                result2 = results[indexOfP2].PartScore;
+                                partScore2 = results[indexOfP2].PartScore;
                             }
                         }
                         int score;
-                        if (result2 != null)
+                        if (partScore2 != null)
                         {
                             // Two part-score cells are read as the tens and units digits of one
                             // score. Example: cells 1 and 5 make 15. If that exceeds the maximum,
                             // the digits are swapped (51). If that is still too high, the maximum
                             // is used. With a maximum of 12, cells 1 and 5 give 12.
-                            score = ((result ?? 0) * 10) + ((int)result2);
-                            if (score > maxScore) score = ((int)result2 * 10) + (result ?? 0);
+                            score = ((partScore ?? 0) * 10) + ((int)partScore2);
+                            if (score > maxScore) score = ((int)partScore2 * 10) + (partScore ?? 0);
                             if (score > maxScore) score = maxScore;
                         }
-                        else score = result ?? 0;
+                        else score = partScore ?? 0;
                         if (attr.View == "知") knowledge = (knowledge ?? 0) + score;
                         else if (attr.View == "思") thinking = (thinking ?? 0) + score;
                     }
@@ -819,14 +816,14 @@ namespace SQliteDatabase
         /// <param name="surface">更新する面</param>
         private void UpdateViewScoreMod(PrintSetting printSetting, Student student, int? printType, List<PrintData> printDatas, int surface)
         {
-            var dataFrontKnowledge = printDatas.Where(s => { return s.PrintType == printType; })
+            var unitRows = printDatas.Where(s => { return s.PrintType == printType; })
                                     .Where(s => { return s.StudentId == student.StudentId; })
                                     .Where(s => { return s.Grade == printSetting.Grade; })
                                     .Where(s => { return s.Subject == printSetting.Subject; })
                                     .Where(s => { return s.Unit == printSetting.UnitOrderDefault; });
-            if (dataFrontKnowledge.Count() > 0)
+            if (unitRows.Count() > 0)
             {
-                dataFrontKnowledge.ToList().ForEach(s =>
+                unitRows.ToList().ForEach(s =>
                 {
                     int? score = s.Score;
                     // Only sheets named by the surface argument are clamped to their sheet
@@ -1250,11 +1247,11 @@ namespace SQliteDatabase
                     BasicDataUnitInfo info = infos[0];
                     // Maxima are summed from the print's question attributes when it has any.
                     // Otherwise the stored per-sheet maxima are used, and 0 when those are null.
-                    PrintScore scoreStr = GetPrintScore(info.FrontPrintCode);
-                    if (scoreStr != null)
+                    PrintScore sheetScore = GetPrintScore(info.FrontPrintCode);
+                    if (sheetScore != null)
                     {
-                        ps.ScoreOfKnowledge1 = scoreStr.Knowlage;
-                        ps.ScoreOfThinking1 = scoreStr.Thinking;
+                        ps.ScoreOfKnowledge1 = sheetScore.Knowlage;
+                        ps.ScoreOfThinking1 = sheetScore.Thinking;
                     }
                     else
                     {
@@ -1263,11 +1260,11 @@ namespace SQliteDatabase
                         ps.ScoreOfKnowledge1 = (info.MaxKnowledgeFront != null) ? info.MaxKnowledgeFront : 0;
                         ps.ScoreOfThinking1 = (info.MaxThinkingFront != null) ? info.MaxThinkingFront : 0;
                     }
-                    scoreStr = GetPrintScore(info.BackPrintCode);
-                    if (scoreStr != null)
+                    sheetScore = GetPrintScore(info.BackPrintCode);
+                    if (sheetScore != null)
                     {
-                        ps.ScoreOfKnowledge2 = scoreStr.Knowlage;
-                        ps.ScoreOfThinking2 = scoreStr.Thinking;
+                        ps.ScoreOfKnowledge2 = sheetScore.Knowlage;
+                        ps.ScoreOfThinking2 = sheetScore.Thinking;
                     }
                     else
                     {
@@ -1365,22 +1362,22 @@ namespace SQliteDatabase
                 if (unitInfo.Count() > 0)
                 {
                     BasicDataUnitInfo info = unitInfo.First();
-                    PrintScore scoreStr = GetPrintScore(info.FrontPrintCode);
-                    if (scoreStr != null)
+                    PrintScore sheetScore = GetPrintScore(info.FrontPrintCode);
+                    if (sheetScore != null)
                     {
-                        print.ScoreOfKnowledge1 = scoreStr.Knowlage;
-                        print.ScoreOfThinking1 = scoreStr.Thinking;
+                        print.ScoreOfKnowledge1 = sheetScore.Knowlage;
+                        print.ScoreOfThinking1 = sheetScore.Thinking;
                     }
                     else
                     {
                         print.ScoreOfKnowledge1 = (info.MaxKnowledgeFront != null) ? info.MaxKnowledgeFront : 0;
                         print.ScoreOfThinking1 = (info.MaxThinkingFront != null) ? info.MaxThinkingFront : 0;
                     }
-                    scoreStr = GetPrintScore(info.BackPrintCode);
-                    if (scoreStr != null)
+                    sheetScore = GetPrintScore(info.BackPrintCode);
+                    if (sheetScore != null)
                     {
-                        print.ScoreOfKnowledge2 = scoreStr.Knowlage;
-                        print.ScoreOfThinking2 = scoreStr.Thinking;
+                        print.ScoreOfKnowledge2 = sheetScore.Knowlage;
+                        print.ScoreOfThinking2 = sheetScore.Thinking;
                     }
                     else
                     {
@@ -1551,15 +1548,15 @@ namespace SQliteDatabase
             }
             // If a downloaded replacement file exists, it takes the reference database's place.
             // The reference instance is then recreated so that the next reads use the new data.
-            string dbname_c = AppDataManeger.GetInstance().GetDataSource();
-            string dbname_n = "AppDataNew.db";
-            if (File.Exists(dbname_c) && File.Exists(dbname_n))
+            string currentAppDataFile = AppDataManeger.GetInstance().GetDataSource();
+            string newAppDataFile = "AppDataNew.db";
+            if (File.Exists(currentAppDataFile) && File.Exists(newAppDataFile))
             {
                 try
                 {
-                    File.Delete(dbname_c);
-                    FileInfo fileInfo = new FileInfo(dbname_n);
-                    fileInfo.MoveTo(dbname_c);
+                    File.Delete(currentAppDataFile);
+                    FileInfo fileInfo = new FileInfo(newAppDataFile);
+                    fileInfo.MoveTo(currentAppDataFile);
 
                 }
                 catch(Exception ex)
