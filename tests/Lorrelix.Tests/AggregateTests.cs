@@ -7,7 +7,7 @@ using Xunit;
 namespace Lorrelix.Tests
 {
     /// <summary>
-    /// 小問集計（D4）：SubQuestionSpreadsheetInput が PrintInfoAttribute と PrintQuestionData から集計する
+    /// 小問集計：SubQuestionSpreadsheetInput が PrintInfoAttribute と PrintQuestionData から集計する
     /// </summary>
     public class AggregateTests
     {

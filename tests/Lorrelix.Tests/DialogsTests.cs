@@ -7,7 +7,7 @@ using Xunit;
 namespace Lorrelix.Tests
 {
     /// <summary>
-    /// The initial setting wizard's social-studies branch (B1): the grade pair its textbook and
+    /// The initial setting wizard's social-studies branch: the grade pair its textbook and
     /// confirm pages look the BasicData row up by, and the pair the confirm step stores.
     /// </summary>
     public class DialogsTests
