@@ -38,11 +38,11 @@ namespace Lorrelix.SettingView
         {
             // The default folder is BackupData beside the executable. This runs on every Loaded,
             // so it resets Model.BackupPath to that default.
-            var borderURL = Directory.GetParent(Assembly.GetExecutingAssembly().Location)?.ToString() + "\\" + CST_FOLDER_BACKUPDATA;
+            var defaultBackupFolder = Directory.GetParent(Assembly.GetExecutingAssembly().Location)?.ToString() + "\\" + CST_FOLDER_BACKUPDATA;
 
-            txtBackupPath.Text = borderURL;
+            txtBackupPath.Text = defaultBackupFolder;
 
-            Model.BackupPath = borderURL;
+            Model.BackupPath = defaultBackupFolder;
         }
 
         private void btnForward_Click(object sender, RoutedEventArgs e)
@@ -76,11 +76,11 @@ namespace Lorrelix.SettingView
 
         private void btnRef_Click(object sender, RoutedEventArgs e)
         {
-            var borderURL = Directory.GetParent(Assembly.GetExecutingAssembly().Location)?.ToString() + "\\" + CST_FOLDER_BACKUPDATA;
+            var defaultBackupFolder = Directory.GetParent(Assembly.GetExecutingAssembly().Location)?.ToString() + "\\" + CST_FOLDER_BACKUPDATA;
 
             var dialog = new CommonOpenFileDialog
             {
-                InitialDirectory = borderURL,
+                InitialDirectory = defaultBackupFolder,
                 Title = "バックアップ先フォルダーを選択してください。",
                 IsFolderPicker = true
             };

@@ -84,8 +84,8 @@ namespace Lorrelix.SettingView
         {
             // Non-social subjects, and social materials other than TASSEI, use only cmbCompliant1.
             // The result is the bare book name, or an empty string when nothing is selected.
-            if (this.Model.Subject != 2 ||
-                (this.Model.Subject == 2 && this.Model.MaterialName != Materials.NAME.TASSEI))
+            if (this.Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY ||
+                (this.Model.Subject == (int)SubjectSetting.INDEX_TYPE.SOCIETY && this.Model.MaterialName != Materials.NAME.TASSEI))
             {
                 if (this.cmbCompliant1.SelectedIndex == -1)
                 {
@@ -223,8 +223,8 @@ namespace Lorrelix.SettingView
                     (int)Model.SocType == (int)Materials.JI_TYPE.GAKKO
                     );
             }
-            else if (Model.Subject != 2 ||
-                (Model.Subject == 2 && Model.MaterialName != Materials.NAME.TASSEI))
+            else if (Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY ||
+                (Model.Subject == (int)SubjectSetting.INDEX_TYPE.SOCIETY && Model.MaterialName != Materials.NAME.TASSEI))
             {
                 this.lblSelect1.Content = CST_SELECT_MSG1;
                 this.lblSelect2.Visibility = Visibility.Hidden;
@@ -486,7 +486,7 @@ namespace Lorrelix.SettingView
         {
             var result = new List<CompliantItem>();
 
-            var subjectNo = 2; // 社会固定
+            var subjectNo = (int)SubjectSetting.INDEX_TYPE.SOCIETY; // 社会固定
 
             if (textBookOrder != TEXTBOOK_1ST &&
                 textBookOrder != TEXTBOOK_2ND)
@@ -494,7 +494,7 @@ namespace Lorrelix.SettingView
                 return result;
             }
 
-            string materialName = "学習の達成";
+            string materialName = Materials.NAME.TASSEI;
 
             var mdata1 = AppDataManeger.GetInstance()
                 .GetList<BasicData>
@@ -552,15 +552,15 @@ namespace Lorrelix.SettingView
             // subjectNo packs two digits. The tens digit is used as the subject key and the ones
             // digit as BasicData.Grade, e.g. 31 gives subject key 3 and grade 1. Values below 10
             // give an empty list.
-            var grade = subjectNo / 10;
-            var subno = subjectNo % 10;
+            var subject = subjectNo / 10;
+            var grade = subjectNo % 10;
 
-            if (grade <= 0) return result;
+            if (subject <= 0) return result;
 
-            var materialName = "学習の達成";
+            var materialName = Materials.NAME.TASSEI;
 
             // Any material other than 学習の達成 is looked up under the W print (評価) rows.
-            if (this.Model.MaterialName != "学習の達成") materialName = "Wプリント(評価)";
+            if (this.Model.MaterialName != Materials.NAME.TASSEI) materialName = "Wプリント(評価)";
 
             var mdata1 = AppDataManeger.GetInstance()
                 .GetList<BasicData>
@@ -568,9 +568,9 @@ namespace Lorrelix.SettingView
                 new BasicData()
                 {
                     Material = materialName,
-                    Grade = subno,
+                    Grade = grade,
                     Subject = SubjectSetting.Instance
-                        .GetString(grade, SubjectSetting.STRING_TYPE.NAME)
+                        .GetString(subject, SubjectSetting.STRING_TYPE.NAME)
                 }
                 ).ToList();
 
@@ -579,7 +579,7 @@ namespace Lorrelix.SettingView
                 (
                 new TextBookData()
                 {
-                    Subject = grade,
+                    Subject = subject,
                 }
                 ))
             {
@@ -622,8 +622,8 @@ namespace Lorrelix.SettingView
                 Model.BookNameKokugoWP = item.Name;
 
             }
-            else if (Model.Subject != 2 ||
-                (Model.Subject == 2 && Model.MaterialName != Materials.NAME.TASSEI))
+            else if (Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY ||
+                (Model.Subject == (int)SubjectSetting.INDEX_TYPE.SOCIETY && Model.MaterialName != Materials.NAME.TASSEI))
             {
                 this.Model.IsSoc2Books = false;
 

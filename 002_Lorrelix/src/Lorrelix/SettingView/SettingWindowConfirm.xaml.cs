@@ -194,7 +194,7 @@ namespace Lorrelix.SettingView
                 // so the screen must have been displayed before saving.
                 string materialName = (string)lblMaterial.Content;
                 // A SocType of zero maps to PAI, and any other value maps to ZAB.
-                var socType = ((int)this.Model.SocType == 0) ? Lorrelix.Common.Const.SocialStudeisType.PAI : Lorrelix.Common.Const.SocialStudeisType.ZAB;
+                var socType = (this.Model.SocType == InitSetupModel.SOC_TYPE.PAI) ? Lorrelix.Common.Const.SocialStudeisType.PAI : Lorrelix.Common.Const.SocialStudeisType.ZAB;
                 int SocGrade1 = 0;
                 int SocGrade2 = 0;
                 string SocName1 = "";
@@ -210,7 +210,7 @@ namespace Lorrelix.SettingView
                 );
                 // 社会か？
                 if( this.Model.MaterialName == Materials.NAME.WP ||
-                    this.Model.Subject != 2                           )
+                    this.Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY )
                 {
                     // 社会以外、社会 && WP
                     string? code_1  = null;
@@ -220,35 +220,35 @@ namespace Lorrelix.SettingView
                     if (bookMaterial.Count > 0)
                     {
                         // 学年、教科、教材名をキーに、基本情報を取得する
-                        IEnumerable<SQliteDatabase.BasicData> tmpData1 = bookMaterial.Where( s => s.Grade == this.Model.Grade && 
-                                                                                                  s.Textbook == this.Model.BookName &&
-                                                                                                  s.Material.Contains(  this.Model.MaterialName ) &&
-                                                                                                  s.Material.Contains("確認") == false );
+                        IEnumerable<SQliteDatabase.BasicData> hyoukaData = bookMaterial.Where( s => s.Grade == this.Model.Grade && 
+                                                                                                    s.Textbook == this.Model.BookName &&
+                                                                                                    s.Material.Contains(  this.Model.MaterialName ) &&
+                                                                                                    s.Material.Contains("確認") == false );
 
                         // Only the first row that matches is used, even if more rows match.
-                        if (tmpData1.Count() > 0)
+                        if (hyoukaData.Count() > 0)
                         {
-                            code_1 = tmpData1.First().BasicDataCode;
+                            code_1 = hyoukaData.First().BasicDataCode;
                         }
                         // WPの場合、確認プリントありの場合は、教材名が設定されている
-                        if (this.Model.MaterialName == "Wプリント" && this.Model.WithKakunin)
+                        if (this.Model.MaterialName == Materials.NAME.WP && this.Model.WithKakunin)
                         {
-                            string tmpTextbook = this.Model.BookName;
+                            string kakuninTextbook = this.Model.BookName;
                             // For subject 1, the confirmation print has its own textbook
                             // selection.
                             if (this.Model.Subject == 1)
                             {
-                                tmpTextbook = this.Model.BookNameKokugoWP;
+                                kakuninTextbook = this.Model.BookNameKokugoWP;
                             }
-                            IEnumerable<SQliteDatabase.BasicData> tmpData2 = bookMaterial.Where( s => s.Grade == this.Model.Grade && 
-                                                                                                      s.Textbook == tmpTextbook && 
-                                                                                                      s.Material.Contains(this.Model.MaterialName) &&
-                                                                                                      s.Material.Contains("確認") );
+                            IEnumerable<SQliteDatabase.BasicData> kakuninData = bookMaterial.Where( s => s.Grade == this.Model.Grade && 
+                                                                                                         s.Textbook == kakuninTextbook && 
+                                                                                                         s.Material.Contains(this.Model.MaterialName) &&
+                                                                                                         s.Material.Contains("確認") );
                             // With confirmation prints, a code is set only when the confirmation
                             // row exists; then the pair can hold a null first code.
-                            if (tmpData2.Count() > 0)
+                            if (kakuninData.Count() > 0)
                             {
-                                code_2 = tmpData2.First().BasicDataCode;
+                                code_2 = kakuninData.First().BasicDataCode;
                                 BasicDataCode = new string[] { code_1, code_2 };
                             }
                         }
@@ -271,13 +271,13 @@ namespace Lorrelix.SettingView
                     SocName2 = this.Model.SocSecond.BookName;
                     // Social studies rows are keyed by a pair of grades and a pair of textbooks,
                     // so both books must match.
-                    IEnumerable<SQliteDatabase.BasicData> tmpData3 = bookMaterial.Where( s => s.Grade == grade1 && 
-                                                                                               s.Grade2 == grade2 && 
-                                                                                               s.Textbook == this.Model.SocFirst.BookName && 
-                                                                                               s.Textbook2 == this.Model.SocSecond.BookName);
-                    if (tmpData3.Count() > 0)
+                    IEnumerable<SQliteDatabase.BasicData> socialData = bookMaterial.Where( s => s.Grade == grade1 && 
+                                                                                                 s.Grade2 == grade2 && 
+                                                                                                 s.Textbook == this.Model.SocFirst.BookName && 
+                                                                                                 s.Textbook2 == this.Model.SocSecond.BookName);
+                    if (socialData.Count() > 0)
                     {
-                        BasicDataCode = new string[] { tmpData3.First().BasicDataCode };
+                        BasicDataCode = new string[] { socialData.First().BasicDataCode };
                     }
                 }
                 // エラー
@@ -507,7 +507,7 @@ namespace Lorrelix.SettingView
             }
             // その他は同じ。
             // 社会以外 || (社会 && 学習の達成以外の場合)の場合はここ
-            if( this.Model.Subject != 2 || (this.Model.Subject == 2 && this.Model.MaterialName != Materials.NAME.TASSEI))
+            if( this.Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY || (this.Model.Subject == (int)SubjectSetting.INDEX_TYPE.SOCIETY && this.Model.MaterialName != Materials.NAME.TASSEI))
             {
                 return this.Model.BookName;
             }
@@ -515,7 +515,7 @@ namespace Lorrelix.SettingView
             string strFirst = string.Empty;
             string strSecond = string.Empty;
             //２冊本
-            if ( (int)this.Model.SocType == (int)(InitSetupModel.SOC_TYPE.PAI) )
+            if ( this.Model.SocType == InitSetupModel.SOC_TYPE.PAI )
             {
                 if (grade == 1 || grade == 2)
                 {

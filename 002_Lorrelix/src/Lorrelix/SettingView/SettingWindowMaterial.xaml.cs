@@ -48,7 +48,7 @@ namespace Lorrelix.SettingView
                 //chkKakunin以降がnullの場合があるためその対応
                 chkKakunin.IsEnabled = false;
                 //発注教科なら配を使えるようにする
-                if (Model.Subject == 2)
+                if (Model.Subject == (int)SubjectSetting.INDEX_TYPE.SOCIETY)
                 {
                     radPai.IsEnabled = true;
                     radZabuton.IsEnabled = true;
@@ -66,7 +66,7 @@ namespace Lorrelix.SettingView
                 //chkKakunin以降がnullの場合があるためその対応
                 chkKakunin.IsEnabled = true;
                 //発注教科なら配は使用できない
-                if (Model.Subject == 2)
+                if (Model.Subject == (int)SubjectSetting.INDEX_TYPE.SOCIETY)
                 {
                     radPai.IsEnabled = false;
                     radZabuton.IsEnabled = false;
@@ -82,7 +82,7 @@ namespace Lorrelix.SettingView
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             //発注教科以外は配を見せない
-            if (Model.Subject != 2)
+            if (Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY)
             {
                 this.rdfOrderMsg.Height = new GridLength(0);
                 this.rdfPai.Height = new GridLength(0);
