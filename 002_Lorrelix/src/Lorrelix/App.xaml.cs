@@ -195,7 +195,7 @@ namespace Lorrelix
 			}
 			else
 			{//設定値がされている（次回以降の起動）
-				if (screenNo == 1)
+				if (screenNo == (int)DisplayControlInfo.Screen.SubjectSelection)
 				{
 					//初期化完了
 					AppMainManeger.CreateInstance(AppConfig.GetInstance().DataPath);
@@ -291,7 +291,7 @@ namespace Lorrelix
 			if (screen == DisplayControlInfo.Screen.Undefined)
 			{
 				//データが無い場合、全面で保存
-				return 2;
+				return (int)DisplayControlInfo.Screen.TopScreen;
 			}
 			else
 			{

@@ -292,31 +292,31 @@ namespace Lorrelix  //  2020.02.03 MOD 2.1.0bからを踏襲
             //  設定情報はDBから取得する
             if (!_instance.ExistenceOfAppConfig)
             {
-                // 機能拡張で生徒名簿に戻れるように設定したa.DataPath -> _instance.SaveDestinationFolder
+                // 機能拡張で生徒名簿に戻れるように設定したappConfig.DataPath -> _instance.SaveDestinationFolder
                 if (File.Exists(SQliteDatabase.AppConfig.FILENAME))
                 {
                     _instance.ExistenceOfAppConfig = true;
                     if (!_loadAppConfig)
                     {
-                        var a= AppConfig.GetInstance();
-                        if (a.Load())
+                        var appConfig= AppConfig.GetInstance();
+                        if (appConfig.Load())
                         {
-                            _instance.SaveDestinationFolder = a.DataPath;
-                            _instance.SendEnable = a.SendFlag;
-                            _instance.BackupEnable = a.BackupFlag;
-                            _instance.BackupFolder = a.BackupPath;
+                            _instance.SaveDestinationFolder = appConfig.DataPath;
+                            _instance.SendEnable = appConfig.SendFlag;
+                            _instance.BackupEnable = appConfig.BackupFlag;
+                            _instance.BackupFolder = appConfig.BackupPath;
                             // 2020.11.28 学校行事等の時数チェック追加
-                            int intMinSchoolAffairs = a.SchoolAffairs;
+                            int schoolAffairs = appConfig.SchoolAffairs;
                             // Stored values outside 0..3 are replaced with 0 before the cast to
                             // the enum. For example, 5 becomes 0 and 2 stays 2.
-                            if (intMinSchoolAffairs < CST_MIN_SCHOOL_AFFAIRS || intMinSchoolAffairs > CST_MAX_SCHOOL_AFFAIRS)
+                            if (schoolAffairs < CST_MIN_SCHOOL_AFFAIRS || schoolAffairs > CST_MAX_SCHOOL_AFFAIRS)
                             {
-                                intMinSchoolAffairs = CST_MIN_SCHOOL_AFFAIRS;
+                                schoolAffairs = CST_MIN_SCHOOL_AFFAIRS;
                             }
-                            _instance.SchoolAffairs = (Common.Const.SchoolAffairsSupport)intMinSchoolAffairs;
+                            _instance.SchoolAffairs = (Common.Const.SchoolAffairsSupport)schoolAffairs;
                             _loadAppConfig = true;
                             //  DB初期化(データ保存先から変更されている場合）
-                            AppMainManeger.CreateInstance(a.DataPath);
+                            AppMainManeger.CreateInstance(appConfig.DataPath);
                         }
                     }
                 }

@@ -141,18 +141,18 @@ namespace Lorrelix
         /// <param name="e">イベント発生時の情報</param>
         private void ButtonGradeAndSubject_Click(object sender, RoutedEventArgs e)
         {
-            int itr = 0;
-            int itr2 = 0;
+            int grade = 0;
+            int subjectNo = 0;
             bool bBreak = false;
 
-            // Finds the grade (itr) and subject (itr2) of the clicked button.
+            // Finds the grade and subjectNo of the clicked button.
             // SubjectSetting.Instance.Max must not exceed 5, or the dictionary lookup throws.
-            for (itr = 1; itr <= 3; ++itr)
+            for (grade = 1; grade <= 3; ++grade)
             {
-                Dictionary<int, Button> subject = ButtonList[itr];
-                for (itr2 = 1; itr2 <= Lorrelix.Common.SubjectSetting.Instance.Max; ++itr2)
+                Dictionary<int, Button> subjectButtons = ButtonList[grade];
+                for (subjectNo = 1; subjectNo <= Lorrelix.Common.SubjectSetting.Instance.Max; ++subjectNo)
                 {
-                    if (subject[itr2].Equals(sender))
+                    if (subjectButtons[subjectNo].Equals(sender))
                     {
                         bBreak = true;
                         break;
@@ -171,8 +171,8 @@ namespace Lorrelix
                 SettingState = 0;
             }
 
-            // For example, the 3年英語 button gives itr = 3 and itr2 = 5, so 53.
-            SelectedInf = itr2 * 10 + itr;
+            // For example, the 3年英語 button gives grade = 3 and subjectNo = 5, so 53.
+            SelectedInf = subjectNo * 10 + grade;
             Close();
         }
 
@@ -255,19 +255,19 @@ namespace Lorrelix
                 ver = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
             
-            string dlUrl = _dspCntlInfo.SupportURL;
-            string url = _dspCntlInfo.VersionCheckURL;
+            string supportUrl = _dspCntlInfo.SupportURL;
+            string versionCheckUrl = _dspCntlInfo.VersionCheckURL;
 
             // Both URLs come from the database only when no check URL is configured. Otherwise
             // SupportURL is taken from the display info.
-            if (url.Length < 1)
+            if (versionCheckUrl.Length < 1)
             {
                 var infos = SQliteDatabase.AppDataManeger.GetInstance().GetList<SQliteDatabase.AppData>(new SQliteDatabase.AppData());
-                url = infos.First().DownloadUrl;
-                dlUrl = infos.First().SupportUrl;
+                versionCheckUrl = infos.First().DownloadUrl;
+                supportUrl = infos.First().SupportUrl;
             }
             
-            var result = Dialog.Version.Show(ver, dlUrl, url);
+            var result = Dialog.Version.Show(ver, supportUrl, versionCheckUrl);
             if (result == VersionResult.UpdateYes)
             {
                 if (Message.Show(
