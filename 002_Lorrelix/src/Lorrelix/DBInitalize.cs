@@ -305,7 +305,7 @@ namespace Lorrelix
                     // Only subjective-view rows use the Subjective text. Every other view requires
                     // Score, AbBoundary and BcBoundary to be non-null, because .Value throws on
                     // null.
-                    if (printSetting.View == (int)ConstView.Subjective.Id)
+                    if (printSetting.View == ConstView.Subjective.Id)
                     {
                         record.Subjective = printSetting.Subjective;
                     }
@@ -332,7 +332,7 @@ namespace Lorrelix
                         View = userItem.View
                     };
 
-                    if (userItem.View == (int)ConstView.Subjective.Id)
+                    if (userItem.View == ConstView.Subjective.Id)
                     {
                         record.Subjective = userItem.Subjective;
                         // A subjective user item copies the score and boundaries of the nearest

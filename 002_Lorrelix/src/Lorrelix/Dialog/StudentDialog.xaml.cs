@@ -80,7 +80,7 @@ namespace Lorrelix.Dialog
             {
                 // Rows with an empty name or the placeholder text are left out, so they can never
                 // be selected or returned.
-                if (item.Name == "" || item.Name == "名前を入力して下さい")//名前未設定は非表示
+                if (item.Name == "" || item.Name == View.ClassRosterBase.MSG_INPUT_PLACEHOLDER)//名前未設定は非表示
                 {
                     continue;
                 }

@@ -74,14 +74,14 @@ namespace Lorrelix.Dialog
         /// Split never returns an empty array, so the length check never fires; an empty string
         /// gives one empty name.
         /// </summary>
-        private static List<string> GetListFirstStudentName(string firstStudentNames)
+        private static List<string> GetListFirstClassName(string firstClassNames)
         {
-            if (firstStudentNames == null)
+            if (firstClassNames == null)
             {
                 return new List<string>();
             }
 
-            string[] firstStudentNameArray = firstStudentNames.Split(new string[] { "," }, StringSplitOptions.None);
+            string[] firstStudentNameArray = firstClassNames.Split(new string[] { "," }, StringSplitOptions.None);
             if (firstStudentNameArray.Length == 0)
             {
                 return new List<string>();

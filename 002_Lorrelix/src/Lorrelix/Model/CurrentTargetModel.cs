@@ -121,12 +121,12 @@ namespace Lorrelix.Model
             SelectedSubjectInformation si = new SelectedSubjectInformation();
 
             // 2桁 (教科(十の位) 学年（一の位）)
-            int tmp = si.Get();
+            int subjectAndGrade = si.Get();
 
             // A two-digit value holds the subject in the tens and the grade in the units; for
             // example, 23 is subject 2, grade 3.
-            int subjectValue = tmp / 10;
-            int gradeValue = tmp % 10;
+            int subjectValue = subjectAndGrade / 10;
+            int gradeValue = subjectAndGrade % 10;
 
             Instance.SetInfo(gradeValue, subjectValue, false);
 
@@ -165,27 +165,27 @@ namespace Lorrelix.Model
                 _Grade = grade;
                 _SubjectNumber = subject;
                 // グレードテーブルから教材、基本コード、基本コード２、教材名を取得
-                var ss = SQliteDatabase.AppMainManeger.GetInstance()
+                var gradeSettings = SQliteDatabase.AppMainManeger.GetInstance()
                         .GetList<SQliteDatabase.GradeSetting>(new SQliteDatabase.GradeSetting() { Year = this._Year, Subject = this.SubjectString,  Grade = this._Grade });
                 // With no GradeSetting row, the codes, textbook and material keep their earlier
                 // values.
-                if(ss.Count>0)
+                if(gradeSettings.Count>0)
                 {
-                    _BasicDataCode  = ss[0].BasicDataCode;
-                    _BasicDataCode2 = ss[0].BasicDataCode2;
-                    _TextBook       = ss[0].Textbook;
+                    _BasicDataCode  = gradeSettings[0].BasicDataCode;
+                    _BasicDataCode2 = gradeSettings[0].BasicDataCode2;
+                    _TextBook       = gradeSettings[0].Textbook;
 
                     // The achievement text is checked first, so a material that contains both
                     // names is treated as achievement.
-                    if( ss[0].Material.Contains(Materials.GetString ( Materials.TYPE.TASSEI ) ) )
+                    if( gradeSettings[0].Material.Contains(Materials.GetString ( Materials.TYPE.TASSEI ) ) )
                     {
                         _Material = Materials.TYPE.TASSEI;
                         this._WPKakunin = false;
                     }
-                    else if( ss[0].Material.Contains(Materials.GetString ( Materials.TYPE.WP ) ))
+                    else if( gradeSettings[0].Material.Contains(Materials.GetString ( Materials.TYPE.WP ) ))
                     {
                         Instance._Material = Materials.TYPE.WP;
-                        if( ss[0].Material.Contains(STR_WP_KAKUNIN))
+                        if( gradeSettings[0].Material.Contains(STR_WP_KAKUNIN))
                         {
                             this._WPKakunin = true;
                         }

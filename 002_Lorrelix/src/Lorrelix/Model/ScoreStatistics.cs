@@ -379,7 +379,7 @@ namespace Lorrelix.Model
                     foreach (int? student in lstStudent)
                     {
                         // 設定の記述設問配点
-                        int studentScore = Int32.Parse(attr.Score);
+                        int maxScore = Int32.Parse(attr.Score);
 
                         // 部分点
                         // 部分点2
@@ -409,13 +409,13 @@ namespace Lorrelix.Model
                             // the first exceeds the maximum, then capping. With max 15, parts 2
                             // and 1 give 21, then 12.
                             score = part1.GetValueOrDefault() * 10 + part2.GetValueOrDefault();
-                            if (score > studentScore)
+                            if (score > maxScore)
                             {
                                 score = part2.GetValueOrDefault() * 10 + part1.GetValueOrDefault();
                             }
-                            if (score > studentScore)
+                            if (score > maxScore)
                             {
-                                score = studentScore;
+                                score = maxScore;
                             }
                         }
                         else

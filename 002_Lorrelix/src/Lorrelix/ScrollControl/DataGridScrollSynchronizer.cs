@@ -37,12 +37,12 @@ namespace Lorrelix.ScrollControl
                 if (dataGridList[i].GetType() == typeof(Grid))
                 {
                     f = (FrameworkElement)dataGridList[i];
-                    sv = this.GetScrollViewer(f) as ScrollViewer;
+                    sv = this.GetScrollViewer(f);
                 }
                 else 
                 {
                     f = (DataGrid)dataGridList[i];
-                    sv = this.GetScrollViewer(f) as ScrollViewer;
+                    sv = this.GetScrollViewer(f);
                 }
                 // The element must already be in the visual tree, otherwise no ScrollViewer is
                 // found and sv is null.

@@ -38,7 +38,7 @@ namespace Lorrelix.DBIO.OverallEval
             var items = db.GetList(new UserItemSetting { Grade = grade, Subject = subject });
             var itemData = db.GetList<UserItemData>().Where(d => items.Any(i => i.UserItemId == d.UserItemId)).ToList();
             var learnings = db.GetList(new LearningData { Grade = grade, Subject = subject });
-            var s = new Settings
+            var settings = new Settings
             {
                 MaterialWeights = db.GetList(new MaterialWeightSetting { Grade = grade, Subject = subject }),
                 ViewWeights = db.GetList(new ViewWeightSetting { Grade = grade, Subject = subject }),
@@ -76,14 +76,14 @@ namespace Lorrelix.DBIO.OverallEval
                     foreach (var view in new[] { ConstView.Knowlage.Id, ConstView.Thinking.Id, ConstView.Subjective.Id })
                     {
                         var vm = GetView(sem, view);
-                        vm.PrintScore = PrintRate(myPrints, units.Where(u => u.Semester == semester).ToList(), view, s.Conversion(semester));
+                        vm.PrintScore = PrintRate(myPrints, units.Where(u => u.Semester == semester).ToList(), view, settings.Conversion(semester));
                         var itemRates = items.Where(i => i.Semester == semester)
                             .Select(i => (item: i, rate: ItemRate(myItems.FirstOrDefault(d => d.UserItemId == i.UserItemId), i, view)))
                             .Where(x => x.rate.HasValue).ToList();
                         vm.UserScore = Round(itemRates.Select(x => x.rate.Value).DefaultIfEmpty(double.NaN).Average());
                         // 評価材の重みづけ　Unit 0:プリント、それ以外:同じUnitのユーザ独自項目
                         double sum = 0, weight = 0;
-                        foreach (var mw in s.MaterialWeights.Where(m => m.Semester == semester))
+                        foreach (var mw in settings.MaterialWeights.Where(m => m.Semester == semester))
                         {
                             double? rate = mw.Unit == 0 ? vm.PrintScore : itemRates.Where(x => x.item.Unit == mw.Unit).Select(x => x.rate).FirstOrDefault();
                             if (rate.HasValue && (mw.Weight ?? 0) > 0)
@@ -94,7 +94,7 @@ namespace Lorrelix.DBIO.OverallEval
                         }
                         vm.ViewScore = weight > 0 ? Round(sum / weight) : null;
                     }
-                    Judge(sem, semester, s, myLearnings.Where(l => l.Semester == semester).ToList());
+                    Judge(sem, semester, settings, myLearnings.Where(l => l.Semester == semester).ToList());
                     model.Semester.Add(sem);
                 }
 
@@ -108,7 +108,7 @@ namespace Lorrelix.DBIO.OverallEval
                     vm.UserScore = Mean(terms.Select(t => t.UserScore));
                     vm.ViewScore = Mean(terms.Select(t => t.ViewScore));
                 }
-                Judge(year, 0, s, myLearnings);
+                Judge(year, 0, settings, myLearnings);
                 model.Semester[0] = year;
                 result.Add(model);
             }
@@ -147,13 +147,13 @@ namespace Lorrelix.DBIO.OverallEval
             {
                 switch (s.Base.RatingType)
                 {
-                    case 1: // プリント + ポートフォリオ
+                    case View.ComprehensiveEvaluationSettingBase.CRITERIA_INDIPEND_TYPE_P_P: // プリント + ポートフォリオ
                         rating = s.PrintAndLeaning.FirstOrDefault(r => r.Print == print && r.Leaning == learning)?.Rating;
                         break;
-                    case 2: // プリント + 他の2観点
+                    case View.ComprehensiveEvaluationSettingBase.CRITERIA_INDIPEND_TYPE_P_O: // プリント + 他の2観点
                         rating = s.PrintAndOther.FirstOrDefault(r => r.Print == print && r.Knowledge == k && r.Thinking == t)?.Rating;
                         break;
-                    case 3: // プリント + ポートフォリオ + 他の2観点
+                    case View.ComprehensiveEvaluationSettingBase.CRITERIA_INDIPEND_TYPE_P_P_O: // プリント + ポートフォリオ + 他の2観点
                         rating = s.PrintAndLearningAndOther.FirstOrDefault(r => r.Print == print && r.Leaning == learning && r.Knowledge == k && r.Thinking == t)?.Rating;
                         break;
                 }
@@ -177,7 +177,7 @@ namespace Lorrelix.DBIO.OverallEval
             sem.TotalScore = weight > 0 ? Round(sum / weight) : null;
 
             // 5段階評定
-            if (s.Base.FiveStageType == 1)
+            if (s.Base.FiveStageType == View.ComprehensiveEvaluationSettingBase.FIVE_LEVEL_TYPE_RATE)
             {
                 // 得点率による換算
                 var fc = s.FiveStageConversions.FirstOrDefault(x => x.Semester == semester);
