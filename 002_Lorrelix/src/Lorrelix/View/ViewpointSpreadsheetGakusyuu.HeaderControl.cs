@@ -50,8 +50,8 @@ namespace Lorrelix.View
             // JudgeSaveCheckBoxInfoNumber returns an index outside the list, the indexer throws.
             if (this._lstColumnOnOffInfo.Count > (count - 1))
             {
-                int countna = JudgeSaveCheckBoxInfoNumber(wprint.UnitName);
-                chk.IsChecked = _lstColumnOnOffInfo[countna].check;
+                int chkInfoNum = JudgeSaveCheckBoxInfoNumber(wprint.UnitName);
+                chk.IsChecked = _lstColumnOnOffInfo[chkInfoNum].check;
             }
             else
             {
@@ -497,45 +497,45 @@ namespace Lorrelix.View
             // 139 of the score rows. Code that sums chWidth depends on that choice.
             chWidth += (int)bd1.Width;
 
-            ViewpointSpreadsheetGakusyuu.ExcelDataColumn wwww = new ViewpointSpreadsheetGakusyuu.ExcelDataColumn();
+            ViewpointSpreadsheetGakusyuu.ExcelDataColumn excelDataColumn = new ViewpointSpreadsheetGakusyuu.ExcelDataColumn();
             // The mark is taken from the checkbox state at creation time (saved or default). Later
             // toggles do not update this exported entry. A null IsChecked counts as off.
             if (chk.IsChecked == true)
             {
-                wwww.dArea = "☑";
+                excelDataColumn.dArea = "☑";
             }
             else
             {
-                wwww.dArea = "□";
+                excelDataColumn.dArea = "□";
             }
             // Export fields copy the displayed strings, so the formatting rules above (suffix, -1
             // blanking) carry through to the spreadsheet.
-            wwww.semester = tb1.Text;
-            wwww.unit = tb2.Text;
-            wwww.uName = tb3.Text;
-            wwww.fore1 = lab1.Content.ToString();
-            wwww.back1 = lab2.Content.ToString();
-            wwww.total1 = lab3.Content.ToString();
-            wwww.gray1 = lab4.Content.ToString();
-            wwww.full1F = text21.Text;
-            wwww.full1B = text22.Text;
-            wwww.full1T = text23.Text;
-            wwww.gray2 = lab24.Content.ToString();
+            excelDataColumn.semester = tb1.Text;
+            excelDataColumn.unit = tb2.Text;
+            excelDataColumn.uName = tb3.Text;
+            excelDataColumn.fore1 = lab1.Content.ToString();
+            excelDataColumn.back1 = lab2.Content.ToString();
+            excelDataColumn.total1 = lab3.Content.ToString();
+            excelDataColumn.gray1 = lab4.Content.ToString();
+            excelDataColumn.full1F = text21.Text;
+            excelDataColumn.full1B = text22.Text;
+            excelDataColumn.full1T = text23.Text;
+            excelDataColumn.gray2 = lab24.Content.ToString();
 
-            wwww.full2F = text31.Text;
-            wwww.full2B = text32.Text;
-            wwww.full2T = text33.Text;
-            wwww.gray3 = lab34.Content.ToString();
+            excelDataColumn.full2F = text31.Text;
+            excelDataColumn.full2B = text32.Text;
+            excelDataColumn.full2T = text33.Text;
+            excelDataColumn.gray3 = lab34.Content.ToString();
 
-            wwww.fullTF = text41.Text;
-            wwww.fullTB = text42.Text;
-            wwww.fullTT = text43.Text;
-            wwww.gray4 = lab44.Content.ToString();
-            wwww.fore2 = "オモテ面";
-            wwww.back2 = "ウラ面";
-            wwww.total2 = "合計";
-            wwww.judge = "判定";
-            ed.column.Add(wwww);
+            excelDataColumn.fullTF = text41.Text;
+            excelDataColumn.fullTB = text42.Text;
+            excelDataColumn.fullTT = text43.Text;
+            excelDataColumn.gray4 = lab44.Content.ToString();
+            excelDataColumn.fore2 = "オモテ面";
+            excelDataColumn.back2 = "ウラ面";
+            excelDataColumn.total2 = "合計";
+            excelDataColumn.judge = "判定";
+            ed.column.Add(excelDataColumn);
 
             return stk;
         }

@@ -579,42 +579,40 @@ namespace Lorrelix.View
                     }
 
                     // -----学期単位の終端列-----
-                    int gtmpX;
+                    int termStart;
                     int pGridLineLimit; //何回まで回すか
 
-                    gtmpX = 0;
+                    termStart = 0;
                     pGridLineLimit = 3;
 
                     // SetTerminateColHeaderRange overwrites both defaults above. The loop covers
                     // only the terms that are shown, and index 3 is never part of it.
-                    SetTerminateColHeaderRange(out gtmpX, out pGridLineLimit);
+                    SetTerminateColHeaderRange(out termStart, out pGridLineLimit);
 
-                    // Despite the names, arrayKnowDisplayScore holds the front values,
-                    // arrayKnowFrontDisplayScore the back values and arrayKnowRearDisplayScore
-                    // front plus back, each as 知技, 思判表 and total. The cast to int drops any
+                    // Each array holds 知技, 思判表 and total. The cast to int drops any
                     // fraction.
-                    int[] arrayKnowDisplayScore = new int[3];
-                    int[] arrayKnowFrontDisplayScore = new int[3];
-                    int[] arrayKnowRearDisplayScore = new int[3];
+                    int[] surfaceScores = new int[3];
+                    int[] backsideScores = new int[3];
+                    int[] totalScores = new int[3];
 
-                    for (int term = gtmpX; term < pGridLineLimit; term++)
+                    for (int term = termStart; term < pGridLineLimit; term++)
                     {
                         if (bDoClass)
                         {
-                            arrayKnowDisplayScore[0] = (int)arrayKnowDisplayScore_Sum_Semester[term];
-                            arrayKnowDisplayScore[1] = (int)arrayThinDisplayScore_Sum_Semester[term];
-                            arrayKnowDisplayScore[2] = (int)arrayTotalDisplayScore_Sum_Semester[term];
-                            arrayKnowFrontDisplayScore[0] = (int)arrayKnowDisplayScore_BFCount[term];
-                            arrayKnowFrontDisplayScore[1] = (int)arrayThinDisplayScore_BFCount[term];
-                            arrayKnowFrontDisplayScore[2] = (int)arrayTotalDisplayScore_BFCount[term];
-                            arrayKnowRearDisplayScore[0] = (int)arrayKnowDisplayScore_Total[term];
-                            arrayKnowRearDisplayScore[1] = (int)arrayThinDisplayScore_Total[term];
-                            arrayKnowRearDisplayScore[2] = (int)arrayTotalDisplayScore_Total[term];
+                            surfaceScores[0] = (int)arrayKnowDisplayScore_Sum_Semester[term];
+                            surfaceScores[1] = (int)arrayThinDisplayScore_Sum_Semester[term];
+                            surfaceScores[2] = (int)arrayTotalDisplayScore_Sum_Semester[term];
+                            backsideScores[0] = (int)arrayKnowDisplayScore_BFCount[term];
+                            backsideScores[1] = (int)arrayThinDisplayScore_BFCount[term];
+                            backsideScores[2] = (int)arrayTotalDisplayScore_BFCount[term];
+                            totalScores[0] = (int)arrayKnowDisplayScore_Total[term];
+                            totalScores[1] = (int)arrayThinDisplayScore_Total[term];
+                            totalScores[2] = (int)arrayTotalDisplayScore_Total[term];
 
                             double[] termRearScore = new double[3];
                             int[] termJudgeWeight = new int[3];
-                            termRearScore[0] = arrayKnowRearDisplayScore[0];
-                            termRearScore[1] = arrayKnowRearDisplayScore[1];
+                            termRearScore[0] = totalScores[0];
+                            termRearScore[1] = totalScores[1];
                             termJudgeWeight[0] = arrayWForKnowJudge_Sum_Semester[term];
                             termJudgeWeight[1] = arrayWForThinJudge_Sum_Semester[term];
                             // The term judgment gets the 1-based term number, the front-plus-back
@@ -624,43 +622,43 @@ namespace Lorrelix.View
 
                             // Term blocks follow straight after the activity blocks. Example: 5
                             // activities and terms 0..2 put them at 6, 7 and 8.
-                            AddViewPointDataToRow(dr, gCount + term - gtmpX, paramSpread, arrayKnowDisplayScore, arrayKnowFrontDisplayScore, arrayKnowRearDisplayScore, termJudgeData);
+                            AddViewPointDataToRow(dr, gCount + term - termStart, paramSpread, surfaceScores, backsideScores, totalScores, termJudgeData);
 
                             //Excelデータ用評値格納
                             if (dr != null)
                             {
                                 ExcelDataMatrix _excelDataMatrix = new ExcelDataMatrix();
 
-                                if (arrayKnowDisplayScore[0] < 0) { _excelDataMatrix.score1F = string.Empty; }
-                                else { _excelDataMatrix.score1F = arrayKnowDisplayScore[0].ToString(); }
+                                if (surfaceScores[0] < 0) { _excelDataMatrix.score1F = string.Empty; }
+                                else { _excelDataMatrix.score1F = surfaceScores[0].ToString(); }
 
-                                if (arrayKnowFrontDisplayScore[0] < 0) { _excelDataMatrix.score1B = string.Empty; }
-                                else { _excelDataMatrix.score1B = arrayKnowFrontDisplayScore[0].ToString(); }
+                                if (backsideScores[0] < 0) { _excelDataMatrix.score1B = string.Empty; }
+                                else { _excelDataMatrix.score1B = backsideScores[0].ToString(); }
 
-                                if (arrayKnowRearDisplayScore[0] < 0) { _excelDataMatrix.score1T = string.Empty; }
-                                else { _excelDataMatrix.score1T = arrayKnowRearDisplayScore[0].ToString(); }
+                                if (totalScores[0] < 0) { _excelDataMatrix.score1T = string.Empty; }
+                                else { _excelDataMatrix.score1T = totalScores[0].ToString(); }
 
                                 _excelDataMatrix.score1J = termJudgeData[0].ToString();
 
-                                if (arrayKnowDisplayScore[1] < 0) { _excelDataMatrix.score2F = string.Empty; }
-                                else { _excelDataMatrix.score2F = arrayKnowDisplayScore[1].ToString(); }
+                                if (surfaceScores[1] < 0) { _excelDataMatrix.score2F = string.Empty; }
+                                else { _excelDataMatrix.score2F = surfaceScores[1].ToString(); }
 
-                                if (arrayKnowFrontDisplayScore[1] < 0) { _excelDataMatrix.score2B = string.Empty; }
-                                else { _excelDataMatrix.score2B = arrayKnowFrontDisplayScore[1].ToString(); }
+                                if (backsideScores[1] < 0) { _excelDataMatrix.score2B = string.Empty; }
+                                else { _excelDataMatrix.score2B = backsideScores[1].ToString(); }
 
-                                if (arrayKnowRearDisplayScore[1] < 0) { _excelDataMatrix.score2T = string.Empty; }
-                                else { _excelDataMatrix.score2T = arrayKnowRearDisplayScore[1].ToString(); }
+                                if (totalScores[1] < 0) { _excelDataMatrix.score2T = string.Empty; }
+                                else { _excelDataMatrix.score2T = totalScores[1].ToString(); }
 
                                 _excelDataMatrix.score2J = termJudgeData[1].ToString();
 
-                                if (arrayKnowDisplayScore[2] < 0) { _excelDataMatrix.scoreTF = string.Empty; }
-                                else { _excelDataMatrix.scoreTF = arrayKnowDisplayScore[2].ToString(); }
+                                if (surfaceScores[2] < 0) { _excelDataMatrix.scoreTF = string.Empty; }
+                                else { _excelDataMatrix.scoreTF = surfaceScores[2].ToString(); }
 
-                                if (arrayKnowFrontDisplayScore[2] < 0) { _excelDataMatrix.scoreTB = string.Empty; }
-                                else { _excelDataMatrix.scoreTB = arrayKnowFrontDisplayScore[2].ToString(); }
+                                if (backsideScores[2] < 0) { _excelDataMatrix.scoreTB = string.Empty; }
+                                else { _excelDataMatrix.scoreTB = backsideScores[2].ToString(); }
 
-                                if (arrayKnowRearDisplayScore[2] < 0) { _excelDataMatrix.scoreTT = string.Empty; }
-                                else { _excelDataMatrix.scoreTT = arrayKnowRearDisplayScore[2].ToString(); }
+                                if (totalScores[2] < 0) { _excelDataMatrix.scoreTT = string.Empty; }
+                                else { _excelDataMatrix.scoreTT = totalScores[2].ToString(); }
 
                                 _excelDataMatrix.scoreTJ = string.Empty;
 
@@ -680,17 +678,17 @@ namespace Lorrelix.View
                         // shown.
                         if (eSemester == ACTION_JUDGE.MODE_NO_SEMESTER && sClass == CST_ALL_CLASS_STR)
                         {
-                            arrayKnowDisplayScore[0] = (int)arrayKnowDisplayScore_Sum_Semester[3];
-                            arrayKnowDisplayScore[1] = (int)arrayThinDisplayScore_Sum_Semester[3];
-                            arrayKnowDisplayScore[2] = (int)arrayTotalDisplayScore_Sum_Semester[3];
-                            arrayKnowFrontDisplayScore[0] = (int)arrayKnowDisplayScore_BFCount[3];
-                            arrayKnowFrontDisplayScore[1] = (int)arrayThinDisplayScore_BFCount[3];
-                            arrayKnowFrontDisplayScore[2] = (int)arrayTotalDisplayScore_BFCount[3];
-                            arrayKnowRearDisplayScore[0] = (int)arrayKnowDisplayScore_Total[3];
-                            arrayKnowRearDisplayScore[1] = (int)arrayThinDisplayScore_Total[3];
-                            arrayKnowRearDisplayScore[2] = (int)arrayTotalDisplayScore_Total[3];
+                            surfaceScores[0] = (int)arrayKnowDisplayScore_Sum_Semester[3];
+                            surfaceScores[1] = (int)arrayThinDisplayScore_Sum_Semester[3];
+                            surfaceScores[2] = (int)arrayTotalDisplayScore_Sum_Semester[3];
+                            backsideScores[0] = (int)arrayKnowDisplayScore_BFCount[3];
+                            backsideScores[1] = (int)arrayThinDisplayScore_BFCount[3];
+                            backsideScores[2] = (int)arrayTotalDisplayScore_BFCount[3];
+                            totalScores[0] = (int)arrayKnowDisplayScore_Total[3];
+                            totalScores[1] = (int)arrayThinDisplayScore_Total[3];
+                            totalScores[2] = (int)arrayTotalDisplayScore_Total[3];
 
-                            strArrayKnowRearJudgeScore = MakeTerminateJudgmentDataD2(0, new double[] { arrayKnowRearDisplayScore[0], arrayKnowRearDisplayScore[1] }, new int[] { arrayWForKnowJudge_Sum_Semester[3], arrayWForThinJudge_Sum_Semester[3] });
+                            strArrayKnowRearJudgeScore = MakeTerminateJudgmentDataD2(0, new double[] { totalScores[0], totalScores[1] }, new int[] { arrayWForKnowJudge_Sum_Semester[3], arrayWForThinJudge_Sum_Semester[3] });
                         }
                         else
                         {
@@ -709,58 +707,58 @@ namespace Lorrelix.View
                             }
                             dispClassCnt += gNoCnt;
 
-                            arrayKnowDisplayScore[0] = (int)gSum[dispClassCnt].sKnowScore;
-                            arrayKnowDisplayScore[1] = (int)gSum[dispClassCnt].sThinScore;
-                            arrayKnowDisplayScore[2] = (int)gSum[dispClassCnt].sTotaScore;
-                            arrayKnowFrontDisplayScore[0] = (int)gSum[dispClassCnt].bKnowScore;
-                            arrayKnowFrontDisplayScore[1] = (int)gSum[dispClassCnt].bThinScore;
-                            arrayKnowFrontDisplayScore[2] = (int)gSum[dispClassCnt].bTotaScore;
-                            arrayKnowRearDisplayScore[0] = (int)gSum[dispClassCnt].tKnowScore;
-                            arrayKnowRearDisplayScore[1] = (int)gSum[dispClassCnt].tThinScore;
-                            arrayKnowRearDisplayScore[2] = (int)gSum[dispClassCnt].tTotaScore;
+                            surfaceScores[0] = (int)gSum[dispClassCnt].sKnowScore;
+                            surfaceScores[1] = (int)gSum[dispClassCnt].sThinScore;
+                            surfaceScores[2] = (int)gSum[dispClassCnt].sTotaScore;
+                            backsideScores[0] = (int)gSum[dispClassCnt].bKnowScore;
+                            backsideScores[1] = (int)gSum[dispClassCnt].bThinScore;
+                            backsideScores[2] = (int)gSum[dispClassCnt].bTotaScore;
+                            totalScores[0] = (int)gSum[dispClassCnt].tKnowScore;
+                            totalScores[1] = (int)gSum[dispClassCnt].tThinScore;
+                            totalScores[2] = (int)gSum[dispClassCnt].tTotaScore;
 
                             // The stored year totals are already complete, so the judgment uses
                             // weight 1 for each viewpoint.
-                            strArrayKnowRearJudgeScore = MakeTerminateJudgmentDataD2(0, new double[] { arrayKnowRearDisplayScore[0], arrayKnowRearDisplayScore[1] }, new int[] { 1, 1 });
+                            strArrayKnowRearJudgeScore = MakeTerminateJudgmentDataD2(0, new double[] { totalScores[0], totalScores[1] }, new int[] { 1, 1 });
                         }
 
                         //共通部分
-                        AddViewPointDataToRow(dr, gCount - gtmpX + pGridLineLimit, paramSpread, arrayKnowDisplayScore, arrayKnowFrontDisplayScore, arrayKnowRearDisplayScore, strArrayKnowRearJudgeScore);
+                        AddViewPointDataToRow(dr, gCount - termStart + pGridLineLimit, paramSpread, surfaceScores, backsideScores, totalScores, strArrayKnowRearJudgeScore);
                         //Excelデータ用評値格納
                         if (dr != null)
                         {
                             ExcelDataMatrix _excelDataMatrix = new ExcelDataMatrix();
 
-                            if (arrayKnowDisplayScore[0] < 0) { _excelDataMatrix.score1F = string.Empty; }
-                            else { _excelDataMatrix.score1F = arrayKnowDisplayScore[0].ToString(); }
+                            if (surfaceScores[0] < 0) { _excelDataMatrix.score1F = string.Empty; }
+                            else { _excelDataMatrix.score1F = surfaceScores[0].ToString(); }
 
-                            if (arrayKnowFrontDisplayScore[0] < 0) { _excelDataMatrix.score1B = string.Empty; }
-                            else { _excelDataMatrix.score1B = arrayKnowFrontDisplayScore[0].ToString(); }
+                            if (backsideScores[0] < 0) { _excelDataMatrix.score1B = string.Empty; }
+                            else { _excelDataMatrix.score1B = backsideScores[0].ToString(); }
 
-                            if (arrayKnowRearDisplayScore[0] < 0) { _excelDataMatrix.score1T = string.Empty; }
-                            else { _excelDataMatrix.score1T = arrayKnowRearDisplayScore[0].ToString(); }
+                            if (totalScores[0] < 0) { _excelDataMatrix.score1T = string.Empty; }
+                            else { _excelDataMatrix.score1T = totalScores[0].ToString(); }
 
                             _excelDataMatrix.score1J = strArrayKnowRearJudgeScore[0].ToString();
 
-                            if (arrayKnowDisplayScore[1] < 0) { _excelDataMatrix.score2F = string.Empty; }
-                            else { _excelDataMatrix.score2F = arrayKnowDisplayScore[1].ToString(); }
+                            if (surfaceScores[1] < 0) { _excelDataMatrix.score2F = string.Empty; }
+                            else { _excelDataMatrix.score2F = surfaceScores[1].ToString(); }
 
-                            if (arrayKnowFrontDisplayScore[1] < 0) { _excelDataMatrix.score2B = string.Empty; }
-                            else { _excelDataMatrix.score2B = arrayKnowFrontDisplayScore[1].ToString(); }
+                            if (backsideScores[1] < 0) { _excelDataMatrix.score2B = string.Empty; }
+                            else { _excelDataMatrix.score2B = backsideScores[1].ToString(); }
 
-                            if (arrayKnowRearDisplayScore[1] < 0) { _excelDataMatrix.score2T = string.Empty; }
-                            else { _excelDataMatrix.score2T = arrayKnowRearDisplayScore[1].ToString(); }
+                            if (totalScores[1] < 0) { _excelDataMatrix.score2T = string.Empty; }
+                            else { _excelDataMatrix.score2T = totalScores[1].ToString(); }
 
                             _excelDataMatrix.score2J = strArrayKnowRearJudgeScore[1].ToString();
 
-                            if (arrayKnowDisplayScore[2] < 0) { _excelDataMatrix.scoreTF = string.Empty; }
-                            else { _excelDataMatrix.scoreTF = arrayKnowDisplayScore[2].ToString(); }
+                            if (surfaceScores[2] < 0) { _excelDataMatrix.scoreTF = string.Empty; }
+                            else { _excelDataMatrix.scoreTF = surfaceScores[2].ToString(); }
 
-                            if (arrayKnowFrontDisplayScore[2] < 0) { _excelDataMatrix.scoreTB = string.Empty; }
-                            else { _excelDataMatrix.scoreTB = arrayKnowFrontDisplayScore[2].ToString(); }
+                            if (backsideScores[2] < 0) { _excelDataMatrix.scoreTB = string.Empty; }
+                            else { _excelDataMatrix.scoreTB = backsideScores[2].ToString(); }
 
-                            if (arrayKnowRearDisplayScore[2] < 0) { _excelDataMatrix.scoreTT = string.Empty; }
-                            else { _excelDataMatrix.scoreTT = arrayKnowRearDisplayScore[2].ToString(); }
+                            if (totalScores[2] < 0) { _excelDataMatrix.scoreTT = string.Empty; }
+                            else { _excelDataMatrix.scoreTT = totalScores[2].ToString(); }
 
                             _excelDataMatrix.scoreTJ = string.Empty;
 
@@ -1951,19 +1949,19 @@ namespace Lorrelix.View
                     // The last gSum element is the grade year entry appended at 1515 in the
                     // full-grade run. These values and yearJudge are set after the year cell has
                     // already been written.
-                    int gtmpX = gSum.Count() - 1;
-                    displayScore[0] = gSum[gtmpX].sKnowScore;
-                    displayScore[1] = gSum[gtmpX].sThinScore;
-                    displayScore[2] = gSum[gtmpX].sTotaScore;
-                    displayFront[0] = gSum[gtmpX].bKnowScore;
-                    displayFront[1] = gSum[gtmpX].bThinScore;
-                    displayFront[2] = gSum[gtmpX].bTotaScore;
-                    displayRear[0] = gSum[gtmpX].tKnowScore;
-                    displayRear[1] = gSum[gtmpX].tThinScore;
-                    displayRear[2] = gSum[gtmpX].tTotaScore;
+                    int yearIdx = gSum.Count() - 1;
+                    displayScore[0] = gSum[yearIdx].sKnowScore;
+                    displayScore[1] = gSum[yearIdx].sThinScore;
+                    displayScore[2] = gSum[yearIdx].sTotaScore;
+                    displayFront[0] = gSum[yearIdx].bKnowScore;
+                    displayFront[1] = gSum[yearIdx].bThinScore;
+                    displayFront[2] = gSum[yearIdx].bTotaScore;
+                    displayRear[0] = gSum[yearIdx].tKnowScore;
+                    displayRear[1] = gSum[yearIdx].tThinScore;
+                    displayRear[2] = gSum[yearIdx].tTotaScore;
 
-                    yearJudge[0] = gSum[gtmpX].KnowJudge;
-                    yearJudge[1] = gSum[gtmpX].ThinJudge;
+                    yearJudge[0] = gSum[yearIdx].KnowJudge;
+                    yearJudge[1] = gSum[yearIdx].ThinJudge;
 
                     if (ClassRow_Grade != null)
                     {

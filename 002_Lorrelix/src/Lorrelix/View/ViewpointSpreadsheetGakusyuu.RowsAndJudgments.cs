@@ -1158,15 +1158,15 @@ namespace Lorrelix.View
 
             if (judge == "A")
             {
-                score = 3;
+                score = CST_IND_SCORE_A;
             }
             if (judge == "B")
             {
-                score = 2;
+                score = CST_IND_SCORE_B;
             }
             if (judge == "C")
             {
-                score = 1;
+                score = CST_IND_SCORE_C;
             }
 
             return score;

@@ -461,23 +461,23 @@ namespace Lorrelix.View
         {
             // stkHeader is assumed to hold two children per area, an on panel and an off panel. So
             // 8 children mean areas 001 through 004.
-            int wFor = stkHeader.Children.Count / 2;
-            for (int i = 0; i < wFor; i++)
+            int numStk = stkHeader.Children.Count / 2;
+            for (int i = 0; i < numStk; i++)
             {
-                string wName = (i + 1).ToString("0##");
-                string wTwoName = "stkOn" + wName;
-                string wTwoName2 = "stkOff" + wName;
-                string wTwoName3 = "chkOn" + wName;
-                string wTwoName4 = "chkOff" + wName;
+                string index = (i + 1).ToString("0##");
+                string stkOnName = "stkOn" + index;
+                string stkOffName = "stkOff" + index;
+                string chkOnName = "chkOn" + index;
+                string chkOffName = "chkOff" + index;
                 // UnregisterName throws for a name that is not registered. In that case the
                 // exception is logged, the remaining names of this index are skipped, and the loop
                 // moves on to the next index.
                 try
                 {
-                    stkHeader.UnregisterName(wTwoName);
-                    stkHeader.UnregisterName(wTwoName2);
-                    stkHeader.UnregisterName(wTwoName3);
-                    stkHeader.UnregisterName(wTwoName4);
+                    stkHeader.UnregisterName(stkOnName);
+                    stkHeader.UnregisterName(stkOffName);
+                    stkHeader.UnregisterName(chkOnName);
+                    stkHeader.UnregisterName(chkOffName);
                 }
                 catch (Exception errException)
                 {
@@ -505,11 +505,11 @@ namespace Lorrelix.View
             if (stkHeader.Children.Count <= 0) { return; }
 
             // ヘッダー設定
-            int ppp = stkHeader.Children.Count / 2;
+            int numItems = stkHeader.Children.Count / 2;
             // Each area adds five template columns in a fixed order: front, back, total, judgement
             // and the viewpoint-name column. The binding names must match exactly the DataTable
             // columns created in MakeDataTable for the same three-digit number.
-            for (int i = 0; i < ppp; i++)
+            for (int i = 0; i < numItems; i++)
             {
                 // The index is the area's position plus one, in the same "0##" format as the
                 // header control names, so column 001 belongs to stkOn001/stkOff001.
@@ -731,17 +731,17 @@ namespace Lorrelix.View
             {
                 // As in DeleteControlName, this assumes two panels per area. rName[i] must list
                 // area names in the same order as the panels.
-                int pppPPP = this.stkHeader.Children.Count / 2;
-                if (pppPPP <= 0) { return; }
-                int wsp = 0;
-                for (int i = 0; i < pppPPP; i++)
+                int numItems = this.stkHeader.Children.Count / 2;
+                if (numItems <= 0) { return; }
+                int chkInfoNum = 0;
+                for (int i = 0; i < numItems; i++)
                 {
                     // 保存済みのチェック状況を取得する
-                    wsp = JudgeSaveCheckBoxInfoNumber(this.rName[i]);
+                    chkInfoNum = JudgeSaveCheckBoxInfoNumber(this.rName[i]);
                     // A checked area keeps its on panel and collapses its off panel; an unchecked
                     // area does the opposite. Only Visibility changes, so the panels keep their
                     // names and state.
-                    if (_lstColumnOnOffInfo[wsp].check == true)
+                    if (_lstColumnOnOffInfo[chkInfoNum].check == true)
                     {
                         var wName1 = "stkOff" + (i + 1).ToString("0##");
                         // A missing name returns null from FindName, so that area is skipped

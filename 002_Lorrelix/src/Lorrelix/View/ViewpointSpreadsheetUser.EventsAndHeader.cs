@@ -243,21 +243,21 @@ namespace Lorrelix.View
                     return;
                 // Substring(5) strips the "chkOn" prefix. The rest is the 1-based unit number
                 // shared by the matching stkOn, stkOff and chkOff controls.
-                string xxxNum = chkName.Substring(5);
-                string stkOnName = "stkOn" + xxxNum;
+                string number = chkName.Substring(5);
+                string stkOnName = "stkOn" + number;
                 StackPanel stk = stkHeader.FindName(stkOnName) as StackPanel;
                 if (stk != null)
                 {
                     // off状態だったらonを非表示にする
                     stk.Visibility = System.Windows.Visibility.Collapsed;
                     // offを表示する
-                    string stkOffName = "stkOff" + xxxNum;
+                    string stkOffName = "stkOff" + number;
                     StackPanel stk2 = stkHeader.FindName(stkOffName) as StackPanel;
                     // Passing a null check above on stkOn does not cover stkOff. A missing stkOff
                     // throws here, and the empty catch then skips the grid column changes.
                     stk2.Visibility = System.Windows.Visibility.Visible;
                     // 一応、checkboxのチェックをはずしておく。
-                    string chkOffName = "chkOff" + xxxNum;
+                    string chkOffName = "chkOff" + number;
                     CheckBox chk2 = stkHeader.FindName(chkOffName) as CheckBox;
                     if (chk2 != null)
                     {
@@ -265,7 +265,7 @@ namespace Lorrelix.View
                     }
 
                     // 列も非表示にする
-                    int num = int.Parse(xxxNum);
+                    int num = int.Parse(number);
                     // Each unit takes three grid columns after the first five fixed ones. Unit 1
                     // uses columns 5, 6 and 7, and unit 2 uses 8, 9 and 10.
                     int colindex = 0;

@@ -595,23 +595,23 @@ namespace Lorrelix.View
         {
             // Each header column is assumed to add two children to the panel, so half the child
             // count gives the number of column groups whose names were registered.
-            int kmax = stkHeader.Children.Count / 2;
+            int numStk = stkHeader.Children.Count / 2;
 
-            for (int k = 0; k < kmax; k++)
+            for (int k = 0; k < numStk; k++)
             {
                 string num = (k + 1).ToString("0##");
-                string st = "stkOn" + num;
-                string su = "stkOff" + num;
-                string sta = "chkOn" + num;
-                string sua = "chkOff" + num;
+                string stkOnName = "stkOn" + num;
+                string stkOffName = "stkOff" + num;
+                string chkOnName = "chkOn" + num;
+                string chkOffName = "chkOff" + num;
                 // Unregistering a name that was never registered throws. The empty catch skips the
                 // rest of that group and moves on to the next number.
                 try
                 {
-                    stkHeader.UnregisterName(st);
-                    stkHeader.UnregisterName(su);
-                    stkHeader.UnregisterName(sta);
-                    stkHeader.UnregisterName(sua);
+                    stkHeader.UnregisterName(stkOnName);
+                    stkHeader.UnregisterName(stkOffName);
+                    stkHeader.UnregisterName(chkOnName);
+                    stkHeader.UnregisterName(chkOffName);
                 }
                 catch { }
             }
@@ -934,11 +934,11 @@ namespace Lorrelix.View
             int ret = 0;
 
             if (judge == "A")
-                ret = 3;
+                ret = CST_IND_SCORE_A;
             if (judge == "B")
-                ret = 2;
+                ret = CST_IND_SCORE_B;
             if (judge == "C")
-                ret = 1;
+                ret = CST_IND_SCORE_C;
 
             return ret;
         }

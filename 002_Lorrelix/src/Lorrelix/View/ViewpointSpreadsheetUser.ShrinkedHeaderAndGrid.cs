@@ -496,15 +496,15 @@ namespace Lorrelix.View
             // The first five grid columns are fixed. Removing at index 5 once for each extra
             // column clears everything after them. For example, 14 columns gives 9 removals. If
             // there are five or fewer columns, nothing is removed.
-            for (int i = 5; i < iColumnNumber; i++)
+            for (int i = CST_FIXED_COLUMN_NUMBER; i < iColumnNumber; i++)
             {
                 if (bInd)
                 {
-                    dgvViewPoint.Columns.Remove(dgvViewPoint.Columns[5]);
+                    dgvViewPoint.Columns.Remove(dgvViewPoint.Columns[CST_FIXED_COLUMN_NUMBER]);
                 }
                 else
                 {
-                    dgvViewPoint_IND_OFF.Columns.Remove(dgvViewPoint_IND_OFF.Columns[5]);
+                    dgvViewPoint_IND_OFF.Columns.Remove(dgvViewPoint_IND_OFF.Columns[CST_FIXED_COLUMN_NUMBER]);
                 }
             }
             // When there are no header controls, the grid keeps only its fixed columns.

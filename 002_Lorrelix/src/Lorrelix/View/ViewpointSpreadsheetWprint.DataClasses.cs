@@ -177,12 +177,12 @@ namespace Lorrelix.View
 
                 // A full score of 0 or less turns off that viewpoint in this data's averages and
                 // judgments, which then report -1 or an empty judgment.
-                ViewPointData suses = new ViewPointData(fullScoreHyoukaKnowledge, fullScoreHyoukaThinking, fullScoreKakuninKnowledge, fullScoreKakuninThinking);
+                ViewPointData viewPointData = new ViewPointData(fullScoreHyoukaKnowledge, fullScoreHyoukaThinking, fullScoreKakuninKnowledge, fullScoreKakuninThinking);
 
                 //四捨五入のするかどうか
-                suses.SetRounding(rounding);
+                viewPointData.SetRounding(rounding);
 
-                this._dicViewPointData.Add(key, suses);
+                this._dicViewPointData.Add(key, viewPointData);
                 return 0;
             }
 

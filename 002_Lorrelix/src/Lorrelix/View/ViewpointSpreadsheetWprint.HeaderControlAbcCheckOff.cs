@@ -55,8 +55,8 @@ namespace Lorrelix.View
                 // The saved state is looked up by unit name, not by position, so the tick follows
                 // the unit even if the column order changes; the returned index must lie inside
                 // _lstColumnOnOffInfo.
-                int tmpScore = JudgeSaveCheckBoxInfoNumber(wprint.UnitName);
-                chkOn.IsChecked = _lstColumnOnOffInfo[tmpScore].check;
+                int chkInfoNum = JudgeSaveCheckBoxInfoNumber(wprint.UnitName);
+                chkOn.IsChecked = _lstColumnOnOffInfo[chkInfoNum].check;
             }
             else
             {

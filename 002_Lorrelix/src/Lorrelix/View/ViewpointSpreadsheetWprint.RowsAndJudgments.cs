@@ -1013,15 +1013,15 @@ namespace Lorrelix.View
             int score = 0;
             if (judge == "A")
             {
-                score = 3;
+                score = CST_IND_SCORE_A;
             }
             if (judge == "B")
             {
-                score = 2;
+                score = CST_IND_SCORE_B;
             }
             if (judge == "C")
             {
-                score = 1;
+                score = CST_IND_SCORE_C;
             }
             return score;
         }

@@ -349,12 +349,12 @@ namespace Lorrelix.View
                 numOfColumns = this.dgvViewPoint_IND_OFF.Columns.Count;
 
             // 5列は「ＩＤ番号」「組」「性別」「番号」「名前」の5列
-            for (int i = 5; i < numOfColumns; i++)
+            for (int i = CST_FIXED_COLUMN_NUMBER; i < numOfColumns; i++)
             {
                 if (this.bInd)
-                    this.dgvViewPoint.Columns.Remove(this.dgvViewPoint.Columns[5]);
+                    this.dgvViewPoint.Columns.Remove(this.dgvViewPoint.Columns[CST_FIXED_COLUMN_NUMBER]);
                 else
-                    this.dgvViewPoint_IND_OFF.Columns.Remove(this.dgvViewPoint_IND_OFF.Columns[5]);
+                    this.dgvViewPoint_IND_OFF.Columns.Remove(this.dgvViewPoint_IND_OFF.Columns[CST_FIXED_COLUMN_NUMBER]);
             }
 
             // With no header panels, the grid is left with only the fixed columns.
