@@ -226,15 +226,15 @@ namespace Lorrelix.View
                     // "n" is the tens cell of the attendance number, and the ones cell is assumed
                     // to be the next row. The stored number is rebuilt from the new tens text and
                     // the ones result already read.
-                    string o10n1 = PrintData.ListRect[index + 1].Result;
-                    PrintData.AttendanceNumber = GetAttendanceNumber(txtInputNumber.Text.ToString(), o10n1);
+                    string onesText = PrintData.ListRect[index + 1].Result;
+                    PrintData.AttendanceNumber = GetAttendanceNumber(txtInputNumber.Text.ToString(), onesText);
                 }
                 else if (SelectRect.ReadingType.Equals("n2")) // 出席番号
                 {
                     // "n2" is the ones cell, so the tens cell is taken from the row above. The
                     // typed text fills the ones place.
-                    string o1n2 = PrintData.ListRect[index - 1].Result;
-                    PrintData.AttendanceNumber = GetAttendanceNumber(o1n2, txtInputNumber.Text.ToString());
+                    string tensText = PrintData.ListRect[index - 1].Result;
+                    PrintData.AttendanceNumber = GetAttendanceNumber(tensText, txtInputNumber.Text.ToString());
                 }
                 else if (SelectRect.ReadingType.Equals("p") || SelectRect.ReadingType.Equals("p2")) // 部分点
                 {
@@ -301,37 +301,37 @@ namespace Lorrelix.View
                         // "1" and a ones cell of "5" give 15. If only the tens cell parses, its
                         // value alone is compared. If the tens cell does not parse, no comparison
                         // is made.
-                        int i10, i1 = 0;
+                        int tens, ones = 0;
                         Nullable<int> sum = null;
 
-                        string temp10 = txtInputNumber.Text.ToString();
+                        string tensText = txtInputNumber.Text.ToString();
                         if (SelectRect.ReadingType.Equals("p2"))
                         {
                             // When editing the ones cell ("p2"), the ones digit comes from the
                             // typed text and the tens digit from the row above.
-                            temp10 = PrintData.ListRect[index - 1].Result;
+                            tensText = PrintData.ListRect[index - 1].Result;
                         }
-                        string temp1 = txtInputNumber.Text.ToString();
+                        string onesText = txtInputNumber.Text.ToString();
                         if (SelectRect.ReadingType.Equals("p"))
                         {
                             // When editing the tens cell ("p"), the tens digit comes from the
                             // typed text and the ones digit from the next row.
-                            temp1 = PrintData.ListRect[index + 1].Result;
+                            onesText = PrintData.ListRect[index + 1].Result;
                         }
 
-                        bool n10 = int.TryParse(temp10, out i10);
-                        if (!int.TryParse(temp1, out i1))
+                        bool hasTens = int.TryParse(tensText, out tens);
+                        if (!int.TryParse(onesText, out ones))
                         {
-                            if (n10)
+                            if (hasTens)
                             {
-                                sum = i10;
+                                sum = tens;
                             }
                         }
                         else
                         {
-                            if (n10)
+                            if (hasTens)
                             {
-                                sum = i10 * 10 + i1;
+                                sum = tens * 10 + ones;
                             }
                         }
 
@@ -744,17 +744,17 @@ namespace Lorrelix.View
         /// <summary>
         /// ２桁の出席番号を作る
         /// </summary>
-        private int GetAttendanceNumber(string n1, string n2)
+        private int GetAttendanceNumber(string tensText, string onesText)
         {
-            // This builds a two-digit attendance number from the tens text n1 and the ones text
-            // n2. It returns 0 for anything it cannot use.
+            // This builds a two-digit attendance number from the tens text tensText and the ones
+            // text onesText. It returns 0 for anything it cannot use.
             int i10 = -1;
             int i1 = -1;
 
             // 入力が空欄ならエラー
-            if (string.IsNullOrWhiteSpace(n1))
+            if (string.IsNullOrWhiteSpace(tensText))
             {
-                if (string.IsNullOrWhiteSpace(n2))
+                if (string.IsNullOrWhiteSpace(onesText))
                 {
                     // Both cells blank gives 0.
                     return 0;
@@ -762,9 +762,9 @@ namespace Lorrelix.View
                 else
                 {
                     // 11番は　部分入力でも認める
-                    if (int.TryParse(n2, out i1))
+                    if (int.TryParse(onesText, out i1))
                     {
-                        // "n1"が空欄で未入力でなく、n2が1以上9以下なら、
+                        // "tensText"が空欄で未入力でなく、onesTextが1以上9以下なら、
                         if (1 <= i1 && i1 <= 9)
                         {
                             // If only the ones cell is filled with 1–9, that digit is the number.
@@ -777,12 +777,12 @@ namespace Lorrelix.View
             }
             else
             {
-                if (string.IsNullOrWhiteSpace(n2))
+                if (string.IsNullOrWhiteSpace(onesText))
                 {
                     // 11番は　部分入力でも認める
-                    if (int.TryParse(n1, out i10))
+                    if (int.TryParse(tensText, out i10))
                     {
-                        //"n2"が空欄で未入力でなく、n1が1以上9以下なら、数値として保存
+                        //"onesText"が空欄で未入力でなく、tensTextが1以上9以下なら、数値として保存
                         if (1 <= i10 && i10 <= 9)
                         {
                             // If only the tens cell is filled with 1–9, that digit is returned
@@ -795,8 +795,8 @@ namespace Lorrelix.View
             }
 
             // どっちも空欄はありえないのでスルー
-            bool isOk1 = int.TryParse(n1, out i10);
-            bool isOk2 = int.TryParse(n2, out i1);
+            bool isOk1 = int.TryParse(tensText, out i10);
+            bool isOk2 = int.TryParse(onesText, out i1);
 
             // いずれかのマスが未入力（＝空欄でない）かつ、数値変換に成功した場合、
             // 数値変換できなかったマスは0に初期化されるので、未入力の場合に対処可能
