@@ -115,11 +115,11 @@ namespace Lorrelix.View
         private List<List<string>> DataIndipend_2 = new List<List<string>>(); 
         private List<List<List<string>>> DataIndipend_3 = new List<List<List<string>>>();
         private List<List<List<List<string>>>> DataIndipend_4 = new List<List<List<List<string>>>>();
-        private int IndipendType = 0;
+        private int IndipendType = CRITERIA_INDIPEND_TYPE_P;
 
         private List<List<int>> DataIndipendConv = new List<List<int>>();
 
-        private int FiveLevelType = 0;
+        private int FiveLevelType = FIVE_LEVEL_TYPE_ABC;
         private List<List<int>> DataFiveLevelABC = new List<List<int>>();
         private List<List<int>> DataFiveLevelRate = new List<List<int>>();
 

@@ -1655,7 +1655,7 @@ namespace Lorrelix.View {
 							if (ph != null) {
 								if (int.TryParse(question.KnowledgeScoreH, out int hk)) {
 									if (hk != ph.Score) {
-										ph.Score = (int)hk;
+										ph.Score = hk;
 									}
 									// In this variant, Update runs for a parsed knowledge score
 									// even when it equals the stored one.
@@ -1686,7 +1686,7 @@ namespace Lorrelix.View {
 							if (ph2 != null) {
 								if (int.TryParse(question.ThinkingScoreH, out int hk)) {
 									if (hk != ph2.Score) {
-										ph2.Score = (int)hk;
+										ph2.Score = hk;
 										mrg.Update(ph2);
 									}
 								} else if (ph2.Score != null) {

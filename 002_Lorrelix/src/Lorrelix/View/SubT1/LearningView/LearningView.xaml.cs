@@ -145,7 +145,7 @@ namespace Lorrelix.View.SubT1.LearningView
                 // The four frozen columns (組, 番号, 性別, 氏名) come before the score columns, so
                 // DisplayIndex 4 maps to Scores[0]. The row is the one the grid shows, whose
                 // Scores hold the shown columns in a term or class view too.
-                row.Scores[cur.DisplayIndex - 4].Score = args.Text;
+                row.Scores[cur.DisplayIndex - CST_DATA_START_COLUMN_NO].Score = args.Text;
                 this.dataGrid.CancelEdit();
             }
             catch { }

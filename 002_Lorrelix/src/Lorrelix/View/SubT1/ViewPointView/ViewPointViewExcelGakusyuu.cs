@@ -186,8 +186,8 @@ namespace Lorrelix.View.SubT1.ViewPointView
 
             // Draws an outer border from row 2 to the last student row and the last column
             // written.
-            var asdf = output.Range(2, 1, outputRowCount - 1, columnCount - 1);
-            asdf.Style.Border.OutsideBorder = XLBorderStyleValues.Medium;
+            var tableRange = output.Range(2, 1, outputRowCount - 1, columnCount - 1);
+            tableRange.Style.Border.OutsideBorder = XLBorderStyleValues.Medium;
         }
     }
 }

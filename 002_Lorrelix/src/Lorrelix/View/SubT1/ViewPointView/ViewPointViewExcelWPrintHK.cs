@@ -31,9 +31,9 @@ namespace Lorrelix.View.SubT1.ViewPointView
         /// Returns at once; the copy runs on a thread-pool task and ExcelCopyComplete is raised
         /// from that task, so handlers that touch the UI must marshal back to it.
         /// </summary>
-        public void Exec(List<ViewPointInputHeaderW> header, ObservableCollection<ViewPointItemWprintHKModel> itemListG, ParmViewpointInput config)
+        public void Exec(List<ViewPointInputHeaderW> header, ObservableCollection<ViewPointItemWprintHKModel> itemListHK, ParmViewpointInput config)
         {
-            ItemList = itemListG;
+            ItemList = itemListHK;
             Config = config;
             Headers = header;
 
