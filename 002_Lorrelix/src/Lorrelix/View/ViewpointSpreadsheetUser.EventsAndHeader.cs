@@ -243,21 +243,21 @@ namespace Lorrelix.View
                     return;
                 // Substring(5) strips the "chkOn" prefix. The rest is the 1-based unit number
                 // shared by the matching stkOn, stkOff and chkOff controls.
-                string number = chkName.Substring(5);
-                string stkOnName = "stkOn" + number;
+                string headerNo = chkName.Substring(5);
+                string stkOnName = "stkOn" + headerNo;
                 StackPanel stk = stkHeader.FindName(stkOnName) as StackPanel;
                 if (stk != null)
                 {
                     // off状態だったらonを非表示にする
                     stk.Visibility = System.Windows.Visibility.Collapsed;
                     // offを表示する
-                    string stkOffName = "stkOff" + number;
+                    string stkOffName = "stkOff" + headerNo;
                     StackPanel stk2 = stkHeader.FindName(stkOffName) as StackPanel;
                     // Passing a null check above on stkOn does not cover stkOff. A missing stkOff
                     // throws here, and the empty catch then skips the grid column changes.
                     stk2.Visibility = System.Windows.Visibility.Visible;
                     // 一応、checkboxのチェックをはずしておく。
-                    string chkOffName = "chkOff" + number;
+                    string chkOffName = "chkOff" + headerNo;
                     CheckBox chk2 = stkHeader.FindName(chkOffName) as CheckBox;
                     if (chk2 != null)
                     {
@@ -265,7 +265,7 @@ namespace Lorrelix.View
                     }
 
                     // 列も非表示にする
-                    int num = int.Parse(number);
+                    int num = int.Parse(headerNo);
                     // Each unit takes three grid columns after the first five fixed ones. Unit 1
                     // uses columns 5, 6 and 7, and unit 2 uses 8, 9 and 10.
                     int colindex = 0;
@@ -332,19 +332,19 @@ namespace Lorrelix.View
                     return;
                 // Substring(6) strips the "chkOff" prefix, which is one character longer than
                 // "chkOn".
-                string xxxNum = chkName.Substring(6);
-                string stkOffName = "stkOn" + xxxNum;
-                StackPanel stk = stkHeader.FindName(stkOffName) as StackPanel;
+                string headerNo = chkName.Substring(6);
+                string stkOnName = "stkOn" + headerNo;
+                StackPanel stk = stkHeader.FindName(stkOnName) as StackPanel;
                 if (stk != null)
                 {
                     // onを表示する
                     stk.Visibility = System.Windows.Visibility.Visible;
                     // offを非表示にする
-                    string stkOnName = "stkOff" + xxxNum;
-                    StackPanel stk2 = stkHeader.FindName(stkOnName) as StackPanel;
+                    string stkOffName = "stkOff" + headerNo;
+                    StackPanel stk2 = stkHeader.FindName(stkOffName) as StackPanel;
                     stk2.Visibility = System.Windows.Visibility.Collapsed;
                     // 一応、checkboxにチェックをつけておく。
-                    string chkOnName = "chkOn" + xxxNum;
+                    string chkOnName = "chkOn" + headerNo;
                     CheckBox chk2 = stkHeader.FindName(chkOnName) as CheckBox;
                     if (chk2 != null)
                     {
@@ -352,7 +352,7 @@ namespace Lorrelix.View
                     }
 
                     // 列も表示する
-                    int num = int.Parse(xxxNum);
+                    int num = int.Parse(headerNo);
                     int colindex = 0;
                     colindex = 5 + ((num - 1) * 3);
 
