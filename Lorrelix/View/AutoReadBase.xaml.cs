@@ -234,14 +234,11 @@ namespace Lorrelix.View
             });
             foreach (var print in _ReadData)
             {
-                // Prints are matched back to dialog rows by ReadOrder. PrintNumber.Value is read
-                // without a null check, so any row the dialog leaves without a print number throws
-                // here.
-                var foundPrints = fixedNumberModel.Where(s => s.PrintNumber.Value == print.ReadOrder);
+                // Prints are matched back to dialog rows by ReadOrder. A row without a student
+                // (a surplus sheet's blank row) assigns nothing, so its print stays unassigned.
+                var foundPrints = fixedNumberModel.Where(s => s.PrintNumber.Value == print.ReadOrder && s.AttNumber.Value.HasValue);
                 if (foundPrints.Any())
                 {
-                    // AttNumber.Value.Value throws when the teacher left the matched row without a
-                    // student, and so does GenderNumber.Value.Value when the gender is empty.
                     print.AttendanceNumber = foundPrints.First().AttNumber.Value.Value;
                     print.Gender = foundPrints.First().GenderNumber.Value.Value;
                     // The attendance number is split into the two number rectangles: 27 gives "2"
@@ -321,12 +318,11 @@ namespace Lorrelix.View
             for (int i = 0; i < _ReadData.Count; i += 2)
             {
                 // A pair is looked up by the front sheet's ReadOrder, and both sheets of the pair
-                // get the same number, gender and digits.
-                var foundPrints = fixedNumberModel.Where(s => s.PrintNumberFront.Value == _ReadData[i].ReadOrder);
+                // get the same number, gender and digits. A row without a student assigns
+                // nothing, so its pair stays unassigned.
+                var foundPrints = fixedNumberModel.Where(s => s.PrintNumberFront.Value == _ReadData[i].ReadOrder && s.AttNumber.Value.HasValue);
                 if (foundPrints.Any())
                 {
-                    // GetValueOrDefault makes the digits 0 for an empty number, but the
-                    // .Value.Value reads just after still throw for a row left without a student.
                     var firstDigit = foundPrints.First().AttNumber.Value.GetValueOrDefault() / 10;
                     var secondDigit = foundPrints.First().AttNumber.Value.GetValueOrDefault() % 10;
                     for (int j = 0; j < 2; j++)
@@ -1186,13 +1182,13 @@ namespace Lorrelix.View
                                     //自由記載欄
                                     if (question.ReadingType.Equals("s"))
                                     {
-                                        // Only upper-case A, B and C are kept as the free answer;
-                                        // the read check also accepts lower case, so a lower-case
-                                        // answer passes the check but is saved as empty. The last
-                                        // "s" rectangle on the print wins.
-                                        if (question.Result.Equals("A") || question.Result.Equals("B") || question.Result.Equals("C"))
+                                        // A, B and C are kept as the free answer in upper case,
+                                        // as the read check accepts either case. The last "s"
+                                        // rectangle on the print wins.
+                                        var answer = question.Result.ToUpper();
+                                        if (answer.Equals("A") || answer.Equals("B") || answer.Equals("C"))
                                         {
-                                            freeAnswer = question.Result;
+                                            freeAnswer = answer;
                                         }
                                         else
                                         {
@@ -1351,6 +1347,7 @@ namespace Lorrelix.View
             {
                 Log.Error(e);
                 mdb.RollbackTransaction();
+                ret = false;
             }
             return (ret, true);
         }
