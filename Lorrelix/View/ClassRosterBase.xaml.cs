@@ -946,7 +946,7 @@ namespace Lorrelix.View
             {
                 int orgClassNum = studentInfos.Count;
                 // 増える時
-                for (int i = 0; i < numClass - studentInfos.Count; i++)
+                for (int i = 0; i < numClass - orgClassNum; i++)
                 {
                     // 新規追加
                     if (ClassSettingInfo.RosterType == ClassSettingInfo.ROSTER_TYPE.UNITY)
@@ -954,7 +954,7 @@ namespace Lorrelix.View
                         studentInfos.Add(new ObservableCollection<StudentInfo>(new List<StudentInfo>(){
                                 new StudentInfo()
                                 {
-                                    Class = orgClassNum + 1,
+                                    Class = orgClassNum + i + 1,
                                     Gender = 0,
                                     Grade = Grade,
                                     Name = MSG_INPUT_PLACEHOLDER,   // 入力して下さい
@@ -968,17 +968,17 @@ namespace Lorrelix.View
                         studentInfos.Add(new ObservableCollection<StudentInfo>(new List<StudentInfo>(){
                                 new StudentInfo()
                                 {
-                                    Class = orgClassNum + 1,
+                                    Class = orgClassNum + i + 1,
                                     Gender = 1,
                                     Grade = Grade,
                                     Name = MSG_INPUT_PLACEHOLDER,   // 入力して下さい
                                     No = 1
                                 }
                             }));
-                        studentInfos[orgClassNum].Add(
+                        studentInfos[orgClassNum + i].Add(
                                 new StudentInfo()
                                 {
-                                    Class = orgClassNum + 1,
+                                    Class = orgClassNum + i + 1,
                                     Gender = 2,
                                     Grade = Grade,
                                     Name = MSG_INPUT_PLACEHOLDER,   // 入力して下さい
@@ -1007,14 +1007,15 @@ namespace Lorrelix.View
                 {
                     return false;
                 }
+                int orgClassNum = studentInfos.Count;
                 // 減る時
-                for (int i = 0; i < studentInfos.Count - numClass; i++)
+                for (int i = 0; i < orgClassNum - numClass; i++)
                 {
                     // Every student in the removed class is queued for deletion on save, including
                     // unsaved rows that carry -1.
                     studentInfos[studentInfos.Count - 1].ToList().ForEach(s => RemoveStudentIdList.Add(s.StudentId));
                     studentInfos.RemoveAt(studentInfos.Count - 1);
-                    ClassName.Remove(ClassName.Count - i);
+                    ClassName.Remove(orgClassNum - i);
                 }
 
                 ClassSettingInfo.Max = numClass;
