@@ -340,12 +340,11 @@ namespace Lorrelix.View
                 // MakeUnitCombo resets the selection to index 0 while the guard is set, so that
                 // change does not trigger a redisplay.
                 this.MakeUnitCombo();
+                // Restoring the index also runs under the guard, so only the explicit redisplay
+                // below runs.
+                this.cmbUnit.SelectedIndex = idxTmp;
                 //この処理するまで_clickDsabledCmbUnitはtrue。
                 _clickDsabledCmbUnit = false;
-                // This runs after the guard is cleared. If idxTmp is not 0, it raises
-                // cmbUnit_SelectionChanged, which redisplays on its own before the explicit
-                // redisplay below.
-                this.cmbUnit.SelectedIndex = idxTmp;
 
                 //② 表示処理
                 if (!this.ReDisplayQuestionData(radSurface.IsChecked.Value))
@@ -388,9 +387,9 @@ namespace Lorrelix.View
                 // evaluation/confirmation button is checked, so it must be rebuilt before the old
                 // index is restored.
                 this.MakeUnitCombo();
+                this.cmbUnit.SelectedIndex = idxTmp;
                 //この処理するまで_clickDsabledCmbUnitはtrue。
                 _clickDsabledCmbUnit = false;
-                this.cmbUnit.SelectedIndex = idxTmp;
 
                 //② 表示処理
                 if (!this.ReDisplayQuestionData(radSurface.IsChecked.Value))
