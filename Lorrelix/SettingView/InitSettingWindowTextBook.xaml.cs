@@ -351,8 +351,8 @@ namespace Lorrelix.SettingView
         }
 
         /// <summary>
-        /// Saves before moving back so the choice survives returning to this step. Saving casts the
-        /// combo's SelectedItem and reads Name, so cmbCompliant1 must have a selection.
+        /// Saves before moving back so the choice survives returning to this step. A combo with no
+        /// selection saves no name.
         /// </summary>
         private void btnForward_Click(object sender, RoutedEventArgs e)
         {
@@ -616,10 +616,10 @@ namespace Lorrelix.SettingView
                 && Model.WithKakunin)
             {
                 item = (CompliantItem)cmbCompliant1.SelectedItem;
-                Model.BookName = item.Name;
+                Model.BookName = item?.Name;
 
                 item = (CompliantItem)cmbCompliant2.SelectedItem;
-                Model.BookNameKokugoWP = item.Name;
+                Model.BookNameKokugoWP = item?.Name;
 
             }
             else if (Model.Subject != (int)SubjectSetting.INDEX_TYPE.SOCIETY ||
@@ -628,7 +628,7 @@ namespace Lorrelix.SettingView
                 this.Model.IsSoc2Books = false;
 
                 item = (CompliantItem)this.cmbCompliant1.SelectedItem;
-                this.Model.BookName = item.Name;
+                this.Model.BookName = item?.Name;
             }
             else
             {
@@ -639,21 +639,21 @@ namespace Lorrelix.SettingView
                 this.Model.SocFirst.Grade = gr1;
 
                 var item1 = (CompliantItem)this.cmbCompliant1.SelectedItem;
-                this.Model.SocFirst.BookName = item1.Name;
+                this.Model.SocFirst.BookName = item1?.Name;
 
                 var item2 = (CompliantItem)this.cmbCompliant2.SelectedItem;
                 this.Model.SocSecond.Grade = gr2;
 
-                // In one-book social layouts the second combo may have no selection. The first
-                // book's name is then stored for both.
-                if (item2 != null)
+                // In one-book social layouts the second combo is hidden and may have no selection,
+                // or keep one from an earlier layout. The first book's name is then stored for both.
+                if (item2 != null && this.cmbCompliant2.Visibility == Visibility.Visible)
                 {
                     this.Model.SocSecond.Grade = SocGrade2;
                     this.Model.SocSecond.BookName = item2.Name;
                 }
                 else
                 {
-                    this.Model.SocSecond.BookName = item1.Name;
+                    this.Model.SocSecond.BookName = item1?.Name;
                 }
             }
         }
