@@ -154,9 +154,15 @@ namespace Lorrelix.View {
             // Data is reloaded every time the view becomes visible again, which also discards
             // unsaved edits.
             if ((bool)e.NewValue == true) {
-                Mouse.OverrideCursor = Cursors.Wait;
-                ReDisplayViewPointInputDataW();
-                Mouse.OverrideCursor = null;
+                try {
+                    Mouse.OverrideCursor = Cursors.Wait;
+                    ReDisplayViewPointInputDataW();
+                } catch (Exception ex) {
+                    Log.Warn(ex);
+                    Dialog.Message.Show("例外発生 " + ex.Message, Dialog.MessageType.Information);
+                } finally {
+                    Mouse.OverrideCursor = null;
+                }
             }
         }
         #endregion
@@ -827,8 +833,8 @@ namespace Lorrelix.View {
                 lstClassName = csvClassName.Split(new string[] { ",", }, StringSplitOptions.None);
             }
 
-			// First() throws when the grade has no ClassSetting, which the caller's Loaded handler
-			// catches and reports.
+			// First() throws when the grade has no ClassSetting, which the caller's Loaded and
+			// IsVisibleChanged handlers catch and report.
 			var class_setting = AppMainManeger.GetInstance().GetList<ClassSetting>(new ClassSetting() { Grade = grade }).First();
 			
 			// 対象クラス分繰り返し
@@ -1582,10 +1588,7 @@ namespace Lorrelix.View {
 							}
 
 							var wk2 = find_print_data.Where(s => s.PrintType == 3).Where(s => s.ViewType == 2).Where(s => s.Surface == 0).FirstOrDefault();
-							// This block also checks that the cell text is non-empty. An empty
-							// confirmation thinking cell therefore always goes through the insert
-							// branch, even when a row exists.
-							if (wk2 != null && question.ThinkingScoreK != string.Empty) {
+							if (wk2 != null) {
 								if (int.TryParse(question.ThinkingScoreK, out int hk)) {
 									if (hk != wk2.Score) {
 										wk2.Score = hk;
