@@ -1805,7 +1805,7 @@ namespace Lorrelix
                         yearInd[1] = gJudge[gi, 1];
                         yearInd[2] = gJudge[gi, 2];
                         // Uses the stored unit judgments as they are; none are recomputed here.
-                        this.AddViewPointDataToRowD(gradeRow, i + 1, paramSpread, dGradeSt, yearInd[0], yearInd, dGradeJu);
+                        this.AddViewPointDataToRowD(gradeRow, i + 1, paramSpread, dGradeSt, yearInd[2], yearInd, dGradeJu);
 
                         if (gradeRow != null)
                         {
