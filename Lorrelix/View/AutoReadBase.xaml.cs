@@ -140,9 +140,7 @@ namespace Lorrelix.View
                     {
                         Grade = CurrentTargetModel.Instance.Grade
                     })
-                        .Where(s => s.Name.Contains(DefClassName));
-                    // Class names are matched with Contains, so a fixed name that is a substring
-                    // of several class names takes the first one the query returns.
+                        .Where(s => s.Name == DefClassName);
                     if (foundClasses.Count() >= 1)
                     {
                         var studentsInClass =
